@@ -1,0 +1,15 @@
+using AlriTra.Views;
+
+using Microsoft.UI.Xaml.Media.Animation;
+
+namespace AlriTra.Behaviors;
+
+/// <summary>
+/// Chooses when the navigation view header is shown.
+/// </summary>
+public enum NavigationViewHeaderMode
+{
+    Always,
+    Never,
+    Minimal,
+}

@@ -1,0 +1,6 @@
+namespace AlriTra.Contracts.Services;
+
+public interface IPageService
+{
+    Type GetPageType(string key);
+}

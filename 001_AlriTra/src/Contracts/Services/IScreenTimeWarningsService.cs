@@ -1,0 +1,9 @@
+namespace AlriTra.Contracts.Services;
+
+/// <summary>
+/// Adds DataUpdated on top of IWarningsService.
+/// </summary>
+public interface IScreenTimeWarningsService : IWarningsService
+{
+    event Action DataUpdated;
+}

@@ -1,0 +1,25 @@
+using AlriTra.Core.Models.Family;
+
+namespace AlriTra.Models;
+
+public static class SelectableRoles
+{
+    /// <summary>
+    /// Full set of roles a family member can be assigned.
+    /// </summary>
+    public static readonly List<SelectableRole> Roles =
+    [
+        new SelectableRole(FamilyRole.Administrator, "\uE7FC"),
+        new SelectableRole(FamilyRole.GuardianAdult, "\uE7EE"),
+        new SelectableRole(FamilyRole.ManagedChild, "\uEA18"),
+    ];
+
+    /// <summary>
+    /// Invitations offer only adult roles; ManagedChild is left out of this list.
+    /// </summary>
+    public static readonly List<SelectableRole> InvitationRoles =
+    [
+        new SelectableRole(FamilyRole.Administrator, "\uE7FC"),
+        new SelectableRole(FamilyRole.GuardianAdult, "\uE7EE"),
+    ];
+}

@@ -1,0 +1,8 @@
+namespace AlriTra.ViewModels;
+
+/// <summary>
+/// Has no members yet.
+/// </summary>
+public class BarChartSeriesBaseModel
+{
+}

@@ -1,0 +1,5 @@
+namespace B2C.Exceptions;
+
+public partial class PasswordException : Exception
+{
+}

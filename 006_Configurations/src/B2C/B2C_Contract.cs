@@ -1,0 +1,27 @@
+namespace Configurations.B2C;
+
+/// <summary>
+/// Record equality compares the Scopes array by reference, not by its contents.
+/// </summary>
+public record B2C_Contract
+{
+    public string TenantId { get; set; }
+    public string Endpoint { get; set; }
+    public string ClientId { get; set; }
+    public string Domain { get; set; }
+    public string CallbackPath { get; set; }
+    public string ClientSecret { get; set; }
+    public string SignInPolicy { get; set; }
+    public string ResetPasswordPolicy { get; set; }
+    public string PasswordResetRedirectUri { get; set; }
+    public string Instance { get; set; }
+    public string Audience { get; set; }
+    /// <summary>
+    /// Stays null when the JSON has no Scopes entry; it does not become an empty array.
+    /// </summary>
+    public string[] Scopes { get; set; }
+    /// <summary>
+    /// Stays 0 when absent.
+    /// </summary>
+    public int Timeout { get; set; }
+}

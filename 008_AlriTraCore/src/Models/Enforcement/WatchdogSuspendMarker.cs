@@ -1,0 +1,9 @@
+using System;
+
+namespace AlriTra.Core.Models.Enforcement
+{
+    public sealed class WatchdogSuspendMarker
+    {
+        public DateTime SuspendedUntilUtc { get; set; }
+    }
+}

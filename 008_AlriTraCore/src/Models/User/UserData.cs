@@ -1,0 +1,12 @@
+using AlriTra.Core.Services.DTO.V2.Users.Family;
+
+namespace AlriTra.Core.Models.User;
+
+/// <summary>
+/// Both fields are nullable, so callers must handle a user without id or name.
+/// </summary>
+public class UserData
+{
+    public string? Id { get; set; }
+    public string? Name { get; set; }
+}
