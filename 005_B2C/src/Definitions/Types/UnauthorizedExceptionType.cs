@@ -15,6 +15,10 @@ public enum UnauthorizedExceptionType
     RefreshTokenRejected,
     
     RefreshPersistentlyFailing,
+    RefreshTokenNullOrEmpty,
+    EmptyTokenResponse,
+    RefreshFailedUnsuccessful,
+    AnonymousRequestServerRejected,
 
     UnauthorizedRequest,
     SystemError

@@ -1,5 +1,6 @@
 using AlriTra.SharedContracts.Enums;
 using AlriTra.SharedContracts.Services.DTO.V2.Settings;
+using Orleans;
 
 namespace AlriTra.SharedContracts.DTOs.V2.Settings;
 
