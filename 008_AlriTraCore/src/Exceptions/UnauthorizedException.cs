@@ -12,9 +12,14 @@ namespace AlriTra.Core.Exceptions;
 public class UnauthorizedException : UnauthorizedAccessException
 {
     /// <summary>
-    /// No constructor sets Type, so it is always null.
+    /// Null when the exception was made without a type.
     /// </summary>
     public UnauthorizedExceptionType? Type { get; }
 
     public UnauthorizedException() { }
+
+    public UnauthorizedException(UnauthorizedExceptionType type) : base(type.ToString())
+    {
+        Type = type;
+    }
 }

@@ -164,7 +164,7 @@ public class AppClassificationService : IAppClassificationService
             false,
             false,
             rawScore >= 45,
-            treatAsKnownFromLocalEvidence: rawScore >= StrongTitleMatchScore);
+            meetsHardActionThreshold: rawScore >= StrongTitleMatchScore);
 
         // Remembering happens before reporting; reporting does not change the result.
         RememberRuntimeRecognition(normalizedTitle, context, result);

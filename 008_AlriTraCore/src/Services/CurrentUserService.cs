@@ -376,7 +376,7 @@ namespace AlriTra.Core.Services
             if (!_networkInformationService.IsInternetAvailable())
                 return false;
 
-            var userResponse = await _httpClientService.GetAsync<UserDTO>("User/me");
+            var userResponse = await _httpClientService.GetAsync<DTO.V2.User.UserDTO>("User/me");
             // A failed status or an empty body leaves User unchanged and returns false.
             if (!userResponse.HttpResponseMessage.IsSuccessStatusCode || userResponse.Content == null)
                 return false;

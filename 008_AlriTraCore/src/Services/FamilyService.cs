@@ -1,4 +1,5 @@
 using AlriTra.Core.Contracts.Services;
+using AlriTra.Core.Exceptions;
 using AlriTra.Core.Models.Family;
 using AlriTra.Core.Services.DTO.Family;
 using System.Net;

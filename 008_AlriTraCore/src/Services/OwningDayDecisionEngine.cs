@@ -101,7 +101,7 @@ public sealed class OwningDayDecisionEngine : IOwningDayDecisionEngine
     /// <summary>
     /// Unknown or future DTO values map to None, which also marks the runway as unbounded.
     /// </summary>
-    private static OwningDayBindingConstraint ParseBinding(UsageLimitBindingConstraintDTO value)
+    private static OwningDayBindingConstraint ParseBinding(UsageLimitBindingConstraintDTO? value)
         => value switch
         {
             UsageLimitBindingConstraintDTO.Daily => OwningDayBindingConstraint.Daily,

@@ -121,8 +121,8 @@ namespace AlriTra.Core.Services
             var jwtSecurityToken = tokenHandler.ReadJwtToken(token);
             var claims = jwtSecurityToken?.Claims;
 
-            string? odiClaim = claims?.FirstOrDefault(c => c.Type == JwtClaims.Odi.ToString())?.Value;
-            string? emailClaim = claims?.FirstOrDefault(c => c.Type == JwtClaims.Email.ToString())?.Value;
+            string? odiClaim = claims?.FirstOrDefault(c => c.Type == JwtClaims.oid.ToString())?.Value;
+            string? emailClaim = claims?.FirstOrDefault(c => c.Type == JwtClaims.emails.ToString())?.Value;
             string? subClaim = claims?.FirstOrDefault(c => c.Type == "sub")?.Value;
             // Fall back to the odi claim when the token carries no subject.
             if (string.IsNullOrEmpty(subClaim))

@@ -217,7 +217,7 @@ public sealed class WatchdogWorker(
 		var resolution = EnforcementStateResolver.Resolve(_mirrorStore, DateTime.UtcNow, childAppRunning);
 
 		// Fail-safe deactivation runs before the reissue throttle, so it is never delayed by it.
-		if (resolution.Source == EnforcementResolutionSource.FailSafeDeactivate)
+		if (resolution.Source == EnforcementResolutionSource.FailSafe)
 		{
 			_logger.LogInformation("Fail-safe deactivating enforcement after local day boundary.");
 			_enforcementStateStore.Deactivate();
@@ -279,7 +279,7 @@ public sealed class WatchdogWorker(
 
 		var countdownWindow = TimeSpan.FromSeconds(countdownSeconds);
 		var sessionId = SessionLogoffDecisionEngine.SelectSessionToLogoff(
-			enforcementActive: true,
+			isEnforcementActive: true,
 			state.WindowsUserName,
 			sessions,
 			utcNow,

@@ -7,7 +7,7 @@ namespace AlriTra.Core.Contracts.Services;
 /// </summary>
 public interface ISessionSyncService
 {
-    void AddSession(Session session);
+    void AddSession(Contracts.Session.Session session);
     void Start();
     void Stop();
     Task SyncSessions();

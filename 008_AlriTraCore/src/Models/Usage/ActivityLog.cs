@@ -1,5 +1,4 @@
 using AlriTra.Core.Services.DTO.Auth;
-using AlriTra.Core.Services.DTO.V2.Logs;
 
 namespace AlriTra.Core.Models.Usage;
 

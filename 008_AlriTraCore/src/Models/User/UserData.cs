@@ -1,5 +1,3 @@
-using AlriTra.Core.Services.DTO.V2.Users.Family;
-
 namespace AlriTra.Core.Models.User;
 
 /// <summary>

@@ -82,8 +82,8 @@ public sealed class EnforcementStateMirrorStore
             ? existing.ActivatedAtUtc
             : incoming.ActivatedAtUtc;
 
-        // The first non-None reason sticks and is never replaced.
-        var reason = existing.Reason != EnforcementReason.None
+        // The first known (non-Unknown) reason sticks and is never replaced.
+        var reason = existing.Reason != EnforcementReason.Unknown
             ? existing.Reason
             : incoming.Reason;
 

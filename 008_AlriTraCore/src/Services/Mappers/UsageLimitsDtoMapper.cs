@@ -81,8 +81,8 @@ namespace AlriTra.Core.Services.Mappers
 
             return new UsageWarnings(
                 isEnabled: string.Equals(dto.Enforcement, "Warning", StringComparison.OrdinalIgnoreCase) || isForceShutdown,
-                closingGameWarningSecondsBeforeTimeIsUp: 5,
-                isForceShutdown: isForceShutdown);
+                leadTime: 5,
+                forceShutdown: isForceShutdown);
         }
 
         public UsageLimitByDay[] FromUsageLimitByDayDto(UsageLimitByDayDTO[] dtoLimits)

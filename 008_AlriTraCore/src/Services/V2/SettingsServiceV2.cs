@@ -2,6 +2,8 @@ using AlriTra.Core.Client.Contracts;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Contracts.Services.V2;
 using AlriTra.Core.Services.DTO.V2.Settings;
+using RuleCreateDTO = AlriTra.SharedContracts.Services.DTO.V2.Settings.RuleCreateDTO;
+using RuleUpdateDTO = AlriTra.SharedContracts.DTOs.V2.Settings.RuleUpdateDTO;
 
 namespace AlriTra.Core.Services.V2;
 

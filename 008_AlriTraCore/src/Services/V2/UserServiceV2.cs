@@ -189,7 +189,7 @@ public class UserServiceV2 : IUserServiceV2
                     if (doc.RootElement.TryGetProperty("pictureUrl", out var urlElement))
                         url = urlElement.GetString();
                 }
-                return new UploadPictureResult(true, url);
+                return new UploadPictureResult(true, url, null);
             }
 
             // On a failed status, the response body becomes the error message.

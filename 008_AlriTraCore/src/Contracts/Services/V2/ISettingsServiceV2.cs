@@ -1,5 +1,6 @@
-using AlriTra.Core.Services.DTO.V2.Common;
 using AlriTra.Core.Services.DTO.V2.Settings;
+using RuleCreateDTO = AlriTra.SharedContracts.Services.DTO.V2.Settings.RuleCreateDTO;
+using RuleUpdateDTO = AlriTra.SharedContracts.DTOs.V2.Settings.RuleUpdateDTO;
 
 namespace AlriTra.Core.Contracts.Services.V2
 {

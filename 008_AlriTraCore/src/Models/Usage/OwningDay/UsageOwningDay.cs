@@ -21,7 +21,8 @@ public enum OvernightDecisionSource
     /// </summary>
     ExistingBehavior = 0,
     Server = 1,
-    Offline = 2
+    Offline = 2,
+    Fallback = 3
 }
 
 public enum OwningDayBindingConstraint
@@ -29,7 +30,8 @@ public enum OwningDayBindingConstraint
     None = 0,
     Daily = 1,
     Weekly = 2,
-    AllowedHours = 3
+    AllowedHours = 3,
+    Unrestricted = None
 }
 
 public enum OwningDayEnforcementLevel
