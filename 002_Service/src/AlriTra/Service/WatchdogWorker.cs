@@ -11,6 +11,7 @@ using AlriTra.Core.Services.Enforcement;
 using AlriTra.Core.Services.Watchdog;
 using AlriTra.Service.Services;
 using Configurations;
+using ConfigurationManager = Configurations.ConfigurationManager;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
