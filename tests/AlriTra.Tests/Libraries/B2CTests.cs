@@ -23,7 +23,7 @@ public class B2CTests
         Assert.Equal("refresh_token", refresh["grant_type"]);
         Assert.Equal("rt-1", refresh["refresh_token"]);
         Assert.False(refresh.ContainsKey("client_secret"));
-        Assert.Equal("http://127.0.0.1:5080/b2c/alritra.local/B2C_1_ROPC/oauth2/v2.0/token", service.GetB2CAuthEndpoint());
+        Assert.Equal(Configurations.ConfigurationManager.B2C.Instance + "alritra.local/B2C_1_ROPC/oauth2/v2.0/token", service.GetB2CAuthEndpoint());
         Assert.EndsWith("startswith(userPrincipalName,'o%27%27neil_example.com')", service.GetUserByEmailEndpoint("o'neil@example.com"));
     }
 

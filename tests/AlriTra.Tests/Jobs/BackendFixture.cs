@@ -1,0 +1,58 @@
+using AlriTra.Core;
+using AlriTra.Core.Contracts.Services;
+using AlriTra.Stubs.Backend;
+using ApplicationInsights;
+using B2C.Contracts.Services;
+using Configurations;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace AlriTra.Tests.Jobs;
+
+/// <summary>
+/// Starts the backend stand-in on a free loopback port and points the shipped settings at it.
+/// </summary>
+public sealed class BackendFixture : IAsyncLifetime
+{
+    private WebApplication _backend = null!;
+
+    public string Address { get; private set; } = string.Empty;
+
+    public async Task InitializeAsync()
+    {
+        _backend = BackendStandIn.Build("http://127.0.0.1:0");
+        await _backend.StartAsync();
+        Address = BackendStandIn.GetAddress(_backend) + "/";
+        ConfigurationManager.HttpClientSettings.BaseAddress = Address;
+        ConfigurationManager.B2C.Instance = Address + "b2c/";
+    }
+
+    public async Task DisposeAsync() => await _backend.DisposeAsync();
+
+    /// <summary>
+    /// A fresh set of services, joined as the app joins them, signed in as the given user through
+    /// B2C with the tokens stored where the app keeps them.
+    /// </summary>
+    public async Task<ServiceProvider> SignInAsync(string email)
+    {
+        var provider = CoreHost.AddAppSuppliedServices(new ServiceCollection().AddCoreServices().AddApplicationInsights()).BuildServiceProvider();
+        var token = await provider.CreateScope().ServiceProvider.GetRequiredService<IB2CService>().Authenticate(email, "Passw0rd!");
+        provider.GetRequiredService<ITokenStorageService>().StoreTokens(new(token.Access_Token, token.Refresh_Token));
+        return provider;
+    }
+
+    /// <summary>What the stand-in keeps at a path, read with the signed-in user's token; null when nothing is there.</summary>
+    public async Task<string?> StoredAsync(ServiceProvider provider, string path)
+    {
+        using var client = new HttpClient { BaseAddress = new Uri(Address) };
+        client.DefaultRequestHeaders.Authorization = new("Bearer", provider.GetRequiredService<ITokenStorageService>().RetrieveAccessToken());
+        var response = await client.GetAsync(path);
+        return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
+    }
+}
+
+[CollectionDefinition("Backend")]
+public sealed class BackendCollection : ICollectionFixture<BackendFixture>
+{
+}
