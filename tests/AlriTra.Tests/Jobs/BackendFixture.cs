@@ -6,6 +6,8 @@ using B2C.Contracts.Services;
 using Configurations;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using System.IO.Abstractions;
+using System.IO.Abstractions.TestingHelpers;
 using Xunit;
 
 namespace AlriTra.Tests.Jobs;
@@ -32,11 +34,14 @@ public sealed class BackendFixture : IAsyncLifetime
 
     /// <summary>
     /// A fresh set of services, joined as the app joins them, signed in as the given user through
-    /// B2C with the tokens stored where the app keeps them.
+    /// B2C with the tokens stored where the app keeps them. The files the services keep through
+    /// IFileSystem (offline queue, cache, pending sessions, device id) stay in memory, one set per
+    /// sign-in.
     /// </summary>
     public async Task<ServiceProvider> SignInAsync(string email)
     {
-        var provider = CoreHost.AddAppSuppliedServices(new ServiceCollection().AddCoreServices().AddApplicationInsights()).BuildServiceProvider();
+        var services = CoreHost.AddAppSuppliedServices(new ServiceCollection().AddCoreServices().AddApplicationInsights());
+        var provider = services.AddSingleton<IFileSystem>(new MockFileSystem()).BuildServiceProvider();
         var token = await provider.CreateScope().ServiceProvider.GetRequiredService<IB2CService>().Authenticate(email, "Passw0rd!");
         provider.GetRequiredService<ITokenStorageService>().StoreTokens(new(token.Access_Token, token.Refresh_Token));
         return provider;
@@ -45,10 +50,23 @@ public sealed class BackendFixture : IAsyncLifetime
     /// <summary>What the stand-in keeps at a path, read with the signed-in user's token; null when nothing is there.</summary>
     public async Task<string?> StoredAsync(ServiceProvider provider, string path)
     {
-        using var client = new HttpClient { BaseAddress = new Uri(Address) };
-        client.DefaultRequestHeaders.Authorization = new("Bearer", provider.GetRequiredService<ITokenStorageService>().RetrieveAccessToken());
+        using var client = Client(provider);
         var response = await client.GetAsync(path);
         return response.IsSuccessStatusCode ? await response.Content.ReadAsStringAsync() : null;
+    }
+
+    /// <summary>Puts a document at a path of the stand-in, as the backend's own data.</summary>
+    public async Task StoreAsync(ServiceProvider provider, string path, string json)
+    {
+        using var client = Client(provider);
+        (await client.PutAsync(path, new StringContent(json, System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+    }
+
+    private HttpClient Client(ServiceProvider provider)
+    {
+        var client = new HttpClient { BaseAddress = new Uri(Address) };
+        client.DefaultRequestHeaders.Authorization = new("Bearer", provider.GetRequiredService<ITokenStorageService>().RetrieveAccessToken());
+        return client;
     }
 }
 

@@ -27,9 +27,11 @@ public static class CoreHost
         return services;
     }
 
+    /// <summary>Online unless a test switches it off.</summary>
     public sealed class Online : INetworkInformationService
     {
-        public bool IsInternetAvailable() => true;
+        public bool Available { get; set; } = true;
+        public bool IsInternetAvailable() => Available;
     }
 
     public sealed class Installed : IInstalledVersionProvider

@@ -1,0 +1,63 @@
+using System.Text.Json.Nodes;
+using AlriTra.Core.Contracts.Services;
+using AlriTra.Core.Contracts.Session;
+using AlriTra.Tray.Services.Interfaces;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace AlriTra.Tests.Jobs;
+
+[Collection("Backend")]
+public class UsageAndTimeTests(BackendFixture backend)
+{
+    [Fact]
+    public async Task FinishedSessionsUploadAsOneBatchAndLeaveThePendingStore()
+    {
+        using var provider = await backend.SignInAsync("kid@example.com");
+        provider.GetRequiredService<IUserInfoStorageService>().SaveOId("kid-sessions");
+        await provider.GetRequiredService<ICommonDataService>().InitAsync();
+        var sync = provider.GetRequiredService<ISessionSyncService>();
+        var start = DateTime.UtcNow.AddHours(-1);
+        sync.AddSession(Session.Create(false, TimeSpan.FromMinutes(20), start, start.AddMinutes(20)));
+        sync.AddSession(Session.Create(true, TimeSpan.FromMinutes(10), start, start.AddMinutes(10)));
+
+        await sync.SyncSessions();
+
+        Assert.Equal(0, provider.GetRequiredService<IPendingSessionStore>().Count);
+        var batch = JsonNode.Parse((await backend.StoredAsync(provider, "v2/usage/batch/kid-sessions"))!)!;
+        Assert.Equal(start.AddMinutes(20).ToString("o"), (string?)batch["screenTimeUsages"]![0]!["endTime"]);
+        Assert.Equal(start.AddMinutes(10).ToString("o"), (string?)batch["gameTimeUsages"]![0]!["endTime"]);
+    }
+
+    [Fact]
+    public async Task AddPauseAndResumeTheTimeBank()
+    {
+        using var provider = await backend.SignInAsync("bank@example.com");
+        var bank = provider.GetRequiredService<ITimeBankService>();
+        var familyId = Guid.NewGuid().ToString();
+
+        await bank.AddMinutesAsync("kid-bank", familyId, "ScreenTime", 30, "chores");
+        await bank.PauseAsync("kid-bank", familyId, new DateOnly(2030, 1, 31));
+        await bank.ResumeAsync("kid-bank", familyId);
+
+        Assert.Contains("\"minutes\":30", await backend.StoredAsync(provider, "v2/usage/time-bank/kid-bank/add"));
+        Assert.Contains("\"pausedThroughDate\":\"2030-01-31\"", await backend.StoredAsync(provider, "v2/usage/time-bank/kid-bank/pause"));
+        Assert.Contains(familyId, await backend.StoredAsync(provider, "v2/usage/time-bank/kid-bank/resume"));
+    }
+
+    [Fact]
+    public async Task ChildAsksForMoreTimeAndTheParentApprovesOrDenies()
+    {
+        using var provider = await backend.SignInAsync("more@example.com");
+        var requests = provider.GetRequiredService<IRequestMoreTimeService>();
+        const string root = "v2/usage/time-extension-requests/kid-more";
+
+        await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "GameTime", RequestedMinutes = 15, Reason = "homework" });
+        await requests.ApproveAsync("kid-more", "r1", new() { ApprovedMinutes = 10 });
+        await requests.DenyAsync("kid-more", "r2", new() { Reason = "bedtime" });
+
+        Assert.Contains("\"requestedMinutes\":15", await backend.StoredAsync(provider, root));
+        Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, root + "/r1/approve"));
+        Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, root + "/r2/deny"));
+    }
+}
