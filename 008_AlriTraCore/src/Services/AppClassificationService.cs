@@ -367,12 +367,8 @@ public class AppClassificationService : IAppClassificationService
         return score;
     }
 
-    /// <summary>
-    /// Calls Trim without a null check, so it relies on the title being non-null whenever it is
-    /// reached.
-    /// </summary>
     private static string displayTitleFrom(GameClassificationContext context) =>
-        context.NormalizedWindowTitle.Trim();
+        context.NormalizedWindowTitle?.Trim() ?? string.Empty;
 
     /// <summary>
     /// Strong and weak checks look up the same sources; only WeakGameNamePolicy decides which
