@@ -219,7 +219,7 @@ public sealed partial class MainWindow : WindowEx
             // Marking the event handled keeps the window from closing while the shutdown request
             // is issued.
             args.Handled = true;
-            _applicationService.ShutDownMachine(ActivityType.LocalSystem, "AlriTra has been forcefully shutdown.", true, EnforcementReason.ImpossibleTimestamp);
+            _applicationService.ShutDownMachine(ActivityType.UNKNOWN, "AlriTra has been forcefully shutdown.", true, EnforcementReason.Tamper);
             // The logger is disposed only after the shutdown request.
             App.GetService<ApplicationInsights.Core.Interfaces.ILoggerService>().Dispose();
         }

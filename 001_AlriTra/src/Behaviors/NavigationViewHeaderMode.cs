@@ -1,5 +1,3 @@
-using AlriTra.Views;
-
 using Microsoft.UI.Xaml.Media.Animation;
 
 namespace AlriTra.Behaviors;

@@ -28,7 +28,7 @@ internal static class LandingPageSnapshotMapper
 
     /// <summary>
     /// Restores a family member from a cached child snapshot. The role string goes through
-    /// ParseRole, so an unrecognized or renamed role comes back as FamilyRole.Unknown instead of
+    /// ParseRole, so an unrecognized or renamed role comes back as FamilyRole.None instead of
     /// throwing.
     /// </summary>
     public static FamilyMember ToFamilyMember(ChildMemberSnapshot snapshot) => new()
@@ -301,13 +301,13 @@ internal static class LandingPageSnapshotMapper
 
     /// <summary>
     /// The match is exact and case-sensitive. Any other text, including an empty string, maps to
-    /// Unknown.
+    /// None.
     /// </summary>
     private static FamilyRole ParseRole(string role) => role switch
     {
         "Child" => FamilyRole.Child,
         "Parent" => FamilyRole.Parent,
         "FamilyAdmin" => FamilyRole.FamilyAdmin,
-        _ => FamilyRole.Unknown,
+        _ => FamilyRole.None,
     };
 }

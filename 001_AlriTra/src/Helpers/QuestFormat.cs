@@ -91,5 +91,5 @@ public static class QuestFormat
     };
 
     public static string Children(int count) => count == 1 ? "1 child" : $"{count} children";
-    public static string Quests(int count) => count == 1 ? "1 quest" : $"{count} quests";
+    public static string Quests(this int count) => count == 1 ? "1 quest" : $"{count} quests";
 }

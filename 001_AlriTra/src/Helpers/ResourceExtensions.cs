@@ -98,7 +98,7 @@ public static class ResourceExtensions
     /// Blank button labels fall back to the defaults. This toast has its own tag, so it never
     /// replaces a critical one.
     /// </summary>
-    public static string GenerateTimeBankPausedToastPayload(string title, string message, string imagePath, string dismissText = "Dismiss", string viewTimeBankText = "View my time bank")
+    public static string GenerateTimeBankPausedToastPayload(this string title, string message, string imagePath, string dismissText = "Dismiss", string viewTimeBankText = "View my time bank")
     {
         var presentation = new NotificationPresentation(
             Type: "TimeBankPaused",

@@ -6,23 +6,6 @@ using AlriTra.Models;
 namespace AlriTra.Models;
 
 /// <summary>
-/// Why a quest left the approval list without the button having done the obvious thing.
-/// </summary>
-public enum ApprovalOutcome
-{
-    /// <summary>
-    /// Default for rows removed by their own action.
-    /// </summary>
-    None,
-
-    /// <summary>No parent identity is available for this child.</summary>
-    NoParentIdentity,
-
-    /// <summary>The quest was already decided elsewhere.</summary>
-    DecidedElsewhere
-}
-
-/// <summary>
 /// A completed quest awaiting its parent's check, as the chore-approval page lists it.
 /// </summary>
 public partial class ApprovalRowItem : ObservableObject

@@ -2,13 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace AlriTra.Models;
 
-public enum CurrentActivityState { Unknown, Active, Idle, Offline }
-
-/// <summary>
-/// Why a child who isn't actively using their device is offline.
-/// </summary>
-public enum CurrentActivityRestriction { None, OutOfScreenTime, OutsideAllowedHours }
-
 /// <summary>One child's row in the family dashboard's activity panel.</summary>
 public partial class CurrentActivityItem : ObservableObject
 {

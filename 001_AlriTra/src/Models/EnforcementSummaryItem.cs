@@ -1,12 +1,5 @@
 namespace AlriTra.Models;
 
-public enum EnforcementTone
-{
-    Active,
-    Attention,
-    Inactive
-}
-
 /// <summary>
 /// One summary row: its display texts, its tone, and the rules tab it belongs to.
 /// </summary>

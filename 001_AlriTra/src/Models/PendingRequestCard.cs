@@ -2,7 +2,6 @@ using System;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
 using AlriTra.Core.Services.DTO.V2.TimeExtensionRequests;
-using AlriTra.Core.Services.DTO.V2.UserDeviceUsage;
 
 namespace AlriTra.Models;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlriTra.Core.Services.DTO.V2.ChoreRewards;
+using AlriTra.Helpers;
 
 namespace AlriTra.Models;
 

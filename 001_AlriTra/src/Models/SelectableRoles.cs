@@ -9,17 +9,17 @@ public static class SelectableRoles
     /// </summary>
     public static readonly List<SelectableRole> Roles =
     [
-        new SelectableRole(FamilyRole.Administrator, "\uE7FC"),
-        new SelectableRole(FamilyRole.GuardianAdult, "\uE7EE"),
-        new SelectableRole(FamilyRole.ManagedChild, "\uEA18"),
+        new SelectableRole(FamilyRole.FamilyAdmin, "\uE7FC"),
+        new SelectableRole(FamilyRole.Parent, "\uE7EE"),
+        new SelectableRole(FamilyRole.Child, "\uEA18"),
     ];
 
     /// <summary>
-    /// Invitations offer only adult roles; ManagedChild is left out of this list.
+    /// Invitations offer only adult roles; Child is left out of this list.
     /// </summary>
     public static readonly List<SelectableRole> InvitationRoles =
     [
-        new SelectableRole(FamilyRole.Administrator, "\uE7FC"),
-        new SelectableRole(FamilyRole.GuardianAdult, "\uE7EE"),
+        new SelectableRole(FamilyRole.FamilyAdmin, "\uE7FC"),
+        new SelectableRole(FamilyRole.Parent, "\uE7EE"),
     ];
 }

@@ -3,7 +3,6 @@ using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Services.DTO.V2.TimeExtensionRequests;
 using AlriTra.Helpers;
 using AlriTra.Services;
-using AlriTra.ViewModels;
 using ApplicationInsights.Core.Interfaces;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
@@ -98,10 +97,10 @@ public class AppNotificationService : IAppNotificationService
         switch (action)
         {
             case "Settings":
-                // Navigate to settings.
+                // Navigate to settings. Page keys are the view models' full names (PageService).
                 App.MainWindow.DispatcherQueue.TryEnqueue(() =>
                 {
-                    _navigationService.NavigateTo(typeof(SettingsViewModel).FullName!);
+                    _navigationService.NavigateTo("AlriTra.ViewModels.SettingsViewModel");
                 });
                 break;
 
@@ -117,7 +116,7 @@ public class AppNotificationService : IAppNotificationService
                 // Navigate to Notification Center when a toast body is clicked.
                 App.MainWindow.DispatcherQueue.TryEnqueue(() =>
                 {
-                    _navigationService.NavigateTo(typeof(NotificationCenterViewModel).FullName!);
+                    _navigationService.NavigateTo("AlriTra.ViewModels.NotificationCenterViewModel");
                 });
                 break;
 
@@ -125,7 +124,7 @@ public class AppNotificationService : IAppNotificationService
                 // Navigate to Schedule section (child's own schedule view).
                 App.MainWindow.DispatcherQueue.TryEnqueue(() =>
                 {
-                    _navigationService.NavigateTo(typeof(ChildScheduleViewModel).FullName!);
+                    _navigationService.NavigateTo("AlriTra.ViewModels.ChildScheduleViewModel");
                 });
                 break;
 

@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
+using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Helpers;
 using AlriTra.Messages;

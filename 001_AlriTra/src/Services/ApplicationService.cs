@@ -281,7 +281,7 @@ public class ApplicationService : IApplicationService
 
   private void IssueEnforcedLogoff(
     bool showNotification,
-    ActivityType activityType = ActivityType.UnknownWeb,
+    ActivityType activityType = ActivityType.UNKNOWN,
     string message = "",
     EnforcementReason reason = EnforcementReason.FamilyStopTimeViolation)
   {

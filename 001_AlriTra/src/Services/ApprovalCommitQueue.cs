@@ -2,8 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Exceptions;
-using AlriTra.Core.Helpers.ChoreRewards;
-using AlriTra.Core.Models.ChoreRewards;
 using AlriTra.Core.Services.DTO.V2.ChoreRewards;
 using AlriTra.Messages;
 using Microsoft.Extensions.Hosting;

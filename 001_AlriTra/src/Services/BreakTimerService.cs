@@ -421,7 +421,7 @@ public partial class BreakTimerService : ObservableObject, IBreakTimerService
 
         // Only child accounts load the activation flag; for others ActivateBreakTimer keeps its
         // previous value.
-        if (familyRole.Equals(FamilyRole.Children))
+        if (familyRole.Equals(FamilyRole.Child))
         {
             var userId = _currentUserService.GetFamilyUserId();
 

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Media;
+using Microsoft.UI;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;

@@ -66,24 +66,23 @@ public sealed class QuestDataLoader : IQuestDataLoader
 
         var isChildMode = _currentUserService.IsChild();
 
-        // Only members with the Member role become child cards; a null member list yields an empty
+        // Only members with the Child role become child cards; a null member list yields an empty
         // list instead of throwing.
         var members = family.ToFamilyData().Members
-            ?.Where(m => m.Role == FamilyRole.Member)
+            ?.Where(m => m.Role == FamilyRole.Child)
             .ToList()
             ?? new List<Core.Models.Family.FamilyMember>();
 
         // Cards are built with zero balances because real balances come from the per-child groups;
         // the upgrade path returns these cards unchanged.
         var parentCards = members
-            .Select(m => FamilyMemberCard.Create(
-                m, pointsAvailable: 0, points: 0, screenTimeMinutes: 0, availableMinutes: 0))
+            .Select(m => FamilyMemberCard.Create(m, 0, 0, 0, 0))
             .ToList();
 
         var policyDayTask = FamilyPolicyDayResolver.ResolveAsync(
             _settingsService,
             family.Id,
-            chartDateUtc: _timeProvider.GetUtcNow().UtcDateTime);
+            utcNow: _timeProvider.GetUtcNow().UtcDateTime);
 
         if (!await IsQuestsEnabledAsync(family.Id))
         {
@@ -184,7 +183,7 @@ public sealed class QuestDataLoader : IQuestDataLoader
         }
 
         var childIds = family.ToFamilyData().Members
-            ?.Where(m => m.Role == FamilyRole.Member)
+            ?.Where(m => m.Role == FamilyRole.Child)
             .Select(m => m.UserId)
             .ToList() ?? new List<string>();
 

@@ -137,7 +137,7 @@ public class ScreenTimeTrackingService : BaseTimeTrackingService, IScreenTimeTra
                 _offlineOwningDayStore?.AppendUsageInterval(
                     userId,
                     familyId,
-                    AlriTra.Core.Models.Usage.OwningDay.OwningDayLimitType.Screen,
+                    AlriTra.Core.Models.Usage.OwningDay.OwningDayLimitType.ScreenTime,
                     intervalEndUtc - ScreenTimeIncrementInterval,
                     intervalEndUtc);
             }
@@ -250,21 +250,21 @@ public class ScreenTimeTrackingService : BaseTimeTrackingService, IScreenTimeTra
                 ? _overnightEnforcementService.EvaluateOffline(
                     userId,
                     familyId,
-                    Core.Models.Usage.OwningDay.OwningDayLimitType.Screen)
+                    Core.Models.Usage.OwningDay.OwningDayLimitType.ScreenTime)
                 : _overnightEnforcementService.EvaluateOffline(
                     userId,
                     familyId,
-                    Core.Models.Usage.OwningDay.OwningDayLimitType.Screen,
+                    Core.Models.Usage.OwningDay.OwningDayLimitType.ScreenTime,
                     _lastScreenTimeIncrementUtc),
             () => _lastScreenTimeIncrementUtc == DateTime.MinValue
                 ? _overnightEnforcementService.EvaluateAsync(
                     userId,
                     familyId,
-                    Core.Models.Usage.OwningDay.OwningDayLimitType.Screen)
+                    Core.Models.Usage.OwningDay.OwningDayLimitType.ScreenTime)
                 : _overnightEnforcementService.EvaluateAsync(
                     userId,
                     familyId,
-                    Core.Models.Usage.OwningDay.OwningDayLimitType.Screen,
+                    Core.Models.Usage.OwningDay.OwningDayLimitType.ScreenTime,
                     _lastScreenTimeIncrementUtc),
             EvaluateEnforcement);
     }

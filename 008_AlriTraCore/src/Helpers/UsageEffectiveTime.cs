@@ -31,7 +31,7 @@ public static class UsageEffectiveTime
         return Math.Max(0, summary.AllowanceGameTime.TotalMinutes + summary.TimeBankGameTime.TotalMinutes);
     }
 
-    public static double GetEffectiveScreenMinutes(OverviewDailyUsageDTO summary)
+    public static double GetEffectiveScreenMinutes(this OverviewDailyUsageDTO summary)
     {
         var totalScreen = Math.Max(0, summary.TotalScreenTimeMinutes);
         return totalScreen > 0
@@ -39,7 +39,7 @@ public static class UsageEffectiveTime
             : Math.Max(0, summary.AllowanceScreenTimeMinutes + summary.TimeBankScreenTimeMinutes);
     }
 
-    public static double GetEffectiveGameMinutes(OverviewDailyUsageDTO summary)
+    public static double GetEffectiveGameMinutes(this OverviewDailyUsageDTO summary)
     {
         var totalGame = Math.Max(0, summary.TotalGameTimeMinutes);
         return totalGame > 0

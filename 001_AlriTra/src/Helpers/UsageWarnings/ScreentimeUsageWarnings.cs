@@ -83,12 +83,12 @@ public class ScreentimeUsageWarnings : UsageWarningBase
 
     public override void EnforceShutdown(ActivityType activityType, string message)
     {
-        _applicationService.ShutDownMachine(activityType, message, false, EnforcementReason.ScreenTimeLimit);
+        _applicationService.ShutDownMachine(activityType, message, false, EnforcementReason.ScreenTime);
     }
 
     public override void Shutdown(ActivityType activityType, string message)
     {
-        _applicationService.ShutDownMachine(activityType, message, true, EnforcementReason.ScreenTimeLimit);
+        _applicationService.ShutDownMachine(activityType, message, true, EnforcementReason.ScreenTime);
         ResetWarnings();
     }
 }

@@ -90,7 +90,7 @@ public sealed class WeeklyDayLane
         // The abbreviation is the first three characters of the trimmed raw day, keeping its
         // original casing; "  monday " becomes "mon".
         var dayAbbreviation = dayAbbrev.Length >= 3 ? dayAbbrev[..3] : dayAbbrev;
-        if (slot.Source == WeeklySchedulePresetSlotSource.Preset)
+        if (slot.Source == WeeklySchedulePresetSlotSource.DailyPreset)
         {
             if (slot.DailyPresetId != null && dailyById.TryGetValue(slot.DailyPresetId, out var daily))
             {

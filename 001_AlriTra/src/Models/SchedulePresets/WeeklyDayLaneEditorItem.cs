@@ -98,7 +98,7 @@ public partial class PresetDaySlotEditor : ObservableObject, IDisposable
             return new WeeklySchedulePresetSlotDTO
             {
                 Day = DayName,
-                Source = WeeklySchedulePresetSlotSource.Preset,
+                Source = WeeklySchedulePresetSlotSource.DailyPreset,
                 DailyPresetId = preset.Id,
                 InlineDefinition = null
             };
@@ -109,7 +109,7 @@ public partial class PresetDaySlotEditor : ObservableObject, IDisposable
         return new WeeklySchedulePresetSlotDTO
         {
             Day = DayName,
-            Source = WeeklySchedulePresetSlotSource.Inline,
+            Source = WeeklySchedulePresetSlotSource.Custom,
             DailyPresetId = null,
             InlineDefinition = PresetEditorMapper.ToDayDto(_day)
         };

@@ -283,7 +283,7 @@ public abstract class BaseWarningsService : IWarningsService
 
         // A running continuation suppresses warnings, except under a family schedule block, which
         // the time bank cannot override.
-        if (result.BindingConstraint != OwningDayBindingConstraint.FamilyScheduleBlocked &&
+        if (result.BindingConstraint != OwningDayBindingConstraint.AllowedHours &&
             _childTimeBankOfferCoordinator?.IsTimeBankContinuationActive(GetTimeBankLimitTypeKey()) == true)
         {
             SetWarningText(string.Empty, false);
@@ -297,7 +297,7 @@ public abstract class BaseWarningsService : IWarningsService
         try
         {
             if ((result.HasViolation || result.RemainingRunway <= TimeSpan.Zero) &&
-                result.BindingConstraint != OwningDayBindingConstraint.FamilyScheduleBlocked &&
+                result.BindingConstraint != OwningDayBindingConstraint.AllowedHours &&
                 result.CanStartTimeBank &&
                 _childTimeBankOfferCoordinator != null &&
                 IsChildUserForTimeBankFlow())
@@ -872,7 +872,7 @@ public abstract class BaseWarningsService : IWarningsService
     {
         if (_timeBankPauseToastNotifier == null ||
             _currentUserService == null ||
-            result.Source != OvernightDecisionSource.TimeBank ||
+            result.Source != OvernightDecisionSource.Server ||
             !IsChildUserForTimeBankFlow())
         {
             return;
@@ -887,11 +887,10 @@ public abstract class BaseWarningsService : IWarningsService
             }
 
             _timeBankPauseToastNotifier.NotifyIfNew(
-                childId: childId,
+                childUserId: childId,
                 paused: result.TimeBankPaused,
                 pausedThroughDate: result.TimeBankPausedThroughDate,
-                pausedAtUtc: result.TimeBankPausedAtUtc,
-                itemName: null);
+                pausedAtUtc: result.TimeBankPausedAtUtc);
         }
         catch (Exception)
         {

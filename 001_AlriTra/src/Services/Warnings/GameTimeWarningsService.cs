@@ -135,7 +135,7 @@ public class GameTimeWarningsService : BaseWarningsService, IGameTimeWarningsSer
 
     protected override ActivityType GetTimeLimitActivityType()
     {
-        return ActivityType.GameTime;
+        return ActivityType.GAME_SHUTDOWN_OUT_OF_TIME_LIMIT;
     }
 
     protected override bool IsChildUserForTimeBankFlow()
@@ -150,7 +150,7 @@ public class GameTimeWarningsService : BaseWarningsService, IGameTimeWarningsSer
 
     protected override ActivityType GetTimeRangeActivityType()
     {
-        return ActivityType.GameScheduleViolation;
+        return ActivityType.GAME_SHUTDOWN_OUT_OF_TIME_RANGE;
     }
 
     protected override UsageType GetUsageType()

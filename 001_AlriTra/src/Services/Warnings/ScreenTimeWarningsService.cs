@@ -138,9 +138,9 @@ public class ScreenTimeWarningsService : BaseWarningsService, IScreenTimeWarning
         ValidateWarning(screenTimeLimit, screenTimeUsed);
     }
 
-    protected override ActivityType GetTimeLimitActivityType() => ActivityType.ScreenLimit;
+    protected override ActivityType GetTimeLimitActivityType() => ActivityType.SCREEN_SHUTDOWN_OUT_OF_TIME_LIMIT;
 
-    protected override ActivityType GetTimeRangeActivityType() => ActivityType.ScreenTimeRange;
+    protected override ActivityType GetTimeRangeActivityType() => ActivityType.SCREEN_SHUTDOWN_OUT_OF_TIME_RANGE;
 
     protected override AlriTra.Contracts.Types.UsageType GetUsageType() => AlriTra.Contracts.Types.UsageType.Screen;
 

@@ -8,5 +8,7 @@ public enum EnforcementReason
     Unknown = 0,
     ScreenTime = 1,
     GameTime = 2,
-    Tamper = 3
+    Tamper = 3,
+    TimeLimitExceeded = 4,
+    FamilyStopTimeViolation = 5
 }
