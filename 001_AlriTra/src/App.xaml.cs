@@ -306,6 +306,8 @@ public partial class App : Application, IDisposable
 				services.AddTransient<ForgotPasswordPage>();
 				services.AddTransient<NotificationCenterViewModel>();
 				services.AddTransient<NotificationCenterPage>();
+				services.AddTransient<RequestMoreTimeViewModel>();
+				services.AddTransient<RequestMoreTimePage>();
 				services.AddTransient<OnboardingViewModel>();
 				services.AddTransient<OnboardingPage>();
 				services.AddTransient<ProfileSettingsViewModel>();

@@ -24,7 +24,9 @@ public class XamlStandInCompile : Task
         "PointerReleased", "PointerEntered", "PointerExited", "PointerMoved", "ValueChanged",
         "GotFocus", "LostFocus", "PrimaryButtonClick", "SecondaryButtonClick", "CloseButtonClick",
         "WindowsChanged", "ElementPrepared", "DateChanged", "TimeChanged", "PasswordChanged",
-        "QuerySubmitted", "SuggestionChosen", "BackRequested", "Activated", "DragOver", "Drop"
+        "QuerySubmitted", "SuggestionChosen", "BackRequested", "Activated", "DragOver", "Drop",
+        "DataContextChanged", "Loading", "SelectedTimeChanged", "ActualThemeChanged",
+        "PointerWheelChanged", "ViewChanged", "AllowedBandSelected", "BreakSelected"
     };
 
     private static readonly Regex SimplePath = new Regex(@"^[A-Za-z_]\w*(\.[A-Za-z_]\w*)*$");
@@ -247,6 +249,15 @@ public class XamlStandInCompile : Task
                 foreach (var handler in handlers)
                 {
                     _checks.AppendLine("            this." + handler.Key + " += this." + handler.Value + ";");
+                }
+            }
+            else if (type != null)
+            {
+                // Inside a template the real compiler hooks the handler per item; here it is only
+                // hooked in the check method, so that its signature is checked too.
+                foreach (var handler in handlers)
+                {
+                    _checks.AppendLine("            default(" + type + ")." + handler.Key + " += this." + handler.Value + ";");
                 }
             }
 

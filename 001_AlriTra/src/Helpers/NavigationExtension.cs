@@ -24,7 +24,7 @@ public static class NavigationExtension
         var membershipStatus = resolvedCurrentUserService.GetResolvedFamilyMembershipStatus();
         var role = resolvedCurrentUserService.GetFamilyRole();
 
-        var shouldRouteToOnboarding = membershipStatus == FamilyMembershipStatus.NoFamily
+        var shouldRouteToOnboarding = membershipStatus == FamilyMembershipStatus.NotMember
             || (membershipStatus == FamilyMembershipStatus.Unknown && role == FamilyRole.Unknown);
 
         if (shouldRouteToOnboarding)

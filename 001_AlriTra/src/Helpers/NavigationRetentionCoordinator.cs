@@ -31,6 +31,9 @@ public sealed class NavigationRetentionCoordinator
     public bool CanRenderWarm(bool hasContent, string partitionKey) =>
         hasContent && string.Equals(_renderedPartitionKey, partitionKey, StringComparison.OrdinalIgnoreCase);
 
+    /// <summary>True once the model has rendered from a partition; <see cref="Reset"/> clears it.</summary>
+    public bool HasRenderedContent => _renderedPartitionKey is not null;
+
     /// <summary>Records the partition the current model just rendered from.</summary>
     public void MarkRendered(string partitionKey) => _renderedPartitionKey = partitionKey;
 

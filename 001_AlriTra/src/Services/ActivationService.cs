@@ -4,7 +4,6 @@ using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Exceptions;
 using AlriTra.Core.Models.Enforcement;
-using AlriTra.Extensions;
 using AlriTra.Helpers;
 using AlriTra.Messages;
 using AlriTra.Services.DTO.Notifications;

@@ -34,7 +34,7 @@ public sealed class ActiveFamilyTrackingRefreshSubscriber
             await usageSyncService.SyncUsageToLocalStore();
             await screenTimeTrackingService.GetLimits();
             await gameTimeTrackingService.GetLimits();
-            await owningDayRuntimeService.RefreshNowAsync(force: true);
+            await owningDayRuntimeService.RefreshNowAsync(forceDeferredRetries: true);
             screenTimeTrackingService.EvaluateEnforcement();
             gameTimeTrackingService.EvaluateEnforcement();
         }

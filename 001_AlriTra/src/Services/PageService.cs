@@ -45,6 +45,7 @@ namespace AlriTra.Services
             Configure<LogoutViewModel, LogoutPage>();
             Configure<ActivityLogViewModel, ActivityLogPage>();
             Configure<WeeklyUsageViewModel, WeeklyUsagePage>();
+            Configure<UsageViewModel, UsagePage>();
             Configure<ForgotPasswordViewModel, ForgotPasswordPage>();
             Configure<NotificationCenterViewModel, NotificationCenterPage>();
             Configure<OnboardingViewModel, OnboardingPage>();

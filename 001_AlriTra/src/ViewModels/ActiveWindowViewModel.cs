@@ -306,7 +306,7 @@ public partial class ActiveWindowViewModel : ObservableObject, INavigationAware,
     private static List<FamilyMember> ExtractParents(FamilyData family)
     {
         // Admins count as parents. A null family gives an empty list.
-        return family?.Members.Where(x => x.Role == FamilyRole.Admin || x.Role == FamilyRole.Parent).ToList() ?? [];
+        return family?.Members.Where(x => x.Role == FamilyRole.FamilyAdmin || x.Role == FamilyRole.Parent).ToList() ?? [];
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using AlriTra.Core.Helpers;
-using AlriTra.Notification;
 using AlriTra.ViewModels;
 
 namespace AlriTra.ViewModels;

@@ -354,7 +354,7 @@ public partial class ChildControlsViewModel : ObservableObject, INavigationAware
 
             // Family members (read-only context)
             var membersForFamilyList = family.ToFamilyData().Members
-                .Where(m => m.Role == FamilyRole.Member)
+                .Where(m => m.Role == FamilyRole.Child)
                 .Select(m => FamilyMemberCard.Create(m, 0, 0, 0, 0))
                 .ToList();
             FamilyMembers.Clear();

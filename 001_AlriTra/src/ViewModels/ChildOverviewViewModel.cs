@@ -1281,7 +1281,7 @@ public partial class ChildOverviewViewModel : ObservableObject, INavigationAware
     {
         try
         {
-            var weeklyUsage = await _usageServiceV2.GetWeeklyUsageAsync(DateTime.Today, _childUserId);
+            var weeklyUsage = await _usageServiceV2.GetLast7DaysStatisticsAsync(_childUserId);
             var (labels, screen, game) = MapUsage.MapUsageToWeekDays((weeklyUsage ?? new List<DailySummaryDTO>())
                 .Select(ds => new UsageDTO(GetEffectiveWeeklyGameMinutes(ds), GetEffectiveWeeklyScreenMinutes(ds), ds.Date.ToString("yyyy-MM-dd"))).ToList());
 
@@ -1571,7 +1571,6 @@ public partial class ChildOverviewViewModel : ObservableObject, INavigationAware
             var todayUsage = await _usageServiceV2.GetTodayUsageAsync(
                 childUserId,
                 limitType,
-                DateTime.UtcNow,
                 familyId);
             var minutes = todayUsage.TotalMinutes;
             _logger.LogInformation("Loaded child overview today usage for {LimitType}: {Minutes} minutes.", limitType, minutes);
@@ -1801,7 +1800,14 @@ public partial class ChildOverviewViewModel : ObservableObject, INavigationAware
         {
             // The form is reset only after the response is read, so the success text uses the
             // captured scope label and not the reset default.
-            var response = await _requestMoreTimeService.CreateRequestAsync(_childUserId, _familyId, SelectedLimitType, RequestedMinutes, RequestReason, 3, scope);
+            var response = await _requestMoreTimeService.CreateAsync(_childUserId, new CreateTimeExtensionRequestDTO
+            {
+                FamilyId = _familyId,
+                LimitType = SelectedLimitType,
+                RequestedMinutes = RequestedMinutes,
+                Reason = RequestReason,
+                RequestedScope = scope
+            });
             RequestSuccessMessage = response.Status == "AutoApproved"
                 ? $"Auto-approved — {response.ApprovedMinutes} minutes of extra {scopeLabel} granted."
                 : "Request submitted — your parents will review it.";

@@ -613,10 +613,9 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
 
     private static IEnumerable<AllowedHourWindow> BuildWindows(TimeRangeDTO[]? ranges)
     {
-        // Ranges with a blank start or end are dropped. A null array yields no windows.
-        return (ranges ?? Array.Empty<TimeRangeDTO>())
-            .Where(r => !string.IsNullOrWhiteSpace(r.Start) && !string.IsNullOrWhiteSpace(r.End))
-            .Select(r => new AllowedHourWindow { Start = r.Start, End = r.End });
+        // Ranges whose ends don't parse, or whose start equals their end, are dropped. A null
+        // array yields no windows.
+        return ParseAllowedHours(ranges);
     }
 
     private void RebuildWeeklyOptions()

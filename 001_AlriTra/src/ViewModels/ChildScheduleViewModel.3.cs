@@ -283,7 +283,7 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         var id = _familyTimeZoneId;
         // The family time zone is only shown when it was set explicitly and is not UTC. A UTC
         // alias is treated like no zone.
-        if (_familyTimeZoneSource != FamilyPolicyTimeZoneSource.Configured
+        if (_familyTimeZoneSource != FamilyPolicyTimeZoneSource.Family
             || string.IsNullOrWhiteSpace(id)
             || TimeZoneIds.IsUtcAlias(id))
         {
@@ -308,7 +308,7 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         // The nudge is only offered when the family has no configured zone and this user may edit
         // it. Otherwise the detected state is cleared so a stale button cannot set a zone.
         ShowUnconfiguredTimeZoneNudge =
-            _familyTimeZoneSource == FamilyPolicyTimeZoneSource.ParentContextUnconfigured
+            _familyTimeZoneSource == FamilyPolicyTimeZoneSource.Unconfigured
             && CanEditFamilyTimeZone;
 
         if (!ShowUnconfiguredTimeZoneNudge)
@@ -410,9 +410,9 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
 
         _familyTimeZoneId = timeZoneId;
         _familyTimeZoneSource = isConfigured
-            ? FamilyPolicyTimeZoneSource.Configured
-            : FamilyPolicyTimeZoneSource.ParentContextUnconfigured;
-        // Once the source becomes Configured, the nudge refresh hides the nudge and clears the
+            ? FamilyPolicyTimeZoneSource.Family
+            : FamilyPolicyTimeZoneSource.Unconfigured;
+        // Once the source becomes Family, the nudge refresh hides the nudge and clears the
         // detected id.
         RefreshFamilyTimeZoneDisplay();
         RefreshTimeZoneNudge();

@@ -307,7 +307,7 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
     {
         // Daily-sourced slots reference a loaded daily preset by id; if that preset is not in
         // DailyPresets, the slot resolves to null.
-        if (slot.Source == WeeklySchedulePresetSlotSource.Daily)
+        if (slot.Source == WeeklySchedulePresetSlotSource.DailyPreset)
         {
             var dailyPreset = DailyPresets.FirstOrDefault(p => string.Equals(p.Id, slot.DailyPresetId, StringComparison.OrdinalIgnoreCase));
             return dailyPreset?.Definition;
@@ -507,12 +507,11 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         var baseline = (_lastBreakSettings ?? new UpdateBreakTimerSettingsDTO(
             IsEnabled: false,
             Enforcement: EnforcementWarning,
-            PrimaryText: "Break Timer",
-            SecondaryText: "",
+            Title: "Break Timer",
+            Description: "",
             IntervalMinutes: 45,
             BreakDurationMinutes: 15,
-            WarningMinutesBefore: 5,
-            RestartOnEvery: false));
+            WarningMinutesBefore: 5));
         // Frequency is clamped to 1–480 minutes and duration to 1–60, so a frequency of 600 is
         // saved as 480.
         var settings = baseline with

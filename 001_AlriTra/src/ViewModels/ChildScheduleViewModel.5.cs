@@ -457,7 +457,7 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
             {
                 // The recovered snapshot is merged back into the runtime cache so later lookups
                 // see the same rules this page shows.
-                _scheduledInterruptionRuntimeCache.MergeSnapshot(_familyId, cachedSnapshot);
+                _scheduledInterruptionRuntimeCache.MergeSnapshot(_familyId, cachedSnapshot, timeZone: null);
                 foreach (var rule in cachedSnapshot.Rules.Where(RuleTargetsSelectedChild))
                 {
                     PopulateRuleWindowSummary(rule);

@@ -7,8 +7,6 @@ using AlriTra.Core.Services.DTO.V2.Settings;
 using AlriTra.Helpers;
 using AlriTra.Models;
 using AlriTra.Services;
-using AlriTra.Services.Offline;
-using AlriTra.Services.V2.Api;
 using Microsoft.Extensions.Logging;
 
 namespace AlriTra.ViewModels;
@@ -48,77 +46,6 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         // the settings cache and runtime cache are still written.
         _offlineOwningDayStore.UpdateScheduledInterruptionRules(_card.UserId, _familyId, ruleList, snapshot.UpdatedAtUtc);
     }
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(BreakTimerChildHintText))]
-    private string _childName = string.Empty;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(IsScheduleEditingEnabled))]
-    [NotifyPropertyChangedFor(nameof(ShowScheduleActions))]
-    [NotifyPropertyChangedFor(nameof(IsBreakReminderEditorVisible))]
-    [NotifyPropertyChangedFor(nameof(ShowChildPageNavigator))]
-    [NotifyPropertyChangedFor(nameof(ShowBreakTimerInBreaksTab))]
-    private bool _isChildMode;
-
-    [ObservableProperty]
-    private bool _isLoading = true;
-
-    [ObservableProperty]
-    private bool _hasUnsavedChanges;
-
-    [ObservableProperty]
-    private bool _hasError;
-
-    [ObservableProperty]
-    private string _errorMessage = string.Empty;
-
-    [ObservableProperty]
-    private string _timeBankSummaryText = "Loading time balance...";
-
-    [ObservableProperty]
-    private string _gameTimeBankText = "Game Time Bank";
-
-    [ObservableProperty]
-    private string _screenTimeBankText = "Screen Time Bank";
-
-    [ObservableProperty]
-    private bool _hasTimeBankSummaryError;
-
-    [ObservableProperty]
-    private bool _timeBankUnavailable;
-
-    [ObservableProperty]
-    private bool _isPresetScheduleEnabled;
-
-    [ObservableProperty]
-    private string _presetScheduleStatusText = "Using your own game and screen time-bank schedule.";
-
-    [ObservableProperty]
-    private bool _breakRemindersEnabled;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(BreakTimerSummaryText))]
-    private int _breakFrequencyMinutes = 60;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(BreakTimerSummaryText))]
-    private int _breakStartAfterMinutes;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(BreakTimerSummaryText))]
-    private int _breakDurationMinutes = 5;
-
-    [ObservableProperty]
-    private bool _hasBreakRemindersError;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasDraftBreak))]
-    private ScheduledBreakRow? _draftBreak;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasScheduledBreaks))]
-    private int _scheduledBreakCount;
 
     public async Task<bool> CreateScheduledBreakAsync(
         string title,
@@ -251,20 +178,29 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
     [RelayCommand]
     private async Task DeleteScheduledInterruptionAsync(HouseRuleDTO rule)
     {
-        if (IsChildMode || rule == null || string.IsNullOrWhiteSpace(_familyId))
-        {
-            return;
-        }
-
         try
         {
-            await _scheduledInterruptionService.DeleteAsync(rule.Id, _familyId!);
-            ScheduledInterruptionRules.Remove(rule);
-            await LoadScheduledInterruptionsAsync();
+            await RemoveScheduledInterruptionRule(rule);
         }
         catch (Exception ex)
         {
             _logger.LogWarning(ex, "Failed to delete scheduled interruption.");
         }
+    }
+
+    /// <summary>
+    /// Deletes the rule and reloads the list. Unlike the delete command, a failure is not caught
+    /// here, so the page can show it.
+    /// </summary>
+    public async Task RemoveScheduledInterruptionRule(HouseRuleDTO rule)
+    {
+        if (IsChildMode || rule == null || string.IsNullOrWhiteSpace(_familyId))
+        {
+            return;
+        }
+
+        await _scheduledInterruptionService.DeleteAsync(rule.Id, _familyId!);
+        ScheduledInterruptionRules.Remove(rule);
+        await LoadScheduledInterruptionsAsync();
     }
 }

@@ -7,64 +7,6 @@ namespace AlriTra.ViewModels;
 
 public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
 {
-    [ObservableProperty]
-    private string _nextBreakDetailText;
-
-    [ObservableProperty]
-    private DayScheduleItem _setAllDaysTemplate;
-
-    [ObservableProperty]
-    private bool _hasScheduleConflicts;
-
-    [ObservableProperty]
-    private string _conflictHeadline;
-
-    [ObservableProperty]
-    private string _conflictDetail;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasConflictFix))]
-    private string _conflictFixLabel;
-
-    [ObservableProperty]
-    private DayOfWeek? _policyToday;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HasNextUpToday))]
-    private bool _hasNoUpcomingBreaks;
-
-    [ObservableProperty]
-    private bool _hasFamilyTimeZone;
-
-    [ObservableProperty]
-    private string _familyTimeZoneCity;
-
-    [ObservableProperty]
-    private string _familyTimeZoneNowText;
-
-    [ObservableProperty]
-    private bool _showUnconfiguredTimeZoneNudge;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(CanSetDetectedTimeZone))]
-    private bool _hasDetectedTimeZone;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(CanSetDetectedTimeZone))]
-    private bool _isSavingFamilyTimeZone;
-
-    [ObservableProperty]
-    private string _timeZoneNudgeDetectedLabel;
-
-    [ObservableProperty]
-    private string _setDetectedTimeZoneButtonLabel;
-
-    [ObservableProperty]
-    private bool _canEditFamilyTimeZone;
-
-    [ObservableProperty]
-    private int _familyNowMinutes;
-
     /// <summary>
     /// Break reminder settings save as soon as they change; the _isInitializingBreakReminders guard
     /// keeps values assigned while loading from being written straight back.

@@ -7,10 +7,7 @@ using AlriTra.Core.Services.DTO;
 using AlriTra.Core.Services.DTO.V2.Settings;
 using AlriTra.Core.Models;
 using AlriTra.Core.Exceptions;
-using AlriTra.Core.Enums;
-using AlriTra.Core.Logging;
 using AlriTra.Core.Services;
-using AlriTra.Core.Services.Interfaces;
 using AlriTra.Models;
 using Microsoft.Extensions.Logging;
 using Microsoft.UI.Xaml.Data;
@@ -41,10 +38,10 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
     public sealed record PresetDaySelection(string PresetId, string DayName);
     public sealed record MinuteOption(string Label, int Minutes);
 
-    private async Task<bool> UpdateScheduledInterruptionWindowsAsync(
-        IReadOnlyList<ScheduledTimeWindowDTO> windows,
+    private async Task<bool> UpdateScheduledBreakAsync(
         HouseRuleDTO existing,
-        string? title = null,
+        string? title,
+        IReadOnlyList<ScheduledTimeWindowDTO> windows,
         int? reminderMinutesBefore = null)
     {
         // Parent-only action: returns false without calling the service in child mode, with no

@@ -21,6 +21,7 @@ using Microsoft.UI.Xaml.Media;
 using LiveChartsCore;
 using LiveChartsCore.Kernel;
 using LiveChartsCore.SkiaSharpView;
+using LiveChartsCore.SkiaSharpView.Drawing.Geometries;
 using SkiaSharp;
 using Windows.System;
 using WinUIEx;
@@ -206,7 +207,7 @@ public partial class ChildSummaryViewModel : ObservableObject, INavigationAware
             var familyId = familyData.Id.ToString();
             var children = familyData.Members
                 .Where(m => m.Role == FamilyRole.Child)
-                .Select(m => FamilyMemberCard.Create(m))
+                .Select(m => FamilyMemberCard.Create(m, 0, 0, 0, 0))
                 .ToList();
 
             FamilyMembers.Clear();
@@ -243,6 +244,89 @@ public partial class ChildSummaryViewModel : ObservableObject, INavigationAware
         finally
         {
             IsLoading = false;
+        }
+    }
+
+    /// <summary>
+    /// Today's usage against today's limit, approved extensions included, for the gaming and
+    /// screen time tiles. With a limit table present a day without an entry has no limit; a limit
+    /// that could not be read shows as unavailable.
+    /// </summary>
+    private async Task LoadTimeLeftTodayAsync(string childUserId, string familyId, FamilyPolicyDay policyDay, int expectedLoadVersion)
+    {
+        DailySummaryDTO? dailyStats = null;
+        try
+        {
+            dailyStats = await _usageServiceV2.GetDailyStatisticsAsync(childUserId, policyDay.DateKey, familyId);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogDebug(ex, "Daily stats failed for child summary user {UserId}", childUserId);
+        }
+
+        var todayGameUsage = await GetTodayUsageResultAsync(childUserId, "GameTime", familyId);
+        var gameMinutes = ResolveTodayGameUsageMinutes(childUserId, dailyStats, todayGameUsage);
+        var screenMinutes = dailyStats is not null ? GetEffectiveDailyScreenMinutes(dailyStats) : 0;
+
+        double? screenLimit = null;
+        double? gameLimit = null;
+        try
+        {
+            var limits = await _settingsServiceV2.GetUsageLimitsAsync(childUserId, familyId);
+            if (limits?.UsageLimitByDay is not null)
+            {
+                var todayEntry = limits.UsageLimitByDay.FirstOrDefault(d =>
+                    d.Day.Equals(policyDay.DayOfWeek.ToString(), StringComparison.OrdinalIgnoreCase));
+                screenLimit = todayEntry?.ScreenTime?.TimeLimitMinutes ?? 0;
+                gameLimit = todayEntry?.Game?.TimeLimitMinutes ?? 0;
+            }
+        }
+        catch (Exception ex)
+        {
+            _logger.LogDebug(ex, "Usage limits failed for child summary user {UserId}", childUserId);
+        }
+
+        if (dailyStats is not null)
+        {
+            screenLimit += dailyStats.ApprovedExtensionScreenTimeMinutes;
+            gameLimit += dailyStats.ApprovedExtensionGameTimeMinutes;
+        }
+
+        if (!ShouldApplyLoadResult(expectedLoadVersion))
+        {
+            return;
+        }
+
+        (ScreenTimeProgress, ScreenTimeRemainingText) = GetTimeLeft(screenMinutes, screenLimit);
+        (GameTimeProgress, GameTimeRemainingText) = GetTimeLeft(gameMinutes, gameLimit);
+    }
+
+    /// <summary>
+    /// Progress is a percentage held to 0–100; a null limit reads as unavailable and a zero or
+    /// negative one as no limit.
+    /// </summary>
+    private static (double Progress, string RemainingText) GetTimeLeft(double usedMinutes, double? limitMinutes) =>
+        limitMinutes switch
+        {
+            null => (0, FamilyMemberCard.UnknownLimitText),
+            <= 0 => (0, FamilyMemberCard.NoLimitText),
+            _ => (Math.Clamp(usedMinutes * 100d / limitMinutes.Value, 0d, 100d), FormatRemaining(limitMinutes.Value - usedMinutes)),
+        };
+
+    /// <summary>
+    /// A fresh /usage/today read; a failed read gives no minutes and IsSuccess false.
+    /// </summary>
+    private async Task<TryUsageResult> GetTodayUsageResultAsync(string childUserId, string limitType, string? familyId)
+    {
+        try
+        {
+            var todayUsage = await _usageServiceV2.GetTodayUsageAsync(childUserId, limitType, familyId);
+            return new TryUsageResult(todayUsage.TotalMinutes, IsSuccess: true);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogDebug(ex, "Today usage unavailable for {LimitType} for child summary user {UserId}", limitType, childUserId);
+            return new TryUsageResult(null, IsSuccess: false);
         }
     }
 

@@ -21,7 +21,6 @@ using AlriTra.Core.Exceptions;
 using AlriTra.Core.Helpers;
 using AlriTra.Core.Helpers.Time;
 using AlriTra.Core.Models.Family;
-using AlriTra.Core.Models.Notifications;
 using AlriTra.Core.Services.DTO.V2.Family;
 using AlriTra.Core.Services.DTO.V2.Invitation;
 using AlriTra.Core.Services.DTO.V2.Overview;
@@ -487,23 +486,23 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
     [ObservableProperty]
     private string _submitError = "";
 
-    public bool CanInviteMembers => SelectedFamily?.CurrentUserRole is FamilyRole.Admin or FamilyRole.Parent;
+    public bool CanInviteMembers => SelectedFamily?.CurrentUserRole is FamilyRole.FamilyAdmin or FamilyRole.Parent;
 
-    public bool CanRemoveMembers => SelectedFamily?.CurrentUserRole == FamilyRole.Admin;
+    public bool CanRemoveMembers => SelectedFamily?.CurrentUserRole == FamilyRole.FamilyAdmin;
 
-    public bool CanUpdateRoles => SelectedFamily?.CurrentUserRole == FamilyRole.Admin;
+    public bool CanUpdateRoles => SelectedFamily?.CurrentUserRole == FamilyRole.FamilyAdmin;
 
-    public bool CanEditMemberProfiles => SelectedFamily?.CurrentUserRole == FamilyRole.Admin;
+    public bool CanEditMemberProfiles => SelectedFamily?.CurrentUserRole == FamilyRole.FamilyAdmin;
 
-    public bool CanDeleteFamily => SelectedFamily?.CurrentUserRole == FamilyRole.Admin;
+    public bool CanDeleteFamily => SelectedFamily?.CurrentUserRole == FamilyRole.FamilyAdmin;
 
-    public bool CanLeaveFamily => SelectedFamily != null && SelectedFamily.CurrentUserRole != FamilyRole.Admin;
+    public bool CanLeaveFamily => SelectedFamily != null && SelectedFamily.CurrentUserRole != FamilyRole.FamilyAdmin;
 
     public bool HasMemberManagementPermissions => CanUpdateRoles || CanEditMemberProfiles || CanRemoveMembers || CanDeleteFamily;
 
     public bool HasFamilyActions => CanLeaveFamily || CanDeleteFamily;
 
-    public bool CanManageChildren => SelectedFamily?.CurrentUserRole is FamilyRole.Admin or FamilyRole.Parent;
+    public bool CanManageChildren => SelectedFamily?.CurrentUserRole is FamilyRole.FamilyAdmin or FamilyRole.Parent;
 
     public bool ShowNoChildrenEmptyState => HasFamily && !HasChildMembers && CanInviteMembers;
 
@@ -976,7 +975,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                 {
                     switch (member.Role)
                     {
-                        case FamilyRole.Admin:
+                        case FamilyRole.FamilyAdmin:
                             IsFamilyAdmin = true;
                             IsParent = false;
                             IsFamilyAdminOrParent = true;
@@ -1386,7 +1385,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
             UpdateText($"Successfully joined {invitation.FamilyName}!");
             
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"Successfully joined {invitation.FamilyName}!"
+                $"Successfully joined {invitation.FamilyName}!", AppContext.BaseDirectory
             ));
 
             UpdateText("Loading family data...");
@@ -1463,7 +1462,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
             UpdateText($"Invitation from {invitation.FamilyName} declined");
             
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"Invitation from {invitation.FamilyName} declined"
+                $"Invitation from {invitation.FamilyName} declined", AppContext.BaseDirectory
             ));
 
             await Task.Delay(1500);
@@ -1527,7 +1526,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
         await LoadReceivedInvitations();
 
-        var membershipStatus = await _currentUserService.FetchIsFamilyExist();
+        var membershipStatus = await _currentUserService.ResolveFamilyMembershipAsync();
         if (membershipStatus == FamilyMembershipStatus.CacheDegraded)
         {
             UpdateText("Showing last known family status while the network is unavailable.");
@@ -1536,7 +1535,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
         // The label ties the rendered state to account and family; a switch of either makes the
         // cached render stale and forces a full reload.
         var cacheLabel = $"FamilyManagement:{CachePartition.GetAccountKey(_userInfoStorageService)}:{CachePartition.GetFamilyId(_userInfoStorageService)}";
-        var isFresh = _retention.IsCurrentContextFresh(cacheLabel);
+        var isFresh = !_retention.ConsumeContextRefreshPending() && _retention.CanRenderWarm(hasContent: true, cacheLabel);
 
         if (!isFresh)
         {
@@ -1556,7 +1555,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
         // content stays and the live fetch below decides.
         if (!isFresh)
         {
-            checker = new FamilyManagementChecker(_currentUserService.FetchIsFamilyExist());
+            checker = new FamilyManagementChecker(_currentUserService.ResolveFamilyMembershipAsync());
             if (checker.IsDefinitelyNoFamily())
             {
                 HasFamily = false;
@@ -1576,7 +1575,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
         // Cache-allowed fetch so something can render before the live call; the live fetch below
         // still runs even when this succeeds.
-        var family = await _familyServiceV2.GetFamilyAsync(forceRefresh: false);
+        var family = await _familyServiceV2.GetFamilyAsync();
         if (family is not null)
         {
             var token = _retention.BeginLoad();
@@ -1584,7 +1583,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // Reuses the checker from the stale branch when there is one, so membership is fetched
             // at most once more here.
-            checker ??= new FamilyManagementChecker(_currentUserService.FetchIsFamilyExist());
+            checker ??= new FamilyManagementChecker(_currentUserService.ResolveFamilyMembershipAsync());
 
             // The no-family override only applies if no newer load has started since this token
             // was taken.
@@ -1688,7 +1687,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // A 404 is treated as no family only when the membership check agrees; otherwise it is
             // logged like other failures, with cached content kept if any.
-            if (ex is RequestException req && req.StatusCode == HttpStatusCode.NotFound)
+            if (ex is RequestException req && req.HttpStatusCode == HttpStatusCode.NotFound)
             {
                 if (checker.IsDefinitelyNoFamily())
                 {
@@ -1710,7 +1709,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                 _logger.LogEvent("FamilyLoadFailure", new Dictionary<string, string>
                 {
                     ["HttpHandlerLatencyMs"] = latencyMs.ToString(CultureInfo.InvariantCulture),
-                    ["HttpErrorStatusCode"] = ((int)req.StatusCode!).ToString(CultureInfo.InvariantCulture)
+                    ["HttpErrorStatusCode"] = ((int)req.HttpStatusCode!).ToString(CultureInfo.InvariantCulture)
                 });
 
                 if (!keepCached)
@@ -1867,7 +1866,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
     {
         // An Admin role is rejected before the other checks so the single-admin message shows even
         // when the form is otherwise invalid.
-        if (SelectedRole?.Role == FamilyRole.Admin)
+        if (SelectedRole?.Role == FamilyRole.FamilyAdmin)
         {
             SubmitError = FamilyAdminInviteNotAllowedMessage;
             return;
@@ -1964,7 +1963,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
     {
         return IsSubmitButtonEnabled &&
                SelectedRole != null &&
-               SelectedRole.Role != FamilyRole.Admin;
+               SelectedRole.Role != FamilyRole.FamilyAdmin;
     }
 
     [RelayCommand]
@@ -1983,7 +1982,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
         IsSubmitButtonEnabled = IsValidEmail &&
                                 IsValidName &&
                                 SelectedRole != null &&
-                                SelectedRole.Role != FamilyRole.Admin;
+                                SelectedRole.Role != FamilyRole.FamilyAdmin;
     }
 
     private void ValidateFirstName()
@@ -2037,7 +2036,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                 if (familyDto != null)
                 {
                     var familyData = familyDto.ToFamilyData();
-                    familyData.CurrentUserRole = FamilyRole.Admin;
+                    familyData.CurrentUserRole = FamilyRole.FamilyAdmin;
                     UserFamilies.Clear();
                     UserFamilies.Add(familyData);
                     
@@ -2169,7 +2168,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // Show success notification
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"Invitation to {invitation.Email} cancelled"
+                $"Invitation to {invitation.Email} cancelled", AppContext.BaseDirectory
             ));
 
             await Task.Delay(1500);
@@ -2231,7 +2230,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // Show success notification
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"{member.Name} has been removed from the family"
+                $"{member.Name} has been removed from the family", AppContext.BaseDirectory
             ));
 
             await Task.Delay(1500);
@@ -2297,7 +2296,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                 }
                 if (!ChildMemberCards.Any(c => c.UserId == member.UserId))
                 {
-                    ChildMemberCards.Add(FamilyMemberCard.Create(member));
+                    ChildMemberCards.Add(FamilyMemberCard.Create(member, 0, 0, 0, 0));
                     HasChildMembers = ChildMemberCards.Count > 0;
                 }
             }
@@ -2329,7 +2328,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // Show success notification
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"{member.Name}'s role updated to {newRole}"
+                $"{member.Name}'s role updated to {newRole}", AppContext.BaseDirectory
             ));
 
             await Task.Delay(1500);
@@ -2425,7 +2424,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // Show success notification
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"Name updated to {newName}"
+                $"Name updated to {newName}", AppContext.BaseDirectory
             ));
 
             await Task.Delay(1500);
@@ -2475,7 +2474,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                 if (member.UserId == loggedInUserId)
                     member.Role = FamilyRole.Parent;
                 else if (member.UserId == newAdmin.UserId)
-                    member.Role = FamilyRole.Admin;
+                    member.Role = FamilyRole.FamilyAdmin;
 
                 FamilyMembers.Add(member);
             }
@@ -2488,7 +2487,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                     if (member.UserId == loggedInUserId)
                         member.Role = FamilyRole.Parent;
                     else if (member.UserId == newAdmin.UserId)
-                        member.Role = FamilyRole.Admin;
+                        member.Role = FamilyRole.FamilyAdmin;
                 }
             }
 
@@ -2532,7 +2531,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
 
             // Show success notification
             _appNotificationService.Show(ResourceExtensions.GenerateToastPayload(
-                Message: $"Admin rights transferred to {newAdmin.Name}"
+                $"Admin rights transferred to {newAdmin.Name}", AppContext.BaseDirectory
             ));
 
             await Task.Delay(1500);
@@ -2574,7 +2573,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
             if (_currentUserService.IsChild())
             {
                 // For children: verify the parent's password (family Admin or Parent)
-                var parentMember = FamilyMembers.FirstOrDefault(m => m.Role == FamilyRole.Admin || m.Role == FamilyRole.Parent);
+                var parentMember = FamilyMembers.FirstOrDefault(m => m.Role == FamilyRole.FamilyAdmin || m.Role == FamilyRole.Parent);
                 if (parentMember == null)
                 {
                     UpdateText("No parent or admin found in family");

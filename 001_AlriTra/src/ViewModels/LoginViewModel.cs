@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using AlriTra.Contracts.Models;
 using AlriTra.Contracts.Services;
 using AlriTra.Contracts.ViewModels;
 using AlriTra.Core.Exceptions;

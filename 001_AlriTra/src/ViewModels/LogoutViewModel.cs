@@ -163,13 +163,13 @@ public partial class LogoutViewModel : ObservableObject, INavigationAware
     }
 
     /// <summary>
-    /// Owners count as parents here. A null family gives an empty list, so the screen shows "No
+    /// Family admins count as parents here. A null family gives an empty list, so the screen shows "No
     /// parents found" instead of failing.
     /// </summary>
     private static List<FamilyMember> ExtractParents(FamilyData? family)
     {
         return family?.Members
-            .Where(x => x.Role is FamilyRole.Owner or FamilyRole.Parent)
+            .Where(x => x.Role is FamilyRole.FamilyAdmin or FamilyRole.Parent)
             .ToList() ?? [];
     }
 

@@ -9,7 +9,6 @@ using AlriTra.Core.Models.Family;
 using AlriTra.Core.Services.DTO.V2.Family;
 using AlriTra.Core.Services.DTO.V2.Settings;
 using AlriTra.Core.Helpers.Time;
-using AlriTra.DTO.V2;
 using System.Collections.Generic;
 using AlriTra.Messages;
 using AlriTra.Models;
@@ -137,19 +136,19 @@ public partial class MyFamiliesViewModel : ObservableObject, INavigationAware
         try
         {
             var childUserId = _currentUserService.GetFamilyMemberUserId();
-            // Only Approved, Manual and Pending change the screen; any other outcome leaves the
-            // current state as it was.
-            var result = await _requestService.RequestAsync(childUserId, familyId);
+            // Only Approved and Pending change the screen; any other status leaves the current
+            // state as it was.
+            var request = await _requestService.CreateAsync(childUserId, familyId);
 
-            if (result.Outcome == SwitchOutcome.Approved || result.Outcome == SwitchOutcome.Manual)
+            if (request.StatusEnum == SwitchRequestStatus.Approved)
             {
                 // Auto-approved in single-family scenario — immediate switch
                 HandleApprovalTransition(familyId);
             }
-            else if (result.Outcome == SwitchOutcome.Pending)
+            else if (request.StatusEnum == SwitchRequestStatus.Pending)
             {
                 // Store the pending request for banner display
-                PendingRequest = result.Request;
+                PendingRequest = request;
                 HasPendingRequest = true;
                 SetPendingBanner(familyId);
                 UpdateCardStatesForPending(familyId);
@@ -434,7 +433,7 @@ public partial class MyFamiliesViewModel : ObservableObject, INavigationAware
             else
             {
                 // No pending request — check for denied state
-                var allRequests = await _requestService.GetRequestsAsync(childUserId, limit: 1);
+                var allRequests = await _requestService.GetRequestsAsync(childUserId, take: 1);
                 var latest = allRequests.FirstOrDefault();
                 if (latest?.StatusEnum == SwitchRequestStatus.Denied)
                 {

@@ -3,7 +3,6 @@ using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Contracts.Services.V2;
 using AlriTra.Core.Helpers;
 using AlriTra.Core.Models.Family;
-using AlriTra.Core.Services.DTO.TimeExtensionRequests;
 using AlriTra.Core.Services.DTO.Usage;
 using AlriTra.Core.Services.DTO.V2.Overview;
 using AlriTra.Core.Services.DTO.V2.TimeExtensionRequests;
@@ -272,7 +271,7 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
 
     private void ApplyWeeklyOverviewUsage(OverviewWeeklyUsageDTO weekly)
     {
-        var (dayNames, gameMinutes, screenTimeMinutes) = LiveChart.MapUsage.MapUsageToWeekDays((weekly?.Days ?? [])
+        var (dayNames, gameMinutes, screenTimeMinutes) = Helpers.LiveChart.MapUsage.MapUsageToWeekDays((weekly?.Days ?? [])
             .Select(day => new UsageDTO(
                 UsageEffectiveTime.GetEffectiveGameMinutes(day),
                 UsageEffectiveTime.GetEffectiveScreenMinutes(day),
@@ -353,8 +352,8 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
                     partitionKey,
                     requestedChildUserId,
                     cancellationToken,
-                    isBackgroundRefresh: false,
-                    isManualRefresh: true);
+                    requireSelectedChildMatch: false,
+                    forceRefresh: true);
                 // The snapshot is saved and marked rendered only after a successful load, so a
                 // failed refresh never replaces cached content.
                 if (loaded)

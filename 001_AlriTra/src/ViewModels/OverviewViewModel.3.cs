@@ -4,38 +4,20 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using AlriTra.Configurations;
-using AlriTra.Contracts.Helpers;
 using AlriTra.Contracts.ViewModels;
-using AlriTra.Converters;
 using AlriTra.Core.Contracts.Services;
-using AlriTra.Core.Contracts.Services.Family;
-using AlriTra.Core.Contracts.Services.GameProducts;
-using AlriTra.Core.Contracts.Services.SystemNotifications;
-using AlriTra.Core.Contracts.Services.User;
 using AlriTra.Core.Contracts.Services.V2;
-using AlriTra.Core.Enums;
 using AlriTra.Core.Helpers;
-using AlriTra.Core.Models.ChangeRequest;
 using AlriTra.Core.Models.Family;
 using AlriTra.Core.Models.Usage;
 using AlriTra.Core.Models.Usage.OwningDay;
-using AlriTra.Core.Services.DTO.ChangeRequest;
-using AlriTra.Core.Services.DTO.GameProducts;
-using AlriTra.Core.Services.DTO.Sessions;
 using AlriTra.Core.Services.DTO.Usage;
 using AlriTra.Core.Services.DTO.Usage.UsageV2;
 using AlriTra.Core.Services.DTO.V2.Overview;
-using AlriTra.Core.StorageCleanup.Models;
-using AlriTra.Core.Utilities;
-using AlriTra.Dialogs;
 using AlriTra.Helpers;
 using AlriTra.Helpers.LiveChart;
-using AlriTra.Helpers.ModuleLoading;
 using AlriTra.Models;
 using AlriTra.Services;
-using AlriTra.Services.UiContracts;
-using AlriTra.Services.SentryServices;
 using AlriTra.Views;
 using LiveChartsCore;
 using LiveChartsCore.Kernel.Sketches;
@@ -147,17 +129,15 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
             {
                 try
                 {
-                    var assignments = await ChoreRewardsService.GetChildChoresAsync(
+                    var assignments = await _choreRewardsService.GetChoresAsync(
                         child.UserId,
-                        _currentFamilyId,
-                        PolicyDayContext.TodayIsoDate(),
-                        childProfilePictureUrl: child.ProfilePictureUrl);
+                        _currentFamilyId);
                     // The status comparison ignores case, so "pendingapproval" and
                     // "PendingApproval" both count.
                     return assignments.Count(assignment =>
                         string.Equals(
-                            assignment.Progress.ApprovalStatus,
-                            ChoreApprovalStatus.PendingApproval,
+                            assignment.Status,
+                            "PendingApproval",
                             StringComparison.OrdinalIgnoreCase));
                 }
                 catch (Exception ex)

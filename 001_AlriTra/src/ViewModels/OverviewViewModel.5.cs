@@ -28,7 +28,7 @@ namespace AlriTra.ViewModels;
 /// </summary>
 public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware, IDisposable
 {
-    private static (double, double) GetWeeklyTodayUsageMinutes(ParentOverviewDTO parent, string childUserId, DateOnly today)
+    private static (double ScreenMinutes, double GameMinutes) GetWeeklyTodayUsageMinutes(ParentOverviewDTO parent, string childUserId, DateOnly today)
     {
         // Usage only counts when the selected-child weekly block is authoritative and belongs to
         // this child. The user id is compared case-insensitively. A block for a different child

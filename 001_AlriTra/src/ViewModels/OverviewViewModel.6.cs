@@ -12,12 +12,7 @@ using AlriTra.Contracts.ViewModels;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Exceptions;
 using AlriTra.Core.Helpers;
-using AlriTra.Core.Helpers.Cache;
-using AlriTra.Core.Messages;
-using AlriTra.Core.Models.App;
 using AlriTra.Core.Models.Family;
-using AlriTra.Core.Services.DTO.V2.AppInfo;
-using AlriTra.Core.Services.DTO.V2.Device;
 using AlriTra.Core.Services.DTO.V2.Family;
 using AlriTra.Core.Services.DTO.V2.Usage;
 using AlriTra.Helpers;
@@ -353,13 +348,6 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
         // follow the thread culture.
         return date.ToString("dddd, MMMM d, yyyy", DisplayCulture);
     }
-
-    [ObservableProperty]
-    private string _familyName;
-
-    [ObservableProperty]
-    [NotifyPropertyChangedFor(nameof(HeaderSubtitleText))]
-    private string _currentDate;
 
     [ObservableProperty]
     private bool _isLoading;

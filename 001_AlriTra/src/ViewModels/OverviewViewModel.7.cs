@@ -3,8 +3,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json.Serialization;
 using Microsoft.Extensions.DependencyInjection;
-using AlriTra.Core.Activities;
-using AlriTra.Core.Addons;
 using AlriTra.Core.Models;
 using AlriTra.Core.Models.Family;
 using AlriTra.Core.Contracts.Services;
@@ -35,15 +33,6 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
     private bool _currentActivityFailed;
 
     [ObservableProperty]
-    private string _familyUsedText = "No active child";
-
-    [ObservableProperty]
-    private string _familyUsedCaption = "ACROSS TODAY'S SESSIONS";
-
-    [ObservableProperty]
-    private string _familyChildrenText = "No children yet";
-
-    [ObservableProperty]
     private bool _hasFamilyRail;
 
     [ObservableProperty]
@@ -58,12 +47,6 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(HasTriageItems))]
     private int _triageCount;
-
-    [ObservableProperty]
-    private string _triageTitleText = "Quest reviews and requests will stay together here";
-
-    [ObservableProperty]
-    private string _triageOldestText = "Review time pressure before kids start asking";
 
     /// <summary>
     /// Every title and empty-state value that depends on the selected card is listed here, so it
@@ -80,12 +63,6 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
 
     [ObservableProperty]
     private double _weeklyAverageHours;
-
-    [ObservableProperty]
-    private string _weeklyAverageText = "Selected child's recent average";
-
-    [ObservableProperty]
-    private string _weeklyAverageLegendText = "RECENT AVERAGE";
 
     [ObservableProperty]
     private int _selectedChildPendingRequestCount;

@@ -239,7 +239,7 @@ public partial class RequestMoreTimeViewModel : ObservableObject, INavigationAwa
     private async Task LoadChildRequestsAsync(string childUserId)
     {
         // Only the first 200 requests are fetched; older ones never appear.
-        var requests = await _requestMoreTimeService.GetRequestsAsync(childUserId, _familyId, pageSize: 200);
+        var requests = await _requestMoreTimeService.GetRequestsAsync(childUserId, _familyId, take: 200);
         ChildPendingRequests.Clear();
         ChildHistoryRequests.Clear();
 
@@ -271,7 +271,7 @@ public partial class RequestMoreTimeViewModel : ObservableObject, INavigationAwa
 
     private async Task LoadChildGroupAsync(string userId, string name)
     {
-        var requests = await _requestMoreTimeService.GetRequestsAsync(userId, _familyId, pageSize: 200);
+        var requests = await _requestMoreTimeService.GetRequestsAsync(userId, _familyId, take: 200);
         var group = new TimeExtensionChildGroup { UserId = userId, Name = name };
 
         // This path splits on the raw "Pending" status string, while the child and refresh paths
@@ -415,7 +415,7 @@ public partial class RequestMoreTimeViewModel : ObservableObject, INavigationAwa
     {
         foreach (var child in Children)
         {
-            var requests = await _requestMoreTimeService.GetRequestsAsync(child.UserId, _familyId, pageSize: 200);
+            var requests = await _requestMoreTimeService.GetRequestsAsync(child.UserId, _familyId, take: 200);
             child.PendingRequests.Clear();
             child.HistoryRequests.Clear();
 

@@ -171,22 +171,19 @@ public partial class SchedulePresetsViewModel : ObservableObject, INavigationAwa
         ErrorMessage = null;
         ShowUpgrade = false;
 
-        // The first load, or any load after a reset, forces a refresh.
-        var token = _retention.BeginAttempt(forceRefresh: !_hasRenderedContent);
+        var token = _retention.BeginLoad();
 
         try
         {
-            _familyId = _currentUserService.ActiveFamilyId;
+            _familyId = _currentUserService.GetFamilyId();
             if (string.IsNullOrWhiteSpace(_familyId)) { IsLoading = false; IsRefreshing = false; return; }
 
-            // Called after the empty check so it always gets a real family id.
-            _currentUserService.SetActiveModel(_familyId);
-            var partition = _userInfoStorageService.ActiveEmail ?? string.Empty;
+            var partition = CachePartition.BuildRetentionKey(_userInfoStorageService);
 
             // Result is discarded; only completion or an exception matters here.
-            await _familyServiceV2.GetFamilyAsync(_familyId, ct: ct);
+            await _familyServiceV2.GetFamilyAsync();
 
-            var features = await _familyFeaturesService.GetFamilyFeaturesAsync(_familyId, ct);
+            var features = await _familyFeaturesService.GetFamilyFeaturesAsync(_familyId);
 
             // A missing enabled flag counts as enabled; only an explicit false shows the upgrade
             // prompt.
@@ -207,7 +204,7 @@ public partial class SchedulePresetsViewModel : ObservableObject, INavigationAwa
             _dailyPresets.Clear();
             _weeklyPresets.Clear();
 
-            var result = await _presetService.GetByFamilyAsync(_familyId, partition, ct);
+            var result = await _presetService.GetPresetsAsync(_familyId);
             // A superseded load returns here without touching the lists or committing to
             // retention.
             if (ct.IsCancellationRequested) return;
@@ -221,7 +218,11 @@ public partial class SchedulePresetsViewModel : ObservableObject, INavigationAwa
             // Only set after a full successful pass, so failures and the upgrade path keep forcing
             // refresh next time.
             _hasRenderedContent = true;
-            _retention.CommitSuccess(token, partition, partition, DateTimeOffset.UtcNow, TimeSpan.Zero);
+            if (_retention.IsCurrent(token))
+            {
+                _retention.MarkRendered(partition);
+                _retention.MarkLiveCompleted(DateTimeOffset.UtcNow);
+            }
         }
         catch (OperationCanceledException) { }
         catch (Exception ex)

@@ -21,6 +21,7 @@ using System.Windows.Input;
 using Windows.System;
 
 using WinUIEx;
+using DispatcherQueue = Microsoft.UI.Dispatching.DispatcherQueue;
 
 namespace AlriTra.ViewModels;
 
@@ -194,7 +195,7 @@ public partial class SettingsViewModel : ObservableRecipient, INavigationAware
                 MemberId = profile.Id ?? string.Empty
             };
 
-            IsParent = role == FamilyRole.ParentEditor || role == FamilyRole.FamilyAdmin;
+            IsParent = role == FamilyRole.Parent || role == FamilyRole.FamilyAdmin;
 
             // Members load only when both the family and the active role are known; otherwise the
             // list is emptied.
@@ -277,7 +278,7 @@ public partial class SettingsViewModel : ObservableRecipient, INavigationAware
             return normalized switch
             {
                 "child" => FamilyRole.Child,
-                "parent" => FamilyRole.ParentEditor,
+                "parent" => FamilyRole.Parent,
                 "familyadmin" or "admin" => FamilyRole.FamilyAdmin,
                 _ => FamilyRole.ViewingChild
             };

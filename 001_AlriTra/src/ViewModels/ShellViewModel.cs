@@ -6,7 +6,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using AlriTra.Contracts.Services;
-using AlriTra.Core.Constant;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Models.Family;
 using AlriTra.Core.Services.DTO.User;
@@ -24,6 +23,8 @@ using AlriTra.Core.Contracts.Services.V2;
 using Microsoft.UI.Dispatching;
 using Windows.System;
 using System.Runtime.CompilerServices;
+using DispatcherQueue = Microsoft.UI.Dispatching.DispatcherQueue;
+using DispatcherQueueHandler = Microsoft.UI.Dispatching.DispatcherQueueHandler;
 
 namespace AlriTra.ViewModels;
 
@@ -750,13 +751,13 @@ public partial class ShellViewModel : ObservableRecipient, IDisposable
         string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim().ToUpperInvariant();
 
     /// <summary>
-    /// Parent and ParentAdmin share one class, so a change between them does not restart
+    /// Parent and FamilyAdmin share one class, so a change between them does not restart
     /// initialization.
     /// </summary>
     private static string GetRoleClass(FamilyRole role) => role switch
     {
         FamilyRole.Child => "Child",
-        FamilyRole.ParentAdmin or FamilyRole.Parent => "ParentAdmin",
+        FamilyRole.FamilyAdmin or FamilyRole.Parent => "ParentAdmin",
         _ => "None"
     };
 

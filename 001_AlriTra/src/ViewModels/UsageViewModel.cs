@@ -7,7 +7,6 @@ using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Contracts.Services.V2;
 using AlriTra.Core.Models.AppUsage;
 using AlriTra.Core.Models.Family;
-using AlriTra.Core.Services.DTO.Settings;
 using AlriTra.Core.Services.DTO.Usage;
 using AlriTra.Core.Services.DTO.Usage.UsageV2;
 using AlriTra.Core.Services.DTO.V2.Family;
@@ -566,7 +565,7 @@ public partial class UsageViewModel : ChartSeriesBaseModel, INavigationAware, ID
     {
         // sort the dictionary by date foreach week day usage info to be displayed in the chart.
         var sortedDayUsage =
-            usage.Usage.OrderBy(x => DateTime.Parse(x.Date)).ToList().MapUsageToWeekDays();
+            MapUsage.MapUsageToWeekDays(usage.Usage.OrderBy(x => DateTime.Parse(x.Date)).ToList());
 
         var days = sortedDayUsage.Item1;
         var screenTime = sortedDayUsage.Item2;

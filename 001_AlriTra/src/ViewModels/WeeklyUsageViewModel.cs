@@ -77,7 +77,7 @@ public partial class WeeklyUsageViewModel : ChartSeriesBaseModel
  ds.Date.ToString("yyyy-MM-dd"))).OrderBy(u => DateTime.Parse(u.Date)).ToList();
  var mappedData = MapUsage.MapUsageToWeekDays(mapped);
  var labels = mappedData.weekDays;
- var gameTimeData = mappedData.gameUsageTime;
+ var gameTimeData = mappedData.gameTime;
  var screenTimeData = mappedData.screenTime;
 
  SetUsage(labels, gameTimeData, screenTimeData);
@@ -86,7 +86,7 @@ public partial class WeeklyUsageViewModel : ChartSeriesBaseModel
  {
  var gameUsage = MapUsage.MapUsageToWeekDays(new List<UsageDTO>());
  var labels = gameUsage.weekDays;
- var gameTimeData = gameUsage.gameUsageTime;
+ var gameTimeData = gameUsage.gameTime;
  var screenTimeData = gameUsage.screenTime;
 
  SetUsage(labels, gameTimeData, screenTimeData);

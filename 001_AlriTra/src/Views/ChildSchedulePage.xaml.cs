@@ -303,7 +303,7 @@ public sealed partial class ChildSchedulePage : Page
         var dialog = new ContentDialog
         {
             Title = "Delete this break?",
-            Content = $"\"{rule.Name}\" will be removed from your break schedule. Family Link time bank limits and allowed hours are not changed.",
+            Content = $"\"{rule.Title}\" will be removed from your break schedule. Family Link time bank limits and allowed hours are not changed.",
             PrimaryButtonText = "Delete",
             CloseButtonText = "Cancel",
             DefaultButton = ContentDialogButton.Close,

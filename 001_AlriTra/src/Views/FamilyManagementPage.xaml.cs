@@ -6,6 +6,7 @@ using Microsoft.UI.Xaml.Controls;
 using System;
 using System.ComponentModel;
 using AlriTra.Core.Models.Family;
+using AlriTra.Core.Services.DTO.V2.Family;
 using AlriTra.Models;
 
 namespace AlriTra.Views;
@@ -98,7 +99,7 @@ public sealed partial class FamilyManagementPage : Page
 
     private async void AddFamilyMemberDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
     {
-        await ViewModel.AddMemberByFirstNameCommand.ExecuteAsync(null);
+        await ViewModel.AddFamilyMemberCommand.ExecuteAsync(null);
     }
 
     private void AddFamilyMemberDialog_SecondaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
@@ -172,14 +173,19 @@ public sealed partial class FamilyManagementPage : Page
     {
         if (sender is MenuFlyoutItem mfi && mfi.Tag is FamilyMember member)
         {
-            var result = await ViewModel.TransferAdminWithConfirmAsync(member);
-            // Members are reloaded from the server and button states rebuilt only after a
-            // successful transfer, because the admin role has moved.
-            if (result.Success)
+            var dialog = new ContentDialog
             {
-                await ViewModel.RefreshFamilyMembersFromServerAsync();
-                ViewModel.LoadButtonStates();
-            }
+                Title = "Transfer Admin",
+                Content = $"Are you sure you want to make {member.Name} the family admin? You will become a parent.",
+                PrimaryButtonText = "Transfer",
+                CloseButtonText = "Cancel",
+                DefaultButton = ContentDialogButton.Close,
+                XamlRoot = this.XamlRoot
+            };
+
+            // The command itself moves the admin role in the member lists and button states.
+            if (await dialog.ShowAsync() == ContentDialogResult.Primary)
+                await ViewModel.TransferAdminCommand.ExecuteAsync(member);
         }
     }
 
@@ -187,10 +193,10 @@ public sealed partial class FamilyManagementPage : Page
     {
         if (sender is MenuFlyoutItem mfi && mfi.Tag is FamilyMember member)
         {
-            // The target counts as the current user only when UserId is non-blank and matches
-            // ordinally, so a blank id never turns removal into "Leave".
-            var isSelf = !string.IsNullOrWhiteSpace(ViewModel.UserId) &&
-                         string.Equals(member.Id, ViewModel.UserId, StringComparison.Ordinal);
+            // The target counts as the current user only when CurrentUserId is non-blank and
+            // matches ordinally, so a blank id never turns removal into "Leave".
+            var isSelf = !string.IsNullOrWhiteSpace(ViewModel.CurrentUserId) &&
+                         string.Equals(member.UserId, ViewModel.CurrentUserId, StringComparison.Ordinal);
 
             var dialog = new ContentDialog
             {
@@ -206,20 +212,13 @@ public sealed partial class FamilyManagementPage : Page
 
             var result = await dialog.ShowAsync();
             if (result == ContentDialogResult.Primary)
-            {
-                // Children are removed by id through a separate command; all other members are
-                // passed as the whole object.
-                if (member is ChildFamilyMember)
-                    ViewModel.RemoveChildCommand.Execute(member.Id);
-                else
-                    ViewModel.RemoveMemberCommand.Execute(member);
-            }
+                ViewModel.RemoveMemberCommand.Execute(member);
         }
     }
 
     private async void CancelInvitation_Click(object sender, RoutedEventArgs e)
     {
-        if (sender is Button btn && btn.Tag is FamilyMemberCard card)
+        if (sender is Button btn && btn.Tag is InvitationDTO invitation)
         {
             var dialog = new ContentDialog
             {
@@ -233,23 +232,30 @@ public sealed partial class FamilyManagementPage : Page
 
             var result = await dialog.ShowAsync();
             if (result == ContentDialogResult.Primary)
-                await ViewModel.CancelInvitationAsync(card.Member as InvitedFamilyMember);
+                await ViewModel.CancelInvitationCommand.ExecuteAsync(invitation);
         }
     }
 
     private async void LeaveFamily_Click(object sender, RoutedEventArgs e)
     {
-        // Only the title and message depend on the role; the button reads "Leave" either way.
-        var isParent = ViewModel.IsCurrentUserParent();
+        // Only the title, message and password label depend on the role; the button reads "Leave"
+        // either way.
+        var isParent = ViewModel.IsParent;
         var title = isParent ? "Leave Family Group" : "Leave Family";
         var content = isParent
             ? "Are you sure you want to leave your current family group?"
             : "You will be removed from your current family group.";
         var primary = isParent ? "Leave" : "Leave";
+        // The leave command checks a password first: a child gives a parent's, a parent their own.
+        var passwordBox = new PasswordBox { Header = isParent ? "Your password" : "Parent's password" };
         var dialog = new ContentDialog
         {
             Title = title,
-            Content = content,
+            Content = new StackPanel
+            {
+                Spacing = 12,
+                Children = { new TextBlock { Text = content, TextWrapping = TextWrapping.Wrap }, passwordBox }
+            },
             PrimaryButtonText = primary,
             CloseButtonText = "Cancel",
             DefaultButton = ContentDialogButton.Close,
@@ -258,7 +264,7 @@ public sealed partial class FamilyManagementPage : Page
 
         var result = await dialog.ShowAsync();
         if (result == ContentDialogResult.Primary)
-            await ViewModel.LeaveFamilyAsync();
+            await ViewModel.LeaveFamilyCommand.ExecuteAsync(passwordBox.Password);
     }
 
     private async void DeleteFamily_Click(object sender, RoutedEventArgs e)
@@ -275,6 +281,6 @@ public sealed partial class FamilyManagementPage : Page
 
         var result = await dialog.ShowAsync();
         if (result == ContentDialogResult.Primary)
-            await ViewModel.DeleteFamilyAsync();
+            await ViewModel.DeleteFamilyCommand.ExecuteAsync(null);
     }
 }

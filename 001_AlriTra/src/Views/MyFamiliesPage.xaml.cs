@@ -58,12 +58,12 @@ namespace AlriTra.Views
             var target = ViewModel.Families.FirstOrDefault(f => f.FamilyId == targetId);
 
             var confirmed = await new Controls.ConfirmSwitchDialog(
-                childUpn: string.Empty,
-                fromLabel: current?.FamilyName ?? "Current family",
-                toLabel: target?.FamilyName ?? "Target family",
-                fromRules: current?.RuleSummary ?? new Core.Models.Family.RuleSummary(),
-                toRules: target?.RuleSummary ?? new Core.Models.Family.RuleSummary(),
-                requiresChildMessage: true)
+                childName: string.Empty,
+                currentFamilyName: current?.FamilyName ?? "Current family",
+                targetFamilyName: target?.FamilyName ?? "Target family",
+                currentRules: current?.RuleSummary ?? new Core.Models.Family.RuleSummary(),
+                targetRules: target?.RuleSummary ?? new Core.Models.Family.RuleSummary(),
+                isRequestMode: true)
             {
                 XamlRoot = XamlRoot,
             }

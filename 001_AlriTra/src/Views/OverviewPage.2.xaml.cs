@@ -1,7 +1,5 @@
-using AlriTra.Controls;
 using AlriTra.Models;
 using AlriTra.Services;
-using AlriTra.Services.API;
 using AlriTra.Views.Controls;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

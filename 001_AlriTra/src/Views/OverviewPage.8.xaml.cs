@@ -6,7 +6,6 @@ using AlriTra.Core.Contracts.Services;
 using AlriTra.ViewModels;
 using AlriTra.Models;
 using AlriTra.Core.Models.Family;
-using AlriTra.Core.Contracts.ViewModels;
 
 namespace AlriTra.Views;
 

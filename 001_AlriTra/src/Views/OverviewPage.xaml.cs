@@ -311,38 +311,11 @@ public sealed partial class OverviewPage : Page
         return null;
     }
 
-    private async void ChildCard_ChangeRole_Click(object sender, RoutedEventArgs e)
-    {
-        if (ViewModel.ChangeMemberRoleCommand == null
-            || (sender as FrameworkElement)?.Tag is not FamilyMemberCard card)
-        {
-            return;
-        }
+    private void ChildCard_ChangeRole_Click(object sender, RoutedEventArgs e) => ChangeRoleMenuItem_Click(sender, e);
 
-        await ViewModel.ChangeMemberRoleCommand.ExecuteAsync(card);
-    }
+    private void ChildCard_Rename_Click(object sender, RoutedEventArgs e) => RenameMenuItem_Click(sender, e);
 
-    private async void ChildCard_Rename_Click(object sender, RoutedEventArgs e)
-    {
-        if (ViewModel.RenameMemberCommand == null
-            || (sender as FrameworkElement)?.Tag is not FamilyMemberCard card)
-        {
-            return;
-        }
-
-        await ViewModel.RenameMemberCommand.ExecuteAsync(card);
-    }
-
-    private async void ChildCard_RemoveMember_Click(object sender, RoutedEventArgs e)
-    {
-        if (ViewModel.RemoveMemberCommand == null
-            || (sender as FrameworkElement)?.Tag is not FamilyMemberCard card)
-        {
-            return;
-        }
-
-        await ViewModel.RemoveMemberCommand.ExecuteAsync(card);
-    }
+    private void ChildCard_RemoveMember_Click(object sender, RoutedEventArgs e) => RemoveMenuItem_Click(sender, e);
 
     private void ViewProfile_Click(object sender, RoutedEventArgs e)
     {

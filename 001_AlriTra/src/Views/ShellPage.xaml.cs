@@ -20,6 +20,8 @@ using Windows.Networking.Connectivity;
 using Windows.System;
 using WinRT.Interop;
 using WinUIEx;
+using DispatcherQueue = Microsoft.UI.Dispatching.DispatcherQueue;
+using DispatcherQueuePriority = Microsoft.UI.Dispatching.DispatcherQueuePriority;
 
 namespace AlriTra.Views;
 

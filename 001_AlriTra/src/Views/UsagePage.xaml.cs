@@ -11,8 +11,8 @@ public sealed partial class UsagePage: Page
 {
     public UsagePage()
     {
-        InitializeComponent();
         ViewModel = App.GetService<UsageViewModel>();
+        InitializeComponent();
         DataContext = ViewModel;
         SetUpWin2D_BarChart();
     }

@@ -194,7 +194,7 @@ public sealed partial class AllowedHoursTimeline : UserControl
     /// </summary>
     private IReadOnlyList<DayScheduleItem> DayItems =>
         Days as IReadOnlyList<DayScheduleItem>
-        ?? (Days as IEnumerable<DayScheduleItem>)?.ToList()
+        ?? (IReadOnlyList<DayScheduleItem>?)(Days as IEnumerable<DayScheduleItem>)?.ToList()
         ?? Array.Empty<DayScheduleItem>();
 
     private void Subscribe()
@@ -750,13 +750,13 @@ public sealed partial class AllowedHoursTimeline : UserControl
 
         var coverage = day.ScreenWindows
             .SelectMany(w => w.ToSegments())
-            .Where(s => s.End > s.Start)
-            .OrderBy(s => s.Start)
+            .Where(s => s.endMinutes > s.startMinutes)
+            .OrderBy(s => s.startMinutes)
             .ToList();
 
         return day.GameWindows
             .SelectMany(w => w.ToSegments())
-            .Where(s => s.End > s.Start)
+            .Where(s => s.endMinutes > s.startMinutes)
             .Any(segment => !IsCovered(segment, coverage));
     }
 

@@ -5,7 +5,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Hosting;
 using AlriTra.Models;
-using AlriTra.Views.Behaviors;
 
 namespace AlriTra.Views.Controls;
 

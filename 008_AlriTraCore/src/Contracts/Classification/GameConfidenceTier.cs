@@ -6,8 +6,9 @@ namespace AlriTra.Core.Contracts.Classification;
 public enum GameConfidenceTier
 {
     /// <summary>
-    /// Ordered from least to most confident.
+    /// Ordered from least to most confident. Unknown, the default, means not classified yet.
     /// </summary>
+    Unknown,
     Low,
     Medium,
     High

@@ -8,5 +8,10 @@ public enum FamilyMembershipStatus
 {
     Member,
     NotMember,
-    Unknown
+    Unknown,
+
+    /// <summary>
+    /// The last known status, read from the cache while the network is unavailable.
+    /// </summary>
+    CacheDegraded
 }

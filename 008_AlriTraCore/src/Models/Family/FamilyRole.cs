@@ -3,7 +3,8 @@ using System.Text.Json.Serialization;
 namespace AlriTra.Core.Models.Family;
 
 /// <summary>
-/// None is last, so it is not the default value; a default FamilyRole is Child.
+/// Child is first, so a default FamilyRole is Child; later values keep their numbers as more are
+/// added after None.
 /// </summary>
 public enum FamilyRole
 {
@@ -18,4 +19,31 @@ public enum FamilyRole
 
     [System.ComponentModel.Description("None")]
     None,
+
+    [System.ComponentModel.Description("Admin")]
+    Admin,
+
+    [System.ComponentModel.Description("Adult")]
+    Adult,
+
+    [System.ComponentModel.Description("Member")]
+    Member,
+
+    [System.ComponentModel.Description("Owner")]
+    Owner,
+
+    [System.ComponentModel.Description("LimitedParent")]
+    LimitedParent,
+
+    [System.ComponentModel.Description("Other")]
+    Other,
+
+    [System.ComponentModel.Description("Unknown")]
+    Unknown,
+
+    [System.ComponentModel.Description("UnknownRole")]
+    UnknownRole,
+
+    [System.ComponentModel.Description("ViewingChild")]
+    ViewingChild,
 }

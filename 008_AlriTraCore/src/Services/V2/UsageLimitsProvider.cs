@@ -134,8 +134,6 @@ public class UsageLimitsProvider : IUsageLimitsProvider
         var familyUserId = _currentUserService.GetFamilyUserId();
 
         var usageLimits = await GetUsageLimitsAsync(userId, familyId, familyUserId);
-        // Cached limit objects are shared, so adding the extension below changes the cached
-        // instance; a second call within 60 s adds it again on top.
         var gameLimit = usageLimits?.GetTodaysGameLimit(GetPolicyDayOfWeek());
 
         // Apply approved time extension (additive)
@@ -146,7 +144,8 @@ public class UsageLimitsProvider : IUsageLimitsProvider
             var extMinutes = await GetApprovedExtensionMinutesAsync(userId, familyId, "GameTime");
             if (extMinutes > 0)
             {
-                gameLimit.TimeLimit += TimeSpan.FromMinutes(extMinutes);
+                // A copy, so the cached limits shared by later calls keep their base value.
+                gameLimit = new GameLimit { TimeLimit = gameLimit.TimeLimit + TimeSpan.FromMinutes(extMinutes), TimeRange = gameLimit.TimeRange };
             }
         }
 
@@ -168,7 +167,7 @@ public class UsageLimitsProvider : IUsageLimitsProvider
             var extMinutes = await GetApprovedExtensionMinutesAsync(userId, familyId, "ScreenTime");
             if (extMinutes > 0)
             {
-                screenLimit.TimeLimit += TimeSpan.FromMinutes(extMinutes);
+                screenLimit = new ScreenLimit { TimeLimit = screenLimit.TimeLimit + TimeSpan.FromMinutes(extMinutes), TimeRange = screenLimit.TimeRange };
             }
         }
 

@@ -19,4 +19,10 @@ public sealed class CreateTimeExtensionRequestDTO
 
     [JsonPropertyName("reason")]
     public string? Reason { get; set; }
+
+    /// <summary>
+    /// The window asked for: "Daily", "Weekly" or "Both"; null when the caller names none.
+    /// </summary>
+    [JsonPropertyName("requestedScope")]
+    public string? RequestedScope { get; set; }
 }
