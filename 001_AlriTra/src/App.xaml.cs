@@ -106,223 +106,8 @@ public partial class App : Application, IDisposable
 		// in OnLaunched.
 		Host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder()
 			.UseContentRoot(AppContext.BaseDirectory)
-			.ConfigureServices((context, services) =>
-			{
-				// Default Activation Handler
-				services.AddTransient<ActivationHandler<LaunchActivatedEventArgs>, DefaultActivationHandler>();
-
-				// Other Activation Handlers
-				services.AddTransient<IActivationHandler, AppNotificationActivationHandler>();
-
-				// Services
-				services.AddSingleton<IAppNotificationService, AppNotificationService>();
-				services.AddSingleton<ILocalSettingsService, LocalSettingsService>();
-				services.AddSingleton<IThemeSelectorService, ThemeSelectorService>();
-				services.AddSingleton<INavigationViewService, NavigationViewService>();
-				services.AddSingleton<IDateTimeProvider, TrustedDateTimeProvider>();
-				services.AddSingleton<IFullscreenNotificationService, FullscreenNotificationService>();
-				services.AddSingleton<IAuthService, AuthService>();
-
-				services.AddSingleton<IActivationService, ActivationService>();
-				services.AddSingleton<IPageService, PageService>();
-				services.AddSingleton<INavigationService, NavigationService>();
-				services.AddSingleton<IEventAggregatorService, EventAggregatorService>();
-				services.AddSingleton<IUserInfoStorageService, UserInfoStorageService>();
-				services.AddSingleton<IUsageStorageService, UsageStorageService>();
-				services.AddSingleton<IUsageSyncService, UsageSyncService>();
-
-				services.AddSingleton<IApplicationService, ApplicationService>();
-				services.AddSingleton<IGameKillSweepService, GameKillSweepService>();
-				services.AddSingleton<IEnforcementComplianceService, EnforcementComplianceService>();
-				services.AddSingleton<IEnforcementSettingsSyncService, EnforcementSettingsSyncService>();
-				services.AddSingleton<TrustedClockTamperMonitor>();
-				services.AddSingleton<IWindowsAccountSecurity, WindowsAccountSecurity>();
-				services.AddSingleton<ChildAccountSecurityMonitor>();
-				services.AddSingleton<TamperEnforcementRecoveryMonitor>();
-				services.AddSingleton<IBreakTimerService, BreakTimerService>();
-				services.AddSingleton<IFullTrustService, FullTrustService>();
-				services.AddSingleton<ISelfEnforcingGameService, SelfEnforcingGameService>();
-				// Scoped but resolved from the root provider through GetService, so in practice
-				// one instance lives for the life of the host.
-				services.AddScoped<IUsageSettingsService, UsageSettingsService>();
-
-				services.AddSingleton<IAppTimerService, AppTimerService>();
-				services.AddSingleton<IActiveWindowTrackingService, ActiveWindowTrackingService>();
-				services.AddTransient<INetworkInformationService, NetworkInformationService>();
-				// Password vault backing store, registered as a concrete type so
-				// the encrypted file token storage can consume it directly.
-				services.AddSingleton<PasswordVaultTokenStorage>();
-				// Registered by factory so the concrete token storage gets the local folder path
-				// and the vault storage passed in directly.
-				services.AddSingleton(sp => (ITokenStorageService)new AlriTra.Core.Services.EncryptedFileTokenStorage(
-					ApplicationData.Current.LocalFolder.Path,
-					sp.GetRequiredService<ILoggerService>(),
-					sp.GetRequiredService<PasswordVaultTokenStorage>()));
-				services.AddScoped(typeof(IDynamicTXTFileService<>), typeof(DynamicTXTFileService<>));
-				services.AddSingleton<IGamesService, GamesService>();
-				services.AddSingleton<ICustomGameService, CustomGameService>();
-				services.AddSingleton<IUntrackedGameService, UntrackedGameService>();
-				services.AddSingleton<IExcludedAppsService, ExcludedAppsService>();
-				services.AddSingleton<IStartupTaskService, StartupTaskService>();
-				services.AddSingleton<IInvitationBadgeService, AlriTra.Core.Services.InvitationBadgeService>();
-				services.AddSingleton<INotificationBadgeService, NotificationBadgeService>();
-				services.AddSingleton<IInstalledVersionProvider, InstalledVersionProvider>();
-				services.AddSingleton<IPowerStateMonitor, PowerStateMonitor>();
-				services.AddSingleton<IScheduledInterruptionRuntimeCache, ScheduledInterruptionRuntimeCache>();
-				services.AddSingleton<IScheduledInterruptionNotificationCoordinator, ScheduledInterruptionNotificationCoordinator>();
-				services.AddSingleton<IScheduledInterruptionEnforcementService, ScheduledInterruptionEnforcementService>();
-				services.AddSingleton<IBreakTimerTrackingService, BreakTimerTrackingService>();
-				services.AddSingleton<IScreenTimeTrackingService, ScreenTimeTrackingService>();
-				services.AddSingleton<IGameTimeTrackingService, GameTimeTrackingService>();
-				services.AddSingleton<TimeTrackingLimitsRefreshSubscriber>();
-				services.AddSingleton<ActiveFamilyTrackingRefreshSubscriber>();
-				// Resolved in OnLaunched so it is subscribed before
-				// authentication runs.
-				services.AddSingleton<ActiveFamilyDecisionSubscriber>();
-				// One instance, shared by the screen time and game time
-				// warning services.
-				services.AddSingleton<ITimeBankPauseToastNotifier>(provider =>
-					new TimeBankPauseToastNotifier(
-						provider.GetRequiredService<IAppNotificationService>(),
-						logger: provider.GetService<Microsoft.Extensions.Logging.ILogger<TimeBankPauseToastNotifier>>()));
-				// Resolved in OnLaunched so it is subscribed early.
-				services.AddSingleton<TimeBankPausedNotificationSubscriber>();
-				services.AddSingleton<OwningDayRuntimeService>();
-				services.AddSingleton<INotificationApiClient, NotificationApiClient>();
-				services.AddSingleton<IClientPresenceApiClient, ClientPresenceApiClient>();
-				services.AddSingleton<IChildTimeBankOfferCoordinator, ChildTimeBankOfferCoordinator>();
-				// TimeProvider.System is registered as an instance, so every consumer shares the
-				// same system clock object.
-				services.AddSingleton(TimeProvider.System);
-
-				services.AddSingleton<IUiDispatcher, MainWindowUiDispatcher>();
-				// One ApprovalCommitQueue instance is exposed both as IApprovalCommitQueue and as
-				// a hosted service, so the queue that callers enqueue to is the same one the host
-				// runs.
-				services.AddSingleton<ApprovalCommitQueue>();
-				services.AddSingleton<IApprovalCommitQueue>(provider => provider.GetRequiredService<ApprovalCommitQueue>());
-				services.AddHostedService(provider => provider.GetRequiredService<ApprovalCommitQueue>());
-				services.AddSingleton<IQuestDataLoader, QuestDataLoader>();
-				services.AddSingleton<IQuestInboxCounter, QuestInboxCounter>();
-				// Optional dependencies use GetService and may be null; required ones use
-				// GetRequiredService and fail resolution if they are missing.
-				services.AddSingleton<IScreenTimeWarningsService>(provider =>
-					new AlriTra.Services.Warnings.ScreenTimeWarningsService(
-						provider.GetRequiredService<IUsageSettingsService>(),
-						provider.GetRequiredService<IApplicationService>(),
-						provider.GetRequiredService<IAppNotificationService>(),
-						provider.GetRequiredService<IFullscreenNotificationService>(),
-						provider.GetRequiredService<ICurrentUserService>(),
-						provider.GetRequiredService<ITimeRangeChecker>(),
-						provider.GetRequiredService<IScheduledInterruptionNotificationCoordinator>(),
-						provider.GetService<INotificationApiClient>(), // optional
-						provider.GetService<IActiveWindowTrackingService>(), // optional
-						provider.GetRequiredService<IChildTimeBankOfferCoordinator>(),
-						provider.GetRequiredService<IRequestMoreTimeService>(),
-						provider.GetService<ISelfEnforcingGameService>(),
-						provider.GetService<ITimeBankPauseToastNotifier>()));
-				services.AddSingleton<IGameTimeWarningsService>(provider =>
-					new AlriTra.Services.Warnings.GameTimeWarningsService(
-						provider.GetRequiredService<IUsageSettingsService>(),
-						provider.GetRequiredService<IApplicationService>(),
-						provider.GetRequiredService<IAppNotificationService>(),
-						provider.GetRequiredService<IFullscreenNotificationService>(),
-						provider.GetRequiredService<ICurrentUserService>(),
-						provider.GetRequiredService<ITimeRangeChecker>(),
-						provider.GetRequiredService<IScheduledInterruptionNotificationCoordinator>(),
-						provider.GetService<INotificationApiClient>(), // optional
-						provider.GetService<IActiveWindowTrackingService>(), // optional
-						provider.GetRequiredService<IChildTimeBankOfferCoordinator>(),
-						provider.GetRequiredService<IRequestMoreTimeService>(),
-						provider.GetService<ISelfEnforcingGameService>(),
-						provider.GetService<ITimeBankPauseToastNotifier>()));
-
-				services.AddSingleton<IGameRepository, GameRepository>();
-
-				services.AddCoreServices();
-
-				services.AddHostedService<GameCatalogSyncHostedService>();
-				services.AddHostedService<ClientHeartbeatHostedService>();
-				services.AddSingleton<IIdleDetector, IdleDetector>();
-				services.AddHostedService<CurrentActivityReporter>();
-				services.AddHostedService<AppUsageReporter>();
-				services.AddApplicationInsights();
-
-				// Views and ViewModels
-				services.AddTransient<WelcomeViewModel>();
-				services.AddTransient<WelcomePage>();
-				services.AddTransient<RegistrationViewModel>();
-				services.AddTransient<RegistrationPage>();
-				services.AddTransient<LoginViewModel>();
-				services.AddTransient<LoginPage>();
-				services.AddTransient<ActiveWindowViewModel>();
-				services.AddTransient<AppUsageDetailViewModel>();
-				services.AddTransient<AppTrackingViewModel>();
-				services.AddTransient<SettingsViewModel>();
-				services.AddTransient<SettingsPage>();
-				services.AddTransient<WatchProcessesPage>();
-				services.AddTransient<FamilyManagementViewModel>();
-				services.AddTransient<FamilyManagementPage>();
-				services.AddTransient<UsageSettingsDetailViewModel>();
-				services.AddTransient<UsageSettingsDetailPage>();
-				services.AddTransient<SchedulePresetsViewModel>();
-				services.AddTransient<SchedulePresetsPage>();
-				services.AddTransient<SchedulePresetEditorViewModel>();
-				services.AddTransient<SchedulePresetEditorPage>();
-				services.AddTransient<ProgressViewModel>();
-				services.AddTransient<ProgressPage>();
-				services.AddTransient<ChildOverviewViewModel>();
-				services.AddTransient<ChildOverviewPage>();
-				services.AddTransient<ShellPage>();
-				services.AddTransient<ShellViewModel>();
-				services.AddTransient<UsagePage>();
-				services.AddTransient<UsageViewModel>();
-				services.AddTransient<OverviewPage>();
-				services.AddTransient<OverviewViewModel>();
-				services.AddTransient<ChildSummaryPage>();
-				services.AddTransient<ChildSummaryViewModel>();
-				services.AddTransient<ChildSchedulePage>();
-				services.AddTransient<ChildScheduleViewModel>();
-				services.AddTransient<ChildControlsPage>();
-				services.AddTransient<ChildControlsViewModel>();
-				services.AddTransient<ParentQuestsPage>();
-				services.AddTransient<ParentQuestsViewModel>();
-				services.AddTransient<ChildQuestBoardPage>();
-				services.AddTransient<ChildQuestBoardViewModel>();
-				services.AddTransient<ChildRewardsPage>();
-				services.AddTransient<ChildRewardsViewModel>();
-				services.AddTransient<QuestComposerPage>();
-				services.AddTransient<QuestComposerViewModel>();
-				services.AddTransient<ChildQuestProgressPage>();
-				services.AddTransient<ChildQuestProgressViewModel>();
-				services.AddTransient<ChartSeriesBaseModel>();
-				services.AddTransient<ExitViewModel>();
-				services.AddTransient<LogoutViewModel>();
-				services.AddTransient<ActivityLogViewModel>();
-				services.AddTransient<ActivityLogPage>();
-				services.AddTransient<WeeklyUsageViewModel>();
-				services.AddTransient<WeeklyUsagePage>();
-				services.AddTransient<ForgotPasswordViewModel>();
-				services.AddTransient<ForgotPasswordPage>();
-				services.AddTransient<NotificationCenterViewModel>();
-				services.AddTransient<NotificationCenterPage>();
-				services.AddTransient<RequestMoreTimeViewModel>();
-				services.AddTransient<RequestMoreTimePage>();
-				services.AddTransient<OnboardingViewModel>();
-				services.AddTransient<OnboardingPage>();
-				services.AddTransient<ProfileSettingsViewModel>();
-				services.AddTransient<ProfileSettingsPage>();
-				services.AddTransient<EditMemberProfileViewModel>();
-				services.AddTransient<EditMemberProfilePage>();
-				services.AddTransient<MyFamiliesViewModel>();
-				services.AddTransient<MyFamiliesPage>();
-				services.AddTransient<ChildSwitchViewModel>();
-				services.AddTransient<ChildSwitchPage>();
-
-				// Configuration
-				services.Configure<LocalSettingsOptions>(context.Configuration.GetSection(nameof(LocalSettingsOptions)));
-			}).
-			Build();
+			.ConfigureServices(ConfigureServices)
+			.Build();
 
 		// Notification setup failures are swallowed so that the app still starts without
 		// notifications.
@@ -333,6 +118,229 @@ public partial class App : Application, IDisposable
 		catch (Exception) { }
 
 		UnhandledException += App_UnhandledException;
+	}
+
+	/// <summary>
+	/// The app's registrations, kept apart from the constructor so that they can be checked without
+	/// a window.
+	/// </summary>
+	internal static void ConfigureServices(HostBuilderContext context, IServiceCollection services)
+	{
+		// Default Activation Handler
+		services.AddTransient<ActivationHandler<LaunchActivatedEventArgs>, DefaultActivationHandler>();
+
+		// Other Activation Handlers
+		services.AddTransient<IActivationHandler, AppNotificationActivationHandler>();
+
+		// Services
+		services.AddSingleton<IAppNotificationService, AppNotificationService>();
+		services.AddSingleton<ILocalSettingsService, LocalSettingsService>();
+		services.AddSingleton<IThemeSelectorService, ThemeSelectorService>();
+		services.AddSingleton<INavigationViewService, NavigationViewService>();
+		services.AddSingleton<IDateTimeProvider, TrustedDateTimeProvider>();
+		services.AddSingleton<IFullscreenNotificationService, FullscreenNotificationService>();
+		services.AddSingleton<IAuthService, AuthService>();
+
+		services.AddSingleton<IActivationService, ActivationService>();
+		services.AddSingleton<IPageService, PageService>();
+		services.AddSingleton<INavigationService, NavigationService>();
+		services.AddSingleton<IEventAggregatorService, EventAggregatorService>();
+		services.AddSingleton<IUserInfoStorageService, UserInfoStorageService>();
+		services.AddSingleton<IUsageStorageService, UsageStorageService>();
+		services.AddSingleton<IUsageSyncService, UsageSyncService>();
+
+		services.AddSingleton<IApplicationService, ApplicationService>();
+		services.AddSingleton<IGameKillSweepService, GameKillSweepService>();
+		services.AddSingleton<IEnforcementComplianceService, EnforcementComplianceService>();
+		services.AddSingleton<IEnforcementSettingsSyncService, EnforcementSettingsSyncService>();
+		services.AddSingleton<TrustedClockTamperMonitor>();
+		services.AddSingleton<IWindowsAccountSecurity, WindowsAccountSecurity>();
+		services.AddSingleton<ChildAccountSecurityMonitor>();
+		services.AddSingleton<TamperEnforcementRecoveryMonitor>();
+		services.AddSingleton<IBreakTimerService, BreakTimerService>();
+		services.AddSingleton<IFullTrustService, FullTrustService>();
+		services.AddSingleton<ISelfEnforcingGameService, SelfEnforcingGameService>();
+		// Scoped but resolved from the root provider through GetService, so in practice
+		// one instance lives for the life of the host.
+		services.AddScoped<IUsageSettingsService, UsageSettingsService>();
+
+		services.AddSingleton<IAppTimerService, AppTimerService>();
+		services.AddSingleton<IActiveWindowTrackingService, ActiveWindowTrackingService>();
+		services.AddTransient<INetworkInformationService, NetworkInformationService>();
+		// Password vault backing store, registered as a concrete type so
+		// the encrypted file token storage can consume it directly.
+		services.AddSingleton<PasswordVaultTokenStorage>();
+		// Registered by factory so the concrete token storage gets the local folder path
+		// and the vault storage passed in directly.
+		services.AddSingleton(sp => (ITokenStorageService)new AlriTra.Core.Services.EncryptedFileTokenStorage(
+			ApplicationData.Current.LocalFolder.Path,
+			sp.GetRequiredService<ILoggerService>(),
+			sp.GetRequiredService<PasswordVaultTokenStorage>()));
+		services.AddScoped(typeof(IDynamicTXTFileService<>), typeof(DynamicTXTFileService<>));
+		services.AddSingleton<IGamesService, GamesService>();
+		services.AddSingleton<ICustomGameService, CustomGameService>();
+		services.AddSingleton<IUntrackedGameService, UntrackedGameService>();
+		services.AddSingleton<IExcludedAppsService, ExcludedAppsService>();
+		services.AddSingleton<IStartupTaskService, StartupTaskService>();
+		services.AddSingleton<IInvitationBadgeService, AlriTra.Core.Services.InvitationBadgeService>();
+		services.AddSingleton<INotificationBadgeService, NotificationBadgeService>();
+		services.AddSingleton<IInstalledVersionProvider, InstalledVersionProvider>();
+		services.AddSingleton<IPowerStateMonitor, PowerStateMonitor>();
+		services.AddSingleton<IScheduledInterruptionRuntimeCache, ScheduledInterruptionRuntimeCache>();
+		services.AddSingleton<IScheduledInterruptionNotificationCoordinator, ScheduledInterruptionNotificationCoordinator>();
+		services.AddSingleton<IScheduledInterruptionEnforcementService, ScheduledInterruptionEnforcementService>();
+		services.AddSingleton<IBreakTimerTrackingService, BreakTimerTrackingService>();
+		services.AddSingleton<IScreenTimeTrackingService, ScreenTimeTrackingService>();
+		services.AddSingleton<IGameTimeTrackingService, GameTimeTrackingService>();
+		services.AddSingleton<TimeTrackingLimitsRefreshSubscriber>();
+		services.AddSingleton<ActiveFamilyTrackingRefreshSubscriber>();
+		// Resolved in OnLaunched so it is subscribed before
+		// authentication runs.
+		services.AddSingleton<ActiveFamilyDecisionSubscriber>();
+		// One instance, shared by the screen time and game time
+		// warning services.
+		services.AddSingleton<ITimeBankPauseToastNotifier>(provider =>
+			new TimeBankPauseToastNotifier(
+				provider.GetRequiredService<IAppNotificationService>(),
+				logger: provider.GetService<Microsoft.Extensions.Logging.ILogger<TimeBankPauseToastNotifier>>()));
+		// Resolved in OnLaunched so it is subscribed early.
+		services.AddSingleton<TimeBankPausedNotificationSubscriber>();
+		services.AddSingleton<OwningDayRuntimeService>();
+		services.AddSingleton<INotificationApiClient, NotificationApiClient>();
+		services.AddSingleton<IClientPresenceApiClient, ClientPresenceApiClient>();
+		services.AddSingleton<IChildTimeBankOfferCoordinator, ChildTimeBankOfferCoordinator>();
+		// TimeProvider.System is registered as an instance, so every consumer shares the
+		// same system clock object.
+		services.AddSingleton(TimeProvider.System);
+
+		services.AddSingleton<IUiDispatcher, MainWindowUiDispatcher>();
+		// One ApprovalCommitQueue instance is exposed both as IApprovalCommitQueue and as
+		// a hosted service, so the queue that callers enqueue to is the same one the host
+		// runs.
+		services.AddSingleton<ApprovalCommitQueue>();
+		services.AddSingleton<IApprovalCommitQueue>(provider => provider.GetRequiredService<ApprovalCommitQueue>());
+		services.AddHostedService(provider => provider.GetRequiredService<ApprovalCommitQueue>());
+		services.AddSingleton<IQuestDataLoader, QuestDataLoader>();
+		services.AddSingleton<IQuestInboxCounter, QuestInboxCounter>();
+		// Optional dependencies use GetService and may be null; required ones use
+		// GetRequiredService and fail resolution if they are missing.
+		services.AddSingleton<IScreenTimeWarningsService>(provider =>
+			new AlriTra.Services.Warnings.ScreenTimeWarningsService(
+				provider.GetRequiredService<IUsageSettingsService>(),
+				provider.GetRequiredService<IApplicationService>(),
+				provider.GetRequiredService<IAppNotificationService>(),
+				provider.GetRequiredService<IFullscreenNotificationService>(),
+				provider.GetRequiredService<ICurrentUserService>(),
+				provider.GetRequiredService<ITimeRangeChecker>(),
+				provider.GetRequiredService<IScheduledInterruptionNotificationCoordinator>(),
+				provider.GetService<INotificationApiClient>(), // optional
+				provider.GetService<IActiveWindowTrackingService>(), // optional
+				provider.GetRequiredService<IChildTimeBankOfferCoordinator>(),
+				provider.GetRequiredService<IRequestMoreTimeService>(),
+				provider.GetService<ISelfEnforcingGameService>(),
+				provider.GetService<ITimeBankPauseToastNotifier>()));
+		services.AddSingleton<IGameTimeWarningsService>(provider =>
+			new AlriTra.Services.Warnings.GameTimeWarningsService(
+				provider.GetRequiredService<IUsageSettingsService>(),
+				provider.GetRequiredService<IApplicationService>(),
+				provider.GetRequiredService<IAppNotificationService>(),
+				provider.GetRequiredService<IFullscreenNotificationService>(),
+				provider.GetRequiredService<ICurrentUserService>(),
+				provider.GetRequiredService<ITimeRangeChecker>(),
+				provider.GetRequiredService<IScheduledInterruptionNotificationCoordinator>(),
+				provider.GetService<INotificationApiClient>(), // optional
+				provider.GetService<IActiveWindowTrackingService>(), // optional
+				provider.GetRequiredService<IChildTimeBankOfferCoordinator>(),
+				provider.GetRequiredService<IRequestMoreTimeService>(),
+				provider.GetService<ISelfEnforcingGameService>(),
+				provider.GetService<ITimeBankPauseToastNotifier>()));
+
+		services.AddSingleton<IGameRepository, GameRepository>();
+
+		services.AddCoreServices();
+
+		services.AddHostedService<GameCatalogSyncHostedService>();
+		services.AddHostedService<ClientHeartbeatHostedService>();
+		services.AddSingleton<IIdleDetector, IdleDetector>();
+		services.AddHostedService<CurrentActivityReporter>();
+		services.AddHostedService<AppUsageReporter>();
+		services.AddApplicationInsights();
+
+		// Views and ViewModels
+		services.AddTransient<WelcomeViewModel>();
+		services.AddTransient<WelcomePage>();
+		services.AddTransient<RegistrationViewModel>();
+		services.AddTransient<RegistrationPage>();
+		services.AddTransient<LoginViewModel>();
+		services.AddTransient<LoginPage>();
+		services.AddTransient<ActiveWindowViewModel>();
+		services.AddTransient<AppUsageDetailViewModel>();
+		services.AddTransient<AppTrackingViewModel>();
+		services.AddTransient<SettingsViewModel>();
+		services.AddTransient<SettingsPage>();
+		services.AddTransient<WatchProcessesPage>();
+		services.AddTransient<FamilyManagementViewModel>();
+		services.AddTransient<FamilyManagementPage>();
+		services.AddTransient<UsageSettingsDetailViewModel>();
+		services.AddTransient<UsageSettingsDetailPage>();
+		services.AddTransient<SchedulePresetsViewModel>();
+		services.AddTransient<SchedulePresetsPage>();
+		services.AddTransient<SchedulePresetEditorViewModel>();
+		services.AddTransient<SchedulePresetEditorPage>();
+		services.AddTransient<ProgressViewModel>();
+		services.AddTransient<ProgressPage>();
+		services.AddTransient<ChildOverviewViewModel>();
+		services.AddTransient<ChildOverviewPage>();
+		services.AddTransient<ShellPage>();
+		services.AddTransient<ShellViewModel>();
+		services.AddTransient<UsagePage>();
+		services.AddTransient<UsageViewModel>();
+		services.AddTransient<OverviewPage>();
+		services.AddTransient<OverviewViewModel>();
+		services.AddTransient<ChildSummaryPage>();
+		services.AddTransient<ChildSummaryViewModel>();
+		services.AddTransient<ChildSchedulePage>();
+		services.AddTransient<ChildScheduleViewModel>();
+		services.AddTransient<ChildControlsPage>();
+		services.AddTransient<ChildControlsViewModel>();
+		services.AddTransient<ParentQuestsPage>();
+		services.AddTransient<ParentQuestsViewModel>();
+		services.AddTransient<ChildQuestBoardPage>();
+		services.AddTransient<ChildQuestBoardViewModel>();
+		services.AddTransient<ChildRewardsPage>();
+		services.AddTransient<ChildRewardsViewModel>();
+		services.AddTransient<QuestComposerPage>();
+		services.AddTransient<QuestComposerViewModel>();
+		services.AddTransient<ChildQuestProgressPage>();
+		services.AddTransient<ChildQuestProgressViewModel>();
+		services.AddTransient<ChartSeriesBaseModel>();
+		services.AddTransient<ExitViewModel>();
+		services.AddTransient<ExitPage>();
+		services.AddTransient<LogoutViewModel>();
+		services.AddTransient<LogoutPage>();
+		services.AddTransient<ActivityLogViewModel>();
+		services.AddTransient<ActivityLogPage>();
+		services.AddTransient<WeeklyUsageViewModel>();
+		services.AddTransient<WeeklyUsagePage>();
+		services.AddTransient<ForgotPasswordViewModel>();
+		services.AddTransient<ForgotPasswordPage>();
+		services.AddTransient<NotificationCenterViewModel>();
+		services.AddTransient<NotificationCenterPage>();
+		services.AddTransient<RequestMoreTimeViewModel>();
+		services.AddTransient<RequestMoreTimePage>();
+		services.AddTransient<OnboardingViewModel>();
+		services.AddTransient<OnboardingPage>();
+		services.AddTransient<ProfileSettingsViewModel>();
+		services.AddTransient<ProfileSettingsPage>();
+		services.AddTransient<EditMemberProfileViewModel>();
+		services.AddTransient<EditMemberProfilePage>();
+		services.AddTransient<MyFamiliesViewModel>();
+		services.AddTransient<MyFamiliesPage>();
+		services.AddTransient<ChildSwitchViewModel>();
+		services.AddTransient<ChildSwitchPage>();
+
+		// Configuration
+		services.Configure<LocalSettingsOptions>(context.Configuration.GetSection(nameof(LocalSettingsOptions)));
 	}
 
 	private void App_UnhandledException(object sender, Microsoft.UI.Xaml.UnhandledExceptionEventArgs e)
