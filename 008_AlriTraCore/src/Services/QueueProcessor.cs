@@ -177,7 +177,7 @@ public class QueueProcessor : IQueueProcessor
             return true;
         }
 
-        if (response.IsLocalAuthFallback || IsTransientStatus(statusCode))
+        if (response.IsLocalAuthFallback || RetryPolicy.IsTransientStatus(statusCode))
         {
             LogReplay("QueueProcessor_EntryDeferred", entry, statusCode);
             return false;
@@ -209,15 +209,6 @@ public class QueueProcessor : IQueueProcessor
 
     private static bool IsKnownMethod(string httpMethod)
         => httpMethod?.ToUpperInvariant() is "POST" or "PUT" or "PATCH" or "DELETE";
-
-    private static bool IsTransientStatus(HttpStatusCode statusCode)
-        => statusCode is
-            HttpStatusCode.RequestTimeout or
-            HttpStatusCode.TooManyRequests or
-            HttpStatusCode.InternalServerError or
-            HttpStatusCode.BadGateway or
-            HttpStatusCode.ServiceUnavailable or
-            HttpStatusCode.GatewayTimeout;
 
     private void LogReplay(string eventName, OfflineQueueEntry entry, HttpStatusCode? statusCode)
     {

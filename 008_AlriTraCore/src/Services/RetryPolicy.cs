@@ -115,7 +115,7 @@ public class RetryPolicy : IRetryPolicy
                && IsTransientStatus(response.StatusCode);
     }
 
-    private static bool IsTransientStatus(HttpStatusCode statusCode)
+    internal static bool IsTransientStatus(HttpStatusCode statusCode)
         => statusCode is
             HttpStatusCode.RequestTimeout or
             HttpStatusCode.TooManyRequests or
