@@ -41,7 +41,7 @@ public partial class LogoutViewModel : ObservableObject, INavigationAware
         {
             if (_selected == value) return;
             _selected = value;
-            OnPropertyChanged(nameof(_selected));
+            OnPropertyChanged(nameof(Selected));
 
             // IsSelected is true only when a parent is set and the list is not empty.
             bool isSelected = Parents.Any() && _selected != null;
