@@ -60,15 +60,16 @@ public class TrayJobTests
     [Fact]
     public void MainAppIsRelaunchedOnlyOnceItsProcessIsGone()
     {
-        // A copy of sleep stands in for the main app under its configured process name.
-        var name = ConfigurationManager.FullTrustProcesses.AlriTra;
+        // A copy of sleep stands in for the main app, under a name of its own so that no other
+        // process (another test's) shares it.
+        var name = "at" + Guid.NewGuid().ToString("N")[..8];
         var folder = Directory.CreateTempSubdirectory("alritra-t2-").FullName;
         var exe = Path.Combine(folder, name);
         File.Copy("/bin/sleep", exe);
         var service = new ProcessService();
+        using var app = Process.Start(exe, "30");
         try
         {
-            using var app = Process.Start(exe, "30");
             Assert.Equal(app.Id, service.GetCurrentProcess(name)?.Id);
 
             app.Kill();
@@ -77,6 +78,11 @@ public class TrayJobTests
         }
         finally
         {
+            if (!app.HasExited)
+            {
+                app.Kill();
+            }
+
             Directory.Delete(folder, recursive: true);
         }
     }
