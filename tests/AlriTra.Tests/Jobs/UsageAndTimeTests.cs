@@ -1,6 +1,8 @@
 using System.Text.Json.Nodes;
 using AlriTra.Core.Contracts.Services;
+using AlriTra.Core.Contracts.Services.V2;
 using AlriTra.Core.Contracts.Session;
+using AlriTra.Core.Services.DTO.V2.Settings;
 using AlriTra.Tray.Services.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
@@ -59,5 +61,22 @@ public class UsageAndTimeTests(BackendFixture backend)
         Assert.Contains("\"requestedMinutes\":15", await backend.StoredAsync(provider, root));
         Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, root + "/r1/approve"));
         Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, root + "/r2/deny"));
+    }
+
+    [Fact]
+    public async Task ApprovedGameExtensionIsAddedOnceThoughTheLimitsAreCached()
+    {
+        using var provider = await backend.SignInAsync("ext@example.com");
+        var familyId = Guid.NewGuid().ToString();
+        await backend.StoreAsync(provider, "User/me", """{"id":"kid-ext","userName":"Kid"}""");
+        await backend.StoreAsync(provider, "v2/family", $$"""{"id":"{{familyId}}","members":[{"id":"{{Guid.NewGuid()}}","userId":"kid-ext","role":"Child"}]}""");
+        await provider.GetRequiredService<ICurrentUserService>().SetCurrentUser();
+        var everyDay = Enum.GetNames<DayOfWeek>().Select(day => new UsageLimitByDayDTO { Day = day, Game = new() { TimeLimitMinutes = 60 } });
+        await provider.GetRequiredService<ISettingsServiceV2>().UpdateUsageLimitsAsync("kid-ext", familyId, new() { UsageLimitByDay = [.. everyDay] });
+        await backend.StoreAsync(provider, "v2/usage/statistics/daily/kid-ext", """{"approvedExtensionGameTimeMinutes":15}""");
+        var limits = provider.GetRequiredService<IUsageLimitsProvider>();
+
+        Assert.Equal(TimeSpan.FromMinutes(75), (await limits.GetTodaysGameLimitAsync())!.TimeLimit);
+        Assert.Equal(TimeSpan.FromMinutes(75), (await limits.GetTodaysGameLimitAsync())!.TimeLimit);
     }
 }
