@@ -2,7 +2,6 @@ using ApplicationInsights.Core.Interfaces;
 using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Models;
-using Microsoft.Extensions.Hosting;
 
 namespace AlriTra.Services;
 
@@ -10,7 +9,7 @@ namespace AlriTra.Services;
 /// Uploads the signed-in child's per-app totals for today on a fixed interval. A day whose last
 /// upload failed is kept and sent again before the current day once the date has moved on.
 /// </summary>
-public sealed class AppUsageReporter : BackgroundService
+public sealed class AppUsageReporter : PeriodicHostedService
 {
     /// <summary>
     /// Also the cadence at which the child's overview refreshes while it is open.
@@ -21,7 +20,6 @@ public sealed class AppUsageReporter : BackgroundService
     private readonly IActiveWindowTrackingService _activeWindowTrackingService;
     private readonly IAuthService _authService;
     private readonly ICurrentUserService _currentUserService;
-    private readonly ILoggerService _logger;
 
     private ShareableAppUsageSnapshot? _unsentSnapshot;
 
@@ -31,42 +29,17 @@ public sealed class AppUsageReporter : BackgroundService
         IAuthService authService,
         ICurrentUserService currentUserService,
         ILoggerService logger)
+        : base(ReportInterval, logger)
     {
         _clientPresenceApiClient = clientPresenceApiClient;
         _activeWindowTrackingService = activeWindowTrackingService;
         _authService = authService;
         _currentUserService = currentUserService;
-        _logger = logger;
     }
 
-    protected override async Task ExecuteAsync(CancellationToken stoppingToken)
-    {
-        using var timer = new PeriodicTimer(ReportInterval);
-        try
-        {
-            // ConfigureAwait(false) moves the loop off the UI thread the host was started on.
-            while (await timer.WaitForNextTickAsync(stoppingToken).ConfigureAwait(false))
-            {
-                if (!_authService.GetIsUserAuthenticated() || !_currentUserService.IsChild())
-                {
-                    continue;
-                }
+    protected override bool ShouldRun() => _authService.GetIsUserAuthenticated() && _currentUserService.IsChild();
 
-                try
-                {
-                    await ReportAsync(stoppingToken);
-                }
-                catch (Exception ex) when (!stoppingToken.IsCancellationRequested)
-                {
-                    _logger.LogException(ex);
-                }
-            }
-        }
-        catch (OperationCanceledException)
-        {
-            // The host is stopping.
-        }
-    }
+    protected override Task RunOnceAsync(CancellationToken cancellationToken) => ReportAsync(cancellationToken);
 
     private async Task ReportAsync(CancellationToken cancellationToken)
     {

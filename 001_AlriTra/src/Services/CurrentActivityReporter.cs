@@ -1,7 +1,6 @@
 using ApplicationInsights.Core.Interfaces;
 using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
-using Microsoft.Extensions.Hosting;
 
 namespace AlriTra.Services;
 
@@ -10,7 +9,7 @@ namespace AlriTra.Services;
 /// the app in front, or idle after a stretch without input, and the break in effect. When the app
 /// stops, the device is reported offline.
 /// </summary>
-public sealed class CurrentActivityReporter : BackgroundService
+public sealed class CurrentActivityReporter : PeriodicHostedService
 {
     private static readonly TimeSpan ReportInterval = TimeSpan.FromSeconds(30);
 
@@ -41,6 +40,7 @@ public sealed class CurrentActivityReporter : BackgroundService
         IAuthService authService,
         ICurrentUserService currentUserService,
         ILoggerService logger)
+        : base(ReportInterval, logger)
     {
         _clientPresenceApiClient = clientPresenceApiClient;
         _idleDetector = idleDetector;
@@ -53,34 +53,17 @@ public sealed class CurrentActivityReporter : BackgroundService
         _logger = logger;
     }
 
+    protected override bool ShouldRun() => IsSignedInChild();
+
+    protected override async Task RunOnceAsync(CancellationToken cancellationToken)
+    {
+        await ReportAsync(cancellationToken);
+        _hasReported = true;
+    }
+
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)
     {
-        using var timer = new PeriodicTimer(ReportInterval);
-        try
-        {
-            // ConfigureAwait(false) moves the loop off the UI thread the host was started on.
-            while (await timer.WaitForNextTickAsync(stoppingToken).ConfigureAwait(false))
-            {
-                if (!IsSignedInChild())
-                {
-                    continue;
-                }
-
-                try
-                {
-                    await ReportAsync(stoppingToken);
-                    _hasReported = true;
-                }
-                catch (Exception ex) when (!stoppingToken.IsCancellationRequested)
-                {
-                    _logger.LogException(ex);
-                }
-            }
-        }
-        catch (OperationCanceledException)
-        {
-            // The host is stopping.
-        }
+        await base.ExecuteAsync(stoppingToken);
 
         if (_hasReported && IsSignedInChild())
         {
