@@ -194,7 +194,7 @@ public sealed class EnforcementStateMirrorStore
 
     public EnforcementState? ReadChildState() => ReadJsonFile<EnforcementState>(SharedStateFilePath);
 
-    private static T? ReadJsonFile<T>(string path) where T : class
+    internal static T? ReadJsonFile<T>(string path) where T : class
     {
         try
         {
@@ -263,7 +263,7 @@ public sealed class EnforcementStateMirrorStore
     }
 
     [SupportedOSPlatform("windows")]
-    private static void AddFullControlRule(FileSystemSecurity security, WellKnownSidType sidType)
+    internal static void AddFullControlRule(FileSystemSecurity security, WellKnownSidType sidType)
     {
         // Each call adds an Allow entry for one well-known SID, with inheritance flags left at
         // their defaults.

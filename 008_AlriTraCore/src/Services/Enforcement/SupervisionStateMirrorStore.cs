@@ -50,9 +50,9 @@ public sealed class SupervisionStateMirrorStore
 
     private string ServiceDeactivationMarkerPath => Path.Combine(_mirrorDirectory, ServiceDeactivationMarkerFileName);
 
-    public SupervisionState? ReadChildState() => ReadJsonFile<SupervisionState>(StateFilePath);
+    public SupervisionState? ReadChildState() => EnforcementStateMirrorStore.ReadJsonFile<SupervisionState>(StateFilePath);
 
-    public SupervisionState? GetMirroredState() => ReadJsonFile<SupervisionState>(MirrorFilePath);
+    public SupervisionState? GetMirroredState() => EnforcementStateMirrorStore.ReadJsonFile<SupervisionState>(MirrorFilePath);
 
     public void MirrorState(SupervisionState state)
     {
@@ -75,12 +75,12 @@ public sealed class SupervisionStateMirrorStore
     /// (paired with a request) to a service marker.
     /// </summary>
     public EnforcementDeactivationMarker? ReadDeactivationMarker() =>
-        ReadJsonFile<EnforcementDeactivationMarker>(DeactivationMarkerPath);
+        EnforcementStateMirrorStore.ReadJsonFile<EnforcementDeactivationMarker>(DeactivationMarkerPath);
 
     public void ClearDeactivationMarker() => TryDelete(DeactivationMarkerPath);
 
     public SupervisionDeactivationRequest? ReadDeactivationRequest() =>
-        ReadJsonFile<SupervisionDeactivationRequest>(DeactivationRequestPath);
+        EnforcementStateMirrorStore.ReadJsonFile<SupervisionDeactivationRequest>(DeactivationRequestPath);
 
     public void ClearDeactivationRequest() => TryDelete(DeactivationRequestPath);
 
@@ -103,27 +103,12 @@ public sealed class SupervisionStateMirrorStore
     }
 
     public EnforcementDeactivationMarker? ReadServiceDeactivationMarker() =>
-        ReadJsonFile<EnforcementDeactivationMarker>(ServiceDeactivationMarkerPath);
+        EnforcementStateMirrorStore.ReadJsonFile<EnforcementDeactivationMarker>(ServiceDeactivationMarkerPath);
 
     public void ClearServiceDeactivationMarker() => TryDelete(ServiceDeactivationMarkerPath);
 
-    private static T? ReadJsonFile<T>(string path) where T : class
-    {
-        try
-        {
-            if (!File.Exists(path))
-                return null;
-
-            // Malformed JSON is reported as null, the same as a missing file.
-            return JsonSerializer.Deserialize<T>(File.ReadAllText(path), JsonOptions);
-        }
-        catch
-        {
-            return null;
-        }
-    }
-
-    private static void TryDelete(string path)
+    /// <summary>Shared with SupervisionStateStore.</summary>
+    internal static void TryDelete(string path)
     {
         try
         {
@@ -150,23 +135,14 @@ public sealed class SupervisionStateMirrorStore
         // and on the file.
         var directorySecurity = new DirectorySecurity();
         directorySecurity.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
-        AddFullControlRule(directorySecurity, WellKnownSidType.LocalSystemSid);
-        AddFullControlRule(directorySecurity, WellKnownSidType.BuiltinAdministratorsSid);
+        EnforcementStateMirrorStore.AddFullControlRule(directorySecurity, WellKnownSidType.LocalSystemSid);
+        EnforcementStateMirrorStore.AddFullControlRule(directorySecurity, WellKnownSidType.BuiltinAdministratorsSid);
         new DirectoryInfo(mirrorDirectory).SetAccessControl(directorySecurity);
 
         var fileSecurity = new FileSecurity();
         fileSecurity.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
-        AddFullControlRule(fileSecurity, WellKnownSidType.LocalSystemSid);
-        AddFullControlRule(fileSecurity, WellKnownSidType.BuiltinAdministratorsSid);
+        EnforcementStateMirrorStore.AddFullControlRule(fileSecurity, WellKnownSidType.LocalSystemSid);
+        EnforcementStateMirrorStore.AddFullControlRule(fileSecurity, WellKnownSidType.BuiltinAdministratorsSid);
         new FileInfo(path).SetAccessControl(fileSecurity);
-    }
-
-    [SupportedOSPlatform("windows")]
-    private static void AddFullControlRule(FileSystemSecurity security, WellKnownSidType sidType)
-    {
-        security.AddAccessRule(new FileSystemAccessRule(
-            new SecurityIdentifier(sidType, null),
-            FileSystemRights.FullControl,
-            AccessControlType.Allow));
     }
 }

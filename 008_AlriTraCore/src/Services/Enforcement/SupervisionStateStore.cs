@@ -51,8 +51,8 @@ public sealed class SupervisionStateStore(string? stateDirectory = null, ILogger
         Directory.CreateDirectory(_stateDirectory);
         // A request and marker left by an earlier deactivation are cleared first, so they cannot
         // be paired against the new state.
-        TryDelete(DeactivationRequestPath);
-        TryDelete(DeactivationMarkerPath);
+        SupervisionStateMirrorStore.TryDelete(DeactivationRequestPath);
+        SupervisionStateMirrorStore.TryDelete(DeactivationMarkerPath);
 
         // This overwrites any existing state. Unlike Deactivate, write errors here propagate to
         // the caller.
@@ -89,21 +89,6 @@ public sealed class SupervisionStateStore(string? stateDirectory = null, ILogger
         catch (Exception exception)
         {
             _logger?.LogInformation("Failed to deactivate supervision state: {0}", exception.Message);
-        }
-    }
-
-    private static void TryDelete(string path)
-    {
-        try
-        {
-            if (File.Exists(path))
-            {
-                File.Delete(path);
-            }
-        }
-        catch
-        {
-            // Non-fatal.
         }
     }
 }
