@@ -64,6 +64,12 @@ public class AuthService : IAuthService
         {
             token = await _b2cService.Authenticate(username, password);
         }
+        catch (HttpRequestException ex)
+        {
+            // A refused sign-in carries the service's error text, which the caller reads to pick
+            // out an unconfirmed account.
+            throw new UserRegistrationException(ex.Message, ex);
+        }
         catch (Exception ex)
         {
             throw new UserAuthenticationException("Sign-in failed for " + username, ex);

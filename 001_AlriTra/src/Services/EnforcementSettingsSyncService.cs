@@ -1,3 +1,4 @@
+using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Contracts.Services.V2;
 using AlriTra.Core.Models.Usage;
@@ -6,7 +7,8 @@ using ApplicationInsights.Core.Interfaces;
 namespace AlriTra.Services;
 
 /// <summary>
-/// Writes the warning settings to the Enforcement value of the child's usage limits on the server
+/// Carries the warning settings into the signed-in member's keys that the warnings services read,
+/// and writes them to the Enforcement value of the child's usage limits on the server
 /// ("ForceShutdown", "Warning", or "Info" for no warnings), only when they differ from what was
 /// last synced and from what the server holds.
 /// </summary>
@@ -14,6 +16,7 @@ public class EnforcementSettingsSyncService : IEnforcementSettingsSyncService
 {
     private readonly ISettingsServiceV2 _settingsServiceV2;
     private readonly ICurrentUserService _currentUserService;
+    private readonly IUsageSettingsService _usageSettingsService;
     private readonly ILoggerService _logger;
     private readonly object _sync = new();
     /// <summary>
@@ -25,10 +28,12 @@ public class EnforcementSettingsSyncService : IEnforcementSettingsSyncService
     public EnforcementSettingsSyncService(
         ISettingsServiceV2 settingsServiceV2,
         ICurrentUserService currentUserService,
+        IUsageSettingsService usageSettingsService,
         ILoggerService logger)
     {
         _settingsServiceV2 = settingsServiceV2;
         _currentUserService = currentUserService;
+        _usageSettingsService = usageSettingsService;
         _logger = logger;
     }
 
@@ -38,6 +43,14 @@ public class EnforcementSettingsSyncService : IEnforcementSettingsSyncService
         if (warnings is null)
         {
             return;
+        }
+
+        var familyUserId = _currentUserService.GetFamilyUserId();
+        if (!string.IsNullOrEmpty(familyUserId))
+        {
+            _usageSettingsService.SetSettingsBool(familyUserId + "ForceShutdown", warnings.ForceShutdown);
+            _usageSettingsService.SetSettingsInt(familyUserId + "WarningLeadTime", warnings.LeadTime);
+            _usageSettingsService.SetSettingsBool(familyUserId + "IsWarningEnabled", warnings.IsEnabled);
         }
 
         var settings = new UsageWarnings(warnings.IsEnabled, warnings.LeadTime, warnings.ForceShutdown);

@@ -1808,10 +1808,10 @@ public partial class ChildOverviewViewModel : ObservableObject, INavigationAware
                 Reason = RequestReason,
                 RequestedScope = scope
             });
+            ResetRequestMoreTimeForm();
             RequestSuccessMessage = response.Status == "AutoApproved"
                 ? $"Auto-approved — {response.ApprovedMinutes} minutes of extra {scopeLabel} granted."
                 : "Request submitted — your parents will review it.";
-            ResetRequestMoreTimeForm();
             await RefreshPendingApprovalStateAsync();
         }
         catch (RequestException ex) when (ex.HttpStatusCode == HttpStatusCode.Conflict)

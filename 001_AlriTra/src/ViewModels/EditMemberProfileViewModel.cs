@@ -81,7 +81,7 @@ public partial class EditMemberProfileViewModel : ObservableRecipient, INavigati
     [ObservableProperty]
     private string _editEmail = string.Empty;
 
-    public IReadOnlyList<FamilyRole> AvailableRoles { get; } = new[] { FamilyRole.Admin, FamilyRole.Member };
+    public IReadOnlyList<FamilyRole> AvailableRoles { get; } = new[] { FamilyRole.Parent, FamilyRole.Child };
 
     [ObservableProperty]
     private string _errorMessage = string.Empty;
@@ -126,17 +126,17 @@ public partial class EditMemberProfileViewModel : ObservableRecipient, INavigati
         Initials = ProfileSettingsViewModel.ComputeInitials(UserName);
         EditName = UserName;
         EditEmail = Email;
-        // Only plain members can have their email changed; for admins and owners the email field
+        // Only children can have their email changed; for parents and family admins the email field
         // is read-only and never sent.
-        CanEditEmail = member.Role == FamilyRole.Member;
+        CanEditEmail = member.Role == FamilyRole.Child;
         ProfilePictureUrl = member.ProfilePictureUrl ?? string.Empty;
         _originalRole = member.Role;
-        // An Owner is shown as Admin because AvailableRoles has no Owner entry. CanEditRole is
-        // false for owners, so this shown value is never sent.
-        SelectedRole = member.Role == FamilyRole.Owner ? FamilyRole.Admin : member.Role;
-        // Nobody may change an owner's role or their own role. The member being edited is compared
+        // A FamilyAdmin is shown as Parent because AvailableRoles has no FamilyAdmin entry.
+        // CanEditRole is false for family admins, so this shown value is never sent.
+        SelectedRole = member.Role == FamilyRole.FamilyAdmin ? FamilyRole.Parent : member.Role;
+        // Nobody may change a family admin's role or their own role. The member being edited is compared
         // with the signed-in user id.
-        CanEditRole = member.Role != FamilyRole.Owner && member.UserId != _currentUserService.GetUserId();
+        CanEditRole = member.Role != FamilyRole.FamilyAdmin && member.UserId != _currentUserService.GetUserId();
         SelectedImageBytes = null;
         SelectedImageSource = null;
         _selectedImageFileName = DefaultProfilePictureFileName;

@@ -204,8 +204,9 @@ public partial class LogoutViewModel : ObservableObject, INavigationAware
             {
                 UpdateText("Signed out, but we couldn't reach the server to stop availability monitoring. " +
                            "You may get a \"AlriTra unavailable\" alert for this PC.");
-                return;
             }
+
+            return;
         }
 
         UpdateUIByHttpsStatusCode(result.StatusCode);

@@ -161,6 +161,15 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
         FamilyRailLeftMinutes = FamilyMemberCards.Sum(card => card.RailLeftMinutes);
         HasFamilyRail = FamilyRailGamingMinutes + FamilyRailOtherMinutes + FamilyRailLeftMinutes > 0;
         FamilyUsedText = ChildOverviewHeroFormatter.Compact(TimeSpan.FromMinutes(FamilyMemberCards.Sum(card => card.ScreenUsageMinutes)));
+        FamilyUsedCaption = $"Gaming {ChildOverviewHeroFormatter.LegendDuration(TimeSpan.FromMinutes(FamilyRailGamingMinutes))} · " +
+            $"Other screen {ChildOverviewHeroFormatter.LegendDuration(TimeSpan.FromMinutes(FamilyRailOtherMinutes))} · " +
+            $"Left {ChildOverviewHeroFormatter.LegendDuration(TimeSpan.FromMinutes(FamilyRailLeftMinutes))}";
+        FamilyChildrenText = FamilyMemberCards.Count switch
+        {
+            0 => "No children yet",
+            1 => "1 child",
+            var count => $"{count} children",
+        };
     }
 
     /// <summary>

@@ -125,7 +125,7 @@ public partial class UsageViewModel : ChartSeriesBaseModel, INavigationAware, ID
                     SelectedUsage.UpdateScreenUsageData(localScreenUsage);
 
                 if (SelectedUsage?.GameTime < localGameUsage)
-                    SelectedUsage.UpdateScreenUsageData(localScreenUsage);
+                    SelectedUsage.UpdateGameUsageData(localGameUsage);
             });
         }
     }

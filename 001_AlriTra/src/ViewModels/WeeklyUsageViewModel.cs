@@ -80,7 +80,7 @@ public partial class WeeklyUsageViewModel : ChartSeriesBaseModel
  var gameTimeData = mappedData.gameTime;
  var screenTimeData = mappedData.screenTime;
 
- SetUsage(labels, gameTimeData, screenTimeData);
+ SetUsage(labels, screenTimeData, gameTimeData);
  }
  else
  {
@@ -89,7 +89,7 @@ public partial class WeeklyUsageViewModel : ChartSeriesBaseModel
  var gameTimeData = gameUsage.gameTime;
  var screenTimeData = gameUsage.screenTime;
 
- SetUsage(labels, gameTimeData, screenTimeData);
+ SetUsage(labels, screenTimeData, gameTimeData);
  }
 
  // Raised again after the chart is set. The properties already notified when they were assigned

@@ -58,13 +58,15 @@ public class AuthServiceTests(BackendFixture backend)
         Assert.Equal(2, changes);
     }
 
+    /// <summary>A refused sign-in reaches the login page with the service's own text, which it reads for an unconfirmed account.</summary>
     [Fact]
     public async Task RejectedLoginThrowsAndSignsNobodyIn()
     {
         var (provider, auth) = Build();
         using var _ = provider;
 
-        await Assert.ThrowsAsync<UserAuthenticationException>(() => auth.Login("signin@example.com", ""));
+        var refused = await Assert.ThrowsAsync<UserRegistrationException>(() => auth.Login("signin@example.com", ""));
+        Assert.StartsWith("The Username or Password is Incorrect.", refused.Message);
 
         Assert.False(auth.GetIsUserAuthenticated());
         Assert.Null(provider.GetRequiredService<ITokenStorageService>().RetrieveTokens());

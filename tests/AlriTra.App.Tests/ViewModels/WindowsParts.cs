@@ -54,6 +54,30 @@ internal sealed class WindowsParts : INavigationService, ILocalSettingsService, 
         protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => throw new NotSupportedException(targetMethod?.Name);
     }
 
+    /// <summary>An app service whose calls are only recorded ("Name: arg, arg") and answer with defaults.</summary>
+    public static T Recorded<T>(List<string> calls) where T : class
+    {
+        var proxy = DispatchProxy.Create<T, RecordingProxy>();
+        ((RecordingProxy)(object)proxy).Calls = calls;
+        return proxy;
+    }
+
+    public class RecordingProxy : DispatchProxy
+    {
+        public List<string> Calls = [];
+
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args)
+        {
+            lock (Calls)
+            {
+                Calls.Add($"{targetMethod!.Name}: {string.Join(", ", args ?? [])}");
+            }
+
+            var type = targetMethod.ReturnType;
+            return type == typeof(Task) ? Task.CompletedTask : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+
     /// <summary>Waits for a view model's fire-and-forget load to settle.</summary>
     public static async Task UntilAsync(Func<bool> done)
     {

@@ -59,7 +59,7 @@ public class ScreenTimeWarningsService : BaseWarningsService, IScreenTimeWarning
     }
 
     /// <summary>
-    /// Only a parent's stored settings are read; for any other role the warning text is cleared and
+    /// Only a child's stored settings are read; for any other role the warning text is cleared and
     /// the current Data values are left unchanged.
     /// </summary>
     public override void FetchUsagesSettings()
@@ -74,7 +74,7 @@ public class ScreenTimeWarningsService : BaseWarningsService, IScreenTimeWarning
                 return;
             }
 
-            if (_currentUserService.GetFamilyRole().Equals(FamilyRole.Parent))
+            if (_currentUserService.GetFamilyRole().Equals(FamilyRole.Child))
             {
                 string userid = _currentUserService.GetFamilyUserId();
                 // Settings keys are prefixed with the user id, so an empty id would read keys

@@ -20,17 +20,8 @@ public enum FamilyRole
     [System.ComponentModel.Description("None")]
     None,
 
-    [System.ComponentModel.Description("Admin")]
-    Admin,
-
     [System.ComponentModel.Description("Adult")]
     Adult,
-
-    [System.ComponentModel.Description("Member")]
-    Member,
-
-    [System.ComponentModel.Description("Owner")]
-    Owner,
 
     [System.ComponentModel.Description("LimitedParent")]
     LimitedParent,
