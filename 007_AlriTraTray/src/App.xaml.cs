@@ -89,7 +89,7 @@ namespace AlriTra.Tray
             // Marks the session active at launch so the file exists before the first timer tick or
             // session event.
             fileService.WriteFile(true.ToString(), ConfigurationManager.SessionSettings.FileName);
-            // SetStartup currently has an empty body.
+            // Adds the tray and the app to the current user's Run key, at every start.
             startup.SetStartup();
         }
     }

@@ -42,6 +42,8 @@ namespace AlriTra.Tray.Services
         }
         public void SetStartup()
         {
+            AddTrayAppToStartup();
+            AddUWPAppToStartup();
         }
 
 
@@ -51,6 +53,8 @@ namespace AlriTra.Tray.Services
         }
         public void RemoveStartup()
         {
+            RemoveTrayAppFromStartup();
+            RemoveUWPAppFromStartup();
         }
 
         private void IsAlreadyRunning()

@@ -73,8 +73,7 @@ namespace AlriTra.Tray.Services
             autostartItem.Checked = _startUpService.IsStartupEnabled();
             autostartItem.Click += delegate
             {
-                // The check mark is toggled locally regardless of what RemoveStartup or SetStartup
-                // actually do.
+                // The check mark is toggled without reading the Run key back.
                 if (autostartItem.Checked)
                 {
                     _startUpService.RemoveStartup();
