@@ -1,11 +1,14 @@
-// Stand-in for the AlriTra backend (the REST API under HttpClientSettings:BaseAddress) and for the
-// B2C token endpoint. It is not the real server: it keeps, per request path, the JSON that the
-// client sent and hands it back on GET, and it makes tokens from what the client gave it.
+// Stand-in for the AlriTra backend (the REST API under HttpClientSettings:BaseAddress), for the
+// B2C token and password reset endpoints, and for the Azure AD app token and Microsoft Graph user
+// calls that registration makes. It is not the real server: it keeps, per request path, the JSON
+// that the client sent and hands it back on GET, and it makes tokens from what the client gave it.
 using System.Collections.Concurrent;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -19,6 +22,12 @@ public static class BackendStandIn
 {
     private static readonly TimeSpan AccessTokenLifetime = TimeSpan.FromHours(1);
 
+    /// <summary>Paths under which the server answers 403 entitlement_missing to a family without an active subscription.</summary>
+    private static readonly string[] PaidPaths = ["v2/usage/time-bank/", "v2/ChoreRewards/", "v2/usage/time-extension-requests/"];
+
+    /// <summary>Paths whose GET answers a list: a POST there adds the item to the list.</summary>
+    private static readonly string[] ListPaths = [@"^v2/usage/time-extension-requests/[^/]+$", @"^v2/ChoreRewards/[^/]+$", @"^v2/settings/house-rules$", @"^v2/user/[^/]+/active-family-requests$"];
+
     /// <summary>
     /// Builds the app on the given loopback URL; port 0 takes a free port (read it from
     /// <see cref="GetAddress"/> once started).
@@ -31,6 +40,8 @@ public static class BackendStandIn
         var app = builder.Build();
 
         var documents = new ConcurrentDictionary<string, JsonNode>(StringComparer.OrdinalIgnoreCase);
+        // The password each user signs in with: set by registration, or by the first password grant.
+        var passwords = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         var signingKey = RandomNumberGenerator.GetBytes(32);
 
         // B2C resource-owner password and refresh-token grants: {Instance}{Domain}/{policy}/oauth2/v2.0/token.
@@ -40,13 +51,66 @@ public static class BackendStandIn
             var subject = form["grant_type"] == "password"
                 ? (string?)form["username"]
                 : ReadSubject(form["refresh_token"], signingKey);
-            if (string.IsNullOrEmpty(subject) || (form["grant_type"] == "password" && string.IsNullOrEmpty(form["password"])))
+            if (string.IsNullOrEmpty(subject) || (form["grant_type"] == "password"
+                && (string.IsNullOrEmpty(form["password"]) || passwords.GetOrAdd(subject, form["password"]!) != form["password"])))
             {
                 return Results.BadRequest(new { error = "invalid_grant", error_description = "The username or password provided in the request are invalid." });
             }
 
             var access = IssueToken(subject, signingKey, AccessTokenLifetime);
             return Results.Json(new { access_token = access, id_token = access, refresh_token = IssueRefreshToken(subject, signingKey) });
+        });
+
+        // The password reset flow opens this page in the browser.
+        app.MapGet("/b2c/{domain}/{policy}/oauth2/v2.0/authorize", (string policy, HttpRequest request) => Results.Content(
+            $"<!doctype html><title>Reset password</title><h1>Reset password</h1><p>Policy {WebUtility.HtmlEncode(policy)}: " +
+            $"this stand-in sends no e-mail. <a href=\"{WebUtility.HtmlEncode(request.Query["redirect_uri"])}\">Back</a></p>", "text/html"));
+
+        // Azure AD client-credentials grant: the app token for the Graph calls.
+        app.MapPost("/aad/{tenant}/oauth2/v2.0/token", async (HttpContext context) =>
+        {
+            var form = await context.Request.ReadFormAsync();
+            if (form["grant_type"] != "client_credentials" || string.IsNullOrEmpty(form["client_id"]))
+            {
+                return Results.BadRequest(new { error = "invalid_client" });
+            }
+
+            return Results.Json(new { access_token = IssueToken(form["client_id"]!, signingKey, AccessTokenLifetime), token_type = "Bearer" });
+        });
+
+        // Microsoft Graph: registration creates the user, who then signs in through the password grant.
+        app.MapPost("/graph/v1.0/users", async (HttpContext context) =>
+        {
+            if (Caller(context.Request, signingKey) is null)
+            {
+                return Results.Unauthorized();
+            }
+
+            var user = await ReadBodyAsync(context.Request);
+            var email = Field(user?["identities"]?[0], "issuerAssignedId");
+            var password = Field(user?["passwordProfile"], "password");
+            if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password) || !passwords.TryAdd(email, password))
+            {
+                return Results.BadRequest(new { error = new { code = "Request_BadRequest", message = "Another object with the same value for property userPrincipalName already exists." } });
+            }
+
+            return Results.Json(new { id = ObjectId(email), userPrincipalName = Field(user, "userPrincipalName") }, statusCode: StatusCodes.Status201Created);
+        });
+
+        // Parent password checks: the named user's, or for leaving the app the caller's, sign-in password.
+        app.MapPost("/v2/user/verifyParent", async (HttpContext context) =>
+        {
+            var sent = await ReadBodyAsync(context.Request);
+            var userId = Field(sent, "userId");
+            var user = passwords.FirstOrDefault(pair => string.Equals(pair.Key, userId, StringComparison.OrdinalIgnoreCase) || ObjectId(pair.Key) == userId);
+            return Caller(context.Request, signingKey) is null ? Results.Unauthorized() : Results.Json(user.Key is not null && user.Value == Field(sent, "password"));
+        });
+        app.MapPost("/v2/user/verifyParent/exit", async (HttpContext context) =>
+        {
+            var caller = Caller(context.Request, signingKey);
+            var sent = await ReadBodyAsync(context.Request);
+            return caller is null ? Results.Unauthorized()
+                : Results.Json(passwords.TryGetValue(Field(caller, "emails") ?? string.Empty, out var password) && password == Field(sent, "password"));
         });
 
         // The backend's own rotation: the refresh token names the user it was issued to.
@@ -65,12 +129,18 @@ public static class BackendStandIn
         // Everything else is a document store keyed by path. Calls need a token this stand-in issued.
         app.Map("/{**path}", async (HttpContext context, string? path) =>
         {
-            if (!IsAuthorized(context.Request, signingKey))
+            if (Caller(context.Request, signingKey) is null)
             {
                 return Results.Unauthorized();
             }
 
             var key = (path ?? string.Empty).Trim('/');
+            var sent = context.Request.Method is "GET" or "DELETE" ? null : await ReadBodyAsync(context.Request);
+            if (IsPaidPath(key) && !IsPaid(FamilyOf(key, context.Request, sent, documents), documents))
+            {
+                return Results.Json(new { error = "entitlement_missing", message = "This feature needs an active subscription." }, statusCode: StatusCodes.Status403Forbidden);
+            }
+
             switch (context.Request.Method)
             {
                 case "GET":
@@ -83,8 +153,12 @@ public static class BackendStandIn
                 case "DELETE":
                     documents.TryRemove(key, out _);
                     return Results.NoContent();
+                case "POST" when ListPaths.Any(list => Regex.IsMatch(key, list, RegexOptions.IgnoreCase)):
+                    var item = WithId(sent);
+                    documents.AddOrUpdate(key, _ => new JsonArray(item.DeepClone()),
+                        (_, existing) => new JsonArray([.. (existing as JsonArray ?? []).Select(old => old?.DeepClone()), item.DeepClone()]));
+                    return Results.Text(item.ToJsonString(), "application/json");
                 default:
-                    var sent = await ReadBodyAsync(context.Request);
                     var merged = documents.AddOrUpdate(
                         key,
                         _ => WithId(sent),
@@ -101,8 +175,8 @@ public static class BackendStandIn
         => app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
 
     /// <summary>
-    /// Subscription status and features that no test has set answer as unpaid: no subscription,
-    /// every feature off.
+    /// A subscription status that no test has set answers as unpaid; the features of a paid family
+    /// that no test has set answer as an empty list.
     /// </summary>
     private static object? Unpaid(string key)
     {
@@ -123,6 +197,41 @@ public static class BackendStandIn
             ? new { familyId, features = Array.Empty<object>() }
             : null;
     }
+
+    private static bool IsPaidPath(string key)
+        => PaidPaths.Any(paid => key.StartsWith(paid, StringComparison.OrdinalIgnoreCase))
+            || Regex.IsMatch(key, "^v2/subscriptions/[^/]+/features$", RegexOptions.IgnoreCase);
+
+    /// <summary>Whether a test stored an active subscription for the family.</summary>
+    private static bool IsPaid(string? familyId, ConcurrentDictionary<string, JsonNode> documents)
+        => familyId is not null && documents.TryGetValue($"v2/subscriptions/{familyId}", out var subscription)
+            && Field(subscription, "isActive") == "true";
+
+    /// <summary>
+    /// The family a call is for: its familyId query or body field, the family in a subscription
+    /// path, the familyId of the stored list item the path names (an approval names its request),
+    /// or else the caller's family (what GET v2/family answers).
+    /// </summary>
+    private static string? FamilyOf(string key, HttpRequest request, JsonNode? sent, ConcurrentDictionary<string, JsonNode> documents)
+    {
+        var parts = key.Split('/');
+        var familyId = request.Query["familyId"].FirstOrDefault() ?? Field(sent, "familyId")
+            ?? (string.Equals(parts[1], "subscriptions", StringComparison.OrdinalIgnoreCase) ? parts[2] : null);
+        for (var i = 1; familyId is null && i < parts.Length; i++)
+        {
+            if (documents.TryGetValue(string.Join('/', parts[..i]), out var list) && list is JsonArray items)
+            {
+                familyId = Field(items.FirstOrDefault(item => Field(item, "id") == parts[i]), "familyId");
+            }
+        }
+
+        familyId ??= Field(documents.GetValueOrDefault("v2/family"), "id");
+        return string.IsNullOrEmpty(familyId) ? null : familyId;
+    }
+
+    /// <summary>A field of a JSON object by name, ignoring case; null when it is absent.</summary>
+    private static string? Field(JsonNode? node, string name)
+        => (node as JsonObject)?.FirstOrDefault(pair => string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase)).Value?.ToString();
 
     private static async Task<JsonNode?> ReadBodyAsync(HttpRequest request)
     {
@@ -178,17 +287,21 @@ public static class BackendStandIn
         return target;
     }
 
-    private static bool IsAuthorized(HttpRequest request, byte[] key)
+    /// <summary>The claims of the bearer token when this stand-in signed it and it has not expired; null otherwise.</summary>
+    private static JsonObject? Caller(HttpRequest request, byte[] key)
     {
         var header = request.Headers.Authorization.ToString();
         return header.StartsWith("Bearer ", StringComparison.Ordinal)
             && ReadClaims(header["Bearer ".Length..], key) is { } claims
-            && claims["exp"]!.GetValue<long>() > DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            && claims["exp"]!.GetValue<long>() > DateTimeOffset.UtcNow.ToUnixTimeSeconds() ? claims : null;
     }
+
+    /// <summary>The object id a user's tokens carry, made from the sign-in name.</summary>
+    private static string ObjectId(string subject) => new Guid(MD5.HashData(Encoding.UTF8.GetBytes(subject.ToLowerInvariant()))).ToString();
 
     private static string IssueToken(string subject, byte[] key, TimeSpan lifetime)
     {
-        var oid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes(subject.ToLowerInvariant()))).ToString();
+        var oid = ObjectId(subject);
         var claims = new JsonObject
         {
             ["sub"] = oid,

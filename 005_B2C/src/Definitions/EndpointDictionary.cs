@@ -13,8 +13,8 @@ namespace B2C.Definitions
         /// 
         /// This centralized configuration provides standardized endpoints for:
         /// <list type="bullet">
-        ///   <item>Microsoft Graph API (graph.microsoft.com)</item>
-        ///   <item>Azure AD authentication (login.microsoftonline.com)</item>
+        ///   <item>Microsoft Graph API (base B2C:GraphInstance, e.g. https://graph.microsoft.com/)</item>
+        ///   <item>Azure AD authentication (base B2C:AzureAdInstance, e.g. https://login.microsoftonline.com/)</item>
         /// </list>
         /// 
         /// Usage of these endpoints should always be combined with the appropriate 
@@ -31,12 +31,12 @@ namespace B2C.Definitions
         public static Dictionary<AzUrl, string> Dictionary = new Dictionary<AzUrl, string>
         {
             // Graph API endpoints
-            { AzUrl.Graph, "https://graph.microsoft.com/{0}" },
-            { AzUrl.GraphDefault, "https://graph.microsoft.com/.default" },
-            { AzUrl.GraphUser, "https://graph.microsoft.com/v1.0/users/{0}" },
-            { AzUrl.GraphParams, "https://graph.microsoft.com/v1.0/users?$filter={0}" },
+            { AzUrl.Graph, "{0}{1}" },
+            { AzUrl.GraphDefault, "{0}.default" },
+            { AzUrl.GraphUser, "{0}v1.0/users/{1}" },
+            { AzUrl.GraphParams, "{0}v1.0/users?$filter={1}" },
             // Azure AD authentication endpoints
-            { AzUrl.ClientCredentials, "https://login.microsoftonline.com/{0}/oauth2/v2.0/token" },
+            { AzUrl.ClientCredentials, "{0}{1}/oauth2/v2.0/token" },
             { AzUrl.Authenticate, "{0}/{1}/oauth2/v2.0/token" },
             { AzUrl.Scope, "https://{0}/{1}/{2}" },
             // Password reset endpoint

@@ -9,6 +9,8 @@ public class B2C_ConfigureService : IB2C_ConfigureService
 {
     private readonly string _domain;
     private readonly string _instance;
+    private readonly string _graphInstance;
+    private readonly string _azureAdInstance;
     private readonly string _signInPolicy;
     private readonly string _clientId;
     private readonly string _resetPasswordPolicy;
@@ -26,6 +28,8 @@ public class B2C_ConfigureService : IB2C_ConfigureService
         _signInPolicy = ConfigurationManager.B2C.SignInPolicy;
         _resetPasswordPolicy = ConfigurationManager.B2C.ResetPasswordPolicy;
         _instance = ConfigurationManager.B2C.Instance;
+        _graphInstance = ConfigurationManager.B2C.GraphInstance;
+        _azureAdInstance = ConfigurationManager.B2C.AzureAdInstance;
         _domain = ConfigurationManager.B2C.Domain;
         _tenantId = ConfigurationManager.B2C.TenantId;
         _clientId = ConfigurationManager.B2C.ClientId;
@@ -45,7 +49,7 @@ public class B2C_ConfigureService : IB2C_ConfigureService
         return new Dictionary<string, string>(_headers)
         {
             [$"{HeaderType.grant_type}"] = "client_credentials",
-            [$"{HeaderType.scope}"] = EndpointFormatter.GetEndpoint(AzUrl.GraphDefault),
+            [$"{HeaderType.scope}"] = EndpointFormatter.GetEndpoint(AzUrl.GraphDefault, _graphInstance),
         };
     }
     
@@ -88,7 +92,7 @@ public class B2C_ConfigureService : IB2C_ConfigureService
 
     public string GetAzureAdTokenEndpoint()
     {
-        return EndpointFormatter.GetEndpoint(AzUrl.ClientCredentials, _tenantId);
+        return EndpointFormatter.GetEndpoint(AzUrl.ClientCredentials, _azureAdInstance, _tenantId);
     }
 
     public string GetB2CAuthEndpoint()
@@ -103,13 +107,13 @@ public class B2C_ConfigureService : IB2C_ConfigureService
     /// </summary>
     public string GetUserEndpoint(string? userId = null)
     {
-        return EndpointFormatter.GetEndpoint(AzUrl.GraphUser, userId);
+        return EndpointFormatter.GetEndpoint(AzUrl.GraphUser, _graphInstance, userId);
     }
 
     public string GetUserByEmailEndpoint(string email)
     {
         // Matches by prefix of userPrincipalName, so one email can match more than one user.
-        return EndpointFormatter.GetEndpoint(AzUrl.GraphParams, $"startswith(userPrincipalName,'{FormatEmail(email)}')");
+        return EndpointFormatter.GetEndpoint(AzUrl.GraphParams, _graphInstance, $"startswith(userPrincipalName,'{FormatEmail(email)}')");
     }
 
     /// <summary>

@@ -15,6 +15,10 @@ public record B2C_Contract
     public string ResetPasswordPolicy { get; set; }
     public string PasswordResetRedirectUri { get; set; }
     public string Instance { get; set; }
+    /// <summary>Base of the Microsoft Graph API, ending in "/".</summary>
+    public string GraphInstance { get; set; }
+    /// <summary>Base of the Azure AD token endpoint for the client-credentials grant, ending in "/".</summary>
+    public string AzureAdInstance { get; set; }
     public string Audience { get; set; }
     /// <summary>
     /// Stays null when the JSON has no Scopes entry; it does not become an empty array.

@@ -58,6 +58,22 @@ public class AuthServiceTests(BackendFixture backend)
         Assert.Equal(2, changes);
     }
 
+    /// <summary>Registering creates the account, which then signs in with its own password only, and once.</summary>
+    [Fact]
+    public async Task ARegisteredAccountSignsInWithItsOwnPasswordOnly()
+    {
+        var (provider, auth) = Build();
+        using var _ = provider;
+        var email = $"new-{Guid.NewGuid():N}@example.com";
+
+        await auth.Register(email, "Passw0rd!");
+        await Assert.ThrowsAsync<UserRegistrationException>(() => auth.Login(email, "Wrong0rd!"));
+        Assert.False(auth.GetIsUserAuthenticated());
+        await Record.ExceptionAsync(() => auth.Login(email, "Passw0rd!"));
+        Assert.True(auth.GetIsUserAuthenticated());
+        Assert.Equal("Email Already Taken.", (await Assert.ThrowsAsync<UserRegistrationException>(() => auth.Register(email, "Passw0rd!"))).Message);
+    }
+
     /// <summary>A refused sign-in reaches the login page with the service's own text, which it reads for an unconfirmed account.</summary>
     [Fact]
     public async Task RejectedLoginThrowsAndSignsNobodyIn()

@@ -35,7 +35,7 @@ public class ChildUsageViewModelTests(BackendFixture backend) : IDisposable
     [Fact]
     public async Task ASentRequestForMoreTimeIsConfirmed()
     {
-        await SignInAsync();
+        await SignInAsync(paid: true);
         var vm = ActivatorUtilities.CreateInstance<ChildOverviewViewModel>(_core, (INavigationService)new WindowsParts(),
             WindowsParts.Recorded<IScreenTimeTrackingService>(_calls), WindowsParts.Recorded<IGameTimeTrackingService>(_calls),
             WindowsParts.Recorded<IBreakTimerTrackingService>(_calls), NullLogger<ChildOverviewViewModel>.Instance);
@@ -51,11 +51,17 @@ public class ChildUsageViewModelTests(BackendFixture backend) : IDisposable
         Assert.Contains("\"requestedMinutes\":45", await backend.StoredAsync(_core, $"v2/usage/time-extension-requests/{_child}"));
     }
 
-    private async Task SignInAsync()
+    private async Task SignInAsync(bool paid = false)
     {
+        var familyId = Guid.NewGuid().ToString();
         _core = await backend.SignInAsync(_child + "@example.com");
         _core.GetRequiredService<IUserInfoStorageService>().SaveUserId(_child);
-        await backend.FamilyAsync(_core, Guid.NewGuid().ToString(), _child);
+        await backend.FamilyAsync(_core, familyId, _child);
+        if (paid)
+        {
+            await backend.StorePaidPlanAsync(_core, familyId);
+        }
+
         await _core.GetRequiredService<ICurrentUserService>().SetCurrentUser();
     }
 }

@@ -39,7 +39,7 @@ public class QuestComposerViewModelTests(BackendFixture backend) : IDisposable
         vm.Children[1].IsSelected = true;
         await vm.SubmitCommand.ExecuteAsync(null);
 
-        var sent = await SentAsync<CreateChoreRewardRequestDTO>($"v2/ChoreRewards/{ben}");
+        var sent = (await SentAsync<CreateChoreRewardRequestDTO[]>($"v2/ChoreRewards/{ben}")).Single();
         Assert.Equal((_familyId, "Tidy your room", 30, "ScreenTime", "Medium", "Once"), (sent.FamilyId, sent.Title, sent.RewardMinutes, sent.LimitType, sent.EffortTier, sent.Repeat));
         Assert.Equal("[]", await backend.StoredAsync(_core, $"v2/ChoreRewards/{ann}"));
         Assert.Equal(["back"], _windows.Visited);
@@ -72,7 +72,7 @@ public class QuestComposerViewModelTests(BackendFixture backend) : IDisposable
 
         Assert.Null(vm.ErrorMessage);
         var updated = await SentAsync<UpdateChoreRewardRequestDTO>($"v2/ChoreRewards/{ann}/{ann}-q");
-        var created = await SentAsync<CreateChoreRewardRequestDTO>($"v2/ChoreRewards/{cat}");
+        var created = (await SentAsync<CreateChoreRewardRequestDTO[]>($"v2/ChoreRewards/{cat}")).Single();
         Assert.Equal(("Dry the dishes", "GameTime", 15, "Easy", "Daily"), (updated.Title, updated.LimitType, updated.RewardMinutes, updated.EffortTier, updated.Repeat));
         Assert.Equal(("Dry the dishes", "GameTime", 15, "Easy", "Daily"), (created.Title, created.LimitType, created.RewardMinutes, created.EffortTier, created.Repeat));
         Assert.Null(await backend.StoredAsync(_core, $"v2/ChoreRewards/{dan}/{dan}-q"));
@@ -84,6 +84,7 @@ public class QuestComposerViewModelTests(BackendFixture backend) : IDisposable
     {
         _core = await backend.SignInAsync("composer@example.com");
         await backend.FamilyAsync(_core, _familyId, children);
+        await backend.StorePaidPlanAsync(_core, _familyId);
         foreach (var child in children)
         {
             await backend.StoreAsync(_core, $"v2/ChoreRewards/{child}", "[]");

@@ -14,6 +14,7 @@ namespace AlriTra.Tests.Jobs;
 
 /// <summary>
 /// Starts the backend stand-in on a free loopback port and points the shipped settings at it.
+/// Tests that read those static settings join the "Backend" collection, so none runs while they change.
 /// </summary>
 public sealed class BackendFixture : IAsyncLifetime
 {
@@ -28,6 +29,8 @@ public sealed class BackendFixture : IAsyncLifetime
         Address = BackendStandIn.GetAddress(_backend) + "/";
         ConfigurationManager.HttpClientSettings.BaseAddress = Address;
         ConfigurationManager.B2C.Instance = Address + "b2c/";
+        ConfigurationManager.B2C.GraphInstance = Address + "graph/";
+        ConfigurationManager.B2C.AzureAdInstance = Address + "aad/";
     }
 
     public async Task DisposeAsync() => await _backend.DisposeAsync();
@@ -61,6 +64,10 @@ public sealed class BackendFixture : IAsyncLifetime
         using var client = Client(provider);
         (await client.PutAsync(path, new StringContent(json, System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
     }
+
+    /// <summary>Stores an active subscription for the family: the one way a family gets the paid plan here.</summary>
+    public Task StorePaidPlanAsync(ServiceProvider provider, string familyId)
+        => StoreAsync(provider, $"v2/subscriptions/{familyId}", """{"hasSubscription":true,"isActive":true,"status":"active"}""");
 
     private HttpClient Client(ServiceProvider provider)
     {

@@ -14,6 +14,7 @@ public class ChoresAndOverviewTests(BackendFixture backend)
         using var provider = await backend.SignInAsync("chores@example.com");
         var chores = provider.GetRequiredService<IChoreRewardsService>();
         var familyId = Guid.NewGuid().ToString();
+        await backend.StorePaidPlanAsync(provider, familyId);
 
         var chore = await chores.CreateChoreAsync("kid-chores", new() { FamilyId = familyId, Title = "Dishes", RewardMinutes = 20, LimitType = "GameTime" });
         await chores.MarkDoneAsync("kid-chores", chore.Id, familyId);
@@ -22,9 +23,10 @@ public class ChoresAndOverviewTests(BackendFixture backend)
 
         Assert.Equal("Dishes", chore.Title);
         var root = $"v2/ChoreRewards/kid-chores/{chore.Id}";
-        Assert.NotNull(await backend.StoredAsync(provider, root + "/complete"));
-        Assert.Contains("\"feedback\":\"Great\"", await backend.StoredAsync(provider, root + "/approve"));
-        Assert.Contains("\"reason\":\"Not dry\"", await backend.StoredAsync(provider, root + "/reject"));
+        var family = $"?familyId={familyId}";
+        Assert.NotNull(await backend.StoredAsync(provider, root + "/complete" + family));
+        Assert.Contains("\"feedback\":\"Great\"", await backend.StoredAsync(provider, root + "/approve" + family));
+        Assert.Contains("\"reason\":\"Not dry\"", await backend.StoredAsync(provider, root + "/reject" + family));
     }
 
     [Fact]
@@ -34,6 +36,7 @@ public class ChoresAndOverviewTests(BackendFixture backend)
         var overview = provider.GetRequiredService<IOverviewSnapshotCoordinator>();
         var key = OverviewSnapshotKey.Create("parent", "f", "Parent");
         await backend.StoreAsync(provider, "v2/overview", """{"role":"Parent","activeFamily":{"name":"Smith"}}""");
+        await backend.StorePaidPlanAsync(provider, "f");
 
         Assert.Equal("Smith", (await overview.GetOverviewAsync(key)).ActiveFamily.Name);
         await backend.StoreAsync(provider, "v2/overview", """{"activeFamily":{"name":"Jones"}}""");

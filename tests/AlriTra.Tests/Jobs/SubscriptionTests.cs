@@ -1,4 +1,5 @@
 using AlriTra.Core.Contracts.Services;
+using AlriTra.Core.Exceptions;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -16,11 +17,10 @@ public class SubscriptionTests(BackendFixture backend)
         var familyId = Guid.NewGuid().ToString();
 
         Assert.False((await subscription.GetSubscriptionStatusAsync(familyId))!.IsActive);
-        Assert.False(await features.GetTimeBankEnabledAsync(familyId));
-        Assert.False(await features.GetChoreRewardsEnabledAsync(familyId));
-        Assert.Equal(1, await features.GetAllowedHoursWindowsPerDayMaxAsync(familyId));
+        Assert.True((await Assert.ThrowsAsync<RequestException>(() => features.GetTimeBankEnabledAsync(familyId))).IsEntitlementError);
+        Assert.True((await Assert.ThrowsAsync<RequestException>(() => provider.GetRequiredService<ITimeBankService>().GetBalancesAsync("kid", familyId))).IsEntitlementError);
 
-        await backend.StoreAsync(provider, $"v2/subscriptions/{familyId}", """{"hasSubscription":true,"isActive":true,"status":"active"}""");
+        await backend.StorePaidPlanAsync(provider, familyId);
         await backend.StoreAsync(provider, $"v2/subscriptions/{familyId}/features",
             """{"features":[{"featureKey":"time_bank_enabled","boolValue":true},{"featureKey":"allowed_hours_windows_per_day_max","numericValue":3}]}""");
 

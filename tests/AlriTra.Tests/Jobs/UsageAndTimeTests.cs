@@ -37,14 +37,15 @@ public class UsageAndTimeTests(BackendFixture backend)
         using var provider = await backend.SignInAsync("bank@example.com");
         var bank = provider.GetRequiredService<ITimeBankService>();
         var familyId = Guid.NewGuid().ToString();
+        await backend.StorePaidPlanAsync(provider, familyId);
 
         await bank.AddMinutesAsync("kid-bank", familyId, "ScreenTime", 30, "chores");
         await bank.PauseAsync("kid-bank", familyId, new DateOnly(2030, 1, 31));
         await bank.ResumeAsync("kid-bank", familyId);
 
-        Assert.Contains("\"minutes\":30", await backend.StoredAsync(provider, "v2/usage/time-bank/kid-bank/add"));
-        Assert.Contains("\"pausedThroughDate\":\"2030-01-31\"", await backend.StoredAsync(provider, "v2/usage/time-bank/kid-bank/pause"));
-        Assert.Contains(familyId, await backend.StoredAsync(provider, "v2/usage/time-bank/kid-bank/resume"));
+        Assert.Contains("\"minutes\":30", await backend.StoredAsync(provider, $"v2/usage/time-bank/kid-bank/add?familyId={familyId}"));
+        Assert.Contains("\"pausedThroughDate\":\"2030-01-31\"", await backend.StoredAsync(provider, $"v2/usage/time-bank/kid-bank/pause?familyId={familyId}"));
+        Assert.Contains(familyId, await backend.StoredAsync(provider, $"v2/usage/time-bank/kid-bank/resume?familyId={familyId}"));
     }
 
     [Fact]
@@ -53,14 +54,17 @@ public class UsageAndTimeTests(BackendFixture backend)
         using var provider = await backend.SignInAsync("more@example.com");
         var requests = provider.GetRequiredService<IRequestMoreTimeService>();
         const string root = "v2/usage/time-extension-requests/kid-more";
+        await backend.StorePaidPlanAsync(provider, "f");
 
         await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "GameTime", RequestedMinutes = 15, Reason = "homework" });
-        await requests.ApproveAsync("kid-more", "r1", new() { ApprovedMinutes = 10 });
-        await requests.DenyAsync("kid-more", "r2", new() { Reason = "bedtime" });
+        await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "ScreenTime", RequestedMinutes = 30, Reason = "film" });
+        var asked = JsonNode.Parse((await backend.StoredAsync(provider, root + "?familyId=f"))!)!.AsArray();
+        await requests.ApproveAsync("kid-more", (string)asked[0]!["id"]!, new() { ApprovedMinutes = 10 });
+        await requests.DenyAsync("kid-more", (string)asked[1]!["id"]!, new() { Reason = "bedtime" });
 
-        Assert.Contains("\"requestedMinutes\":15", await backend.StoredAsync(provider, root));
-        Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, root + "/r1/approve"));
-        Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, root + "/r2/deny"));
+        Assert.Equal([15, 30], (await requests.GetRequestsAsync("kid-more", "f")).Select(request => request.RequestedMinutes));
+        Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, $"{root}/{asked[0]!["id"]}/approve?familyId=f"));
+        Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, $"{root}/{asked[1]!["id"]}/deny?familyId=f"));
     }
 
     [Fact]

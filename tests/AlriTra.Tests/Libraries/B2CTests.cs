@@ -7,6 +7,7 @@ using Xunit;
 
 namespace AlriTra.Tests.Libraries;
 
+[Collection("Backend")]
 public class B2CTests
 {
     [Fact]

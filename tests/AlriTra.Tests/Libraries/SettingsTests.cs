@@ -3,6 +3,7 @@ using Xunit;
 
 namespace AlriTra.Tests.Libraries;
 
+[Collection("Backend")]
 public class SettingsTests
 {
     [Fact]
