@@ -1,3 +1,4 @@
+using AlriTra.Contracts.Keys;
 using AlriTra.Contracts.Services;
 using AlriTra.Core.Contracts.Services;
 using AlriTra.Core.Contracts.Services.V2;
@@ -48,9 +49,9 @@ public class EnforcementSettingsSyncService : IEnforcementSettingsSyncService
         var familyUserId = _currentUserService.GetFamilyUserId();
         if (!string.IsNullOrEmpty(familyUserId))
         {
-            _usageSettingsService.SetSettingsBool(familyUserId + "ForceShutdown", warnings.ForceShutdown);
-            _usageSettingsService.SetSettingsInt(familyUserId + "WarningLeadTime", warnings.LeadTime);
-            _usageSettingsService.SetSettingsBool(familyUserId + "IsWarningEnabled", warnings.IsEnabled);
+            _usageSettingsService.SetSettingsBool(familyUserId + UsageSettingsKeys.ForceShutdown, warnings.ForceShutdown);
+            _usageSettingsService.SetSettingsInt(familyUserId + UsageSettingsKeys.WarningLeadTime, warnings.LeadTime);
+            _usageSettingsService.SetSettingsBool(familyUserId + UsageSettingsKeys.IsWarningEnabled, warnings.IsEnabled);
         }
 
         var settings = new UsageWarnings(warnings.IsEnabled, warnings.LeadTime, warnings.ForceShutdown);
