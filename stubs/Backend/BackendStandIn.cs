@@ -100,10 +100,15 @@ public static class BackendStandIn
         // Parent password checks: the named user's, or for leaving the app the caller's, sign-in password.
         app.MapPost("/v2/user/verifyParent", async (HttpContext context) =>
         {
+            if (Caller(context.Request, signingKey) is null)
+            {
+                return Results.Unauthorized();
+            }
+
             var sent = await ReadBodyAsync(context.Request);
             var userId = Field(sent, "userId");
             var user = passwords.FirstOrDefault(pair => string.Equals(pair.Key, userId, StringComparison.OrdinalIgnoreCase) || ObjectId(pair.Key) == userId);
-            return Caller(context.Request, signingKey) is null ? Results.Unauthorized() : Results.Json(user.Key is not null && user.Value == Field(sent, "password"));
+            return Results.Json(user.Key is not null && user.Value == Field(sent, "password"));
         });
         app.MapPost("/v2/user/verifyParent/exit", async (HttpContext context) =>
         {
