@@ -25,8 +25,15 @@ public static class BackendStandIn
     /// <summary>Paths under which the server answers 403 entitlement_missing to a family without an active subscription.</summary>
     private static readonly string[] PaidPaths = ["v2/usage/time-bank/", "v2/ChoreRewards/", "v2/usage/time-extension-requests/"];
 
-    /// <summary>Paths whose GET answers a list: a POST there adds the item to the list.</summary>
-    private static readonly string[] ListPaths = [@"^v2/usage/time-extension-requests/[^/]+$", @"^v2/ChoreRewards/[^/]+$", @"^v2/settings/house-rules$", @"^v2/user/[^/]+/active-family-requests$"];
+    /// <summary>
+    /// Paths whose GET answers a list, with the field the client reads an item's id from: a POST
+    /// there adds the item to the list.
+    /// </summary>
+    private static readonly (string Pattern, string IdField)[] ListPaths =
+    [
+        (@"^v2/usage/time-extension-requests/[^/]+$", "requestId"), (@"^v2/ChoreRewards/[^/]+$", "id"),
+        (@"^v2/settings/house-rules$", "id"), (@"^v2/user/[^/]+/active-family-requests$", "requestId"),
+    ];
 
     /// <summary>
     /// Builds the app on the given loopback URL; port 0 takes a free port (read it from
@@ -158,8 +165,8 @@ public static class BackendStandIn
                 case "DELETE":
                     documents.TryRemove(key, out _);
                     return Results.NoContent();
-                case "POST" when ListPaths.Any(list => Regex.IsMatch(key, list, RegexOptions.IgnoreCase)):
-                    var item = WithId(sent);
+                case "POST" when IdFieldOf(key) is { } idField:
+                    var item = WithId(sent, idField);
                     documents.AddOrUpdate(key, _ => new JsonArray(item.DeepClone()),
                         (_, existing) => new JsonArray([.. (existing as JsonArray ?? []).Select(old => old?.DeepClone()), item.DeepClone()]));
                     return Results.Text(item.ToJsonString(), "application/json");
@@ -226,13 +233,17 @@ public static class BackendStandIn
         {
             if (documents.TryGetValue(string.Join('/', parts[..i]), out var list) && list is JsonArray items)
             {
-                familyId = Field(items.FirstOrDefault(item => Field(item, "id") == parts[i]), "familyId");
+                familyId = Field(items.FirstOrDefault(item => Field(item, IdFieldOf(string.Join('/', parts[..i])) ?? "id") == parts[i]), "familyId");
             }
         }
 
         familyId ??= Field(documents.GetValueOrDefault("v2/family"), "id");
         return string.IsNullOrEmpty(familyId) ? null : familyId;
     }
+
+    /// <summary>The field a list path's items carry their id in; null when the path is no list.</summary>
+    private static string? IdFieldOf(string key)
+        => ListPaths.FirstOrDefault(list => Regex.IsMatch(key, list.Pattern, RegexOptions.IgnoreCase)).IdField;
 
     /// <summary>A field of a JSON object by name, ignoring case; null when it is absent.</summary>
     private static string? Field(JsonNode? node, string name)
@@ -253,14 +264,14 @@ public static class BackendStandIn
     }
 
     /// <summary>
-    /// A new object gets an "id" made from its own content when the client sent none.
+    /// A new object gets an id (under "id" unless named) made from its own content when the client sent none.
     /// </summary>
-    private static JsonNode WithId(JsonNode? sent)
+    private static JsonNode WithId(JsonNode? sent, string idField = "id")
     {
-        if (sent is JsonObject obj && !obj.Any(pair => string.Equals(pair.Key, "id", StringComparison.OrdinalIgnoreCase)))
+        if (sent is JsonObject obj && !obj.Any(pair => string.Equals(pair.Key, idField, StringComparison.OrdinalIgnoreCase)))
         {
             var hash = MD5.HashData(Encoding.UTF8.GetBytes(obj.ToJsonString()));
-            obj["id"] = new Guid(hash).ToString();
+            obj[idField] = new Guid(hash).ToString();
         }
 
         return sent ?? new JsonObject();

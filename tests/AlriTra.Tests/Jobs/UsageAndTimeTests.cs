@@ -58,13 +58,14 @@ public class UsageAndTimeTests(BackendFixture backend)
 
         await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "GameTime", RequestedMinutes = 15, Reason = "homework" });
         await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "ScreenTime", RequestedMinutes = 30, Reason = "film" });
-        var asked = JsonNode.Parse((await backend.StoredAsync(provider, root + "?familyId=f"))!)!.AsArray();
-        await requests.ApproveAsync("kid-more", (string)asked[0]!["id"]!, new() { ApprovedMinutes = 10 });
-        await requests.DenyAsync("kid-more", (string)asked[1]!["id"]!, new() { Reason = "bedtime" });
+        var asked = await requests.GetRequestsAsync("kid-more", "f");
+        await requests.ApproveAsync("kid-more", asked[0].RequestId, new() { ApprovedMinutes = 10 });
+        await requests.DenyAsync("kid-more", asked[1].RequestId, new() { Reason = "bedtime" });
 
-        Assert.Equal([15, 30], (await requests.GetRequestsAsync("kid-more", "f")).Select(request => request.RequestedMinutes));
-        Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, $"{root}/{asked[0]!["id"]}/approve?familyId=f"));
-        Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, $"{root}/{asked[1]!["id"]}/deny?familyId=f"));
+        Assert.Equal([15, 30], asked.Select(request => request.RequestedMinutes));
+        Assert.NotEqual(asked[0].RequestId, asked[1].RequestId);
+        Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, $"{root}/{asked[0].RequestId}/approve?familyId=f"));
+        Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, $"{root}/{asked[1].RequestId}/deny?familyId=f"));
     }
 
     [Fact]
