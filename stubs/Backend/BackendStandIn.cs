@@ -231,9 +231,11 @@ public static class BackendStandIn
             ?? (string.Equals(parts[1], "subscriptions", StringComparison.OrdinalIgnoreCase) ? parts[2] : null);
         for (var i = 1; familyId is null && i < parts.Length; i++)
         {
-            if (documents.TryGetValue(string.Join('/', parts[..i]), out var list) && list is JsonArray items)
+            var listKey = string.Join('/', parts[..i]);
+            if (documents.TryGetValue(listKey, out var list) && list is JsonArray items)
             {
-                familyId = Field(items.FirstOrDefault(item => Field(item, IdFieldOf(string.Join('/', parts[..i])) ?? "id") == parts[i]), "familyId");
+                var idField = IdFieldOf(listKey) ?? "id";
+                familyId = Field(items.FirstOrDefault(item => Field(item, idField) == parts[i]), "familyId");
             }
         }
 
