@@ -26,14 +26,22 @@ public static class BackendStandIn
     private static readonly string[] PaidPaths = ["v2/usage/time-bank/", "v2/ChoreRewards/", "v2/usage/time-extension-requests/"];
 
     /// <summary>
-    /// Paths whose GET answers a list, with the field the client reads an item's id from: a POST
-    /// there adds the item to the list.
+    /// Paths whose GET answers a list, with the field the client reads an item's id from, the
+    /// status a new item starts in, and what a POST to {list}/{id}/{action} sets: the item's status
+    /// and the time field that records it. A POST to the list adds the item.
     /// </summary>
-    private static readonly (string Pattern, string IdField)[] ListPaths =
+    private static readonly (string Pattern, string IdField, string? NewStatus, (string Action, string Status, string TimeField)[] Actions)[] ListPaths =
     [
-        (@"^v2/usage/time-extension-requests/[^/]+$", "requestId"), (@"^v2/ChoreRewards/[^/]+$", "id"),
-        (@"^v2/settings/house-rules$", "id"), (@"^v2/user/[^/]+/active-family-requests$", "requestId"),
+        (@"^v2/usage/time-extension-requests/(?<child>[^/]+)$", "requestId", "Pending", [("approve", "Approved", "respondedAt"), ("deny", "Denied", "respondedAt")]),
+        (@"^v2/ChoreRewards/(?<child>[^/]+)$", "id", "Available",
+            [("complete", "PendingApproval", "completedAt"), ("approve", "Approved", "approvedAt"), ("reject", "Rejected", "rejectedAt")]),
+        (@"^v2/settings/house-rules$", "id", null, []),
+        (@"^v2/user/(?<child>[^/]+)/active-family-requests$", "requestId", "Pending",
+            [("cancel", "Cancelled", "respondedAt"), ("approve", "Approved", "respondedAt"), ("deny", "Denied", "respondedAt")]),
     ];
+
+    /// <summary>The boolean features the app reads: on for a family with an active subscription, off for any other.</summary>
+    private static readonly string[] FeatureFlags = ["time_bank_enabled", "time_bank_rewards_enabled", "schedule_presets_enabled"];
 
     /// <summary>
     /// Builds the app on the given loopback URL; port 0 takes a free port (read it from
@@ -138,7 +146,8 @@ public static class BackendStandIn
             return Results.Json(new { token = IssueToken(subject, signingKey, AccessTokenLifetime), refreshToken = IssueRefreshToken(subject, signingKey) });
         });
 
-        // Everything else is a document store keyed by path. Calls need a token this stand-in issued.
+        // Everything else is a document store keyed by path. Calls need a token this stand-in issued;
+        // each call reads and writes the store whole, one at a time.
         app.Map("/{**path}", async (HttpContext context, string? path) =>
         {
             if (Caller(context.Request, signingKey) is null)
@@ -148,34 +157,9 @@ public static class BackendStandIn
 
             var key = (path ?? string.Empty).Trim('/');
             var sent = context.Request.Method is "GET" or "DELETE" ? null : await ReadBodyAsync(context.Request);
-            if (IsPaidPath(key) && !IsPaid(FamilyOf(key, context.Request, sent, documents), documents))
+            lock (documents)
             {
-                return Results.Json(new { error = "entitlement_missing", message = "This feature needs an active subscription." }, statusCode: StatusCodes.Status403Forbidden);
-            }
-
-            switch (context.Request.Method)
-            {
-                case "GET":
-                    if (documents.TryGetValue(key, out var stored))
-                    {
-                        return Results.Text(stored.ToJsonString(), "application/json");
-                    }
-
-                    return Unpaid(key) is { } unpaid ? Results.Json(unpaid) : Results.NotFound();
-                case "DELETE":
-                    documents.TryRemove(key, out _);
-                    return Results.NoContent();
-                case "POST" when IdFieldOf(key) is { } idField:
-                    var item = WithId(sent, idField);
-                    documents.AddOrUpdate(key, _ => new JsonArray(item.DeepClone()),
-                        (_, existing) => new JsonArray([.. (existing as JsonArray ?? []).Select(old => old?.DeepClone()), item.DeepClone()]));
-                    return Results.Text(item.ToJsonString(), "application/json");
-                default:
-                    var merged = documents.AddOrUpdate(
-                        key,
-                        _ => WithId(sent),
-                        (_, existing) => Merge(existing, sent));
-                    return Results.Text(merged.ToJsonString(), "application/json");
+                return Answer(key, context.Request, sent, documents);
             }
         });
 
@@ -186,11 +170,76 @@ public static class BackendStandIn
     public static string GetAddress(WebApplication app)
         => app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
 
+    private static IResult Answer(string key, HttpRequest request, JsonNode? sent, ConcurrentDictionary<string, JsonNode> documents)
+    {
+        var list = ListOf(key);
+        var items = list is null ? null : documents.GetValueOrDefault(list.Value.ListKey) as JsonArray;
+        var (_, idField, newStatus, actions) = list is null ? default : ListPaths[list.Value.Index];
+        var item = list?.After is [var id, ..] ? items?.FirstOrDefault(kept => Field(kept, idField) == id) as JsonObject : null;
+        if (IsPaidPath(key) && !IsPaid(FamilyOf(request, sent, item, documents), documents))
+        {
+            return Results.Json(new { error = "entitlement_missing", message = "This feature needs an active subscription." }, statusCode: StatusCodes.Status403Forbidden);
+        }
+
+        switch (request.Method)
+        {
+            case "GET" when list?.After is [] or ["pending"]:
+                // A list answers what is kept ([] when nothing is), filtered by ?status= or by /pending.
+                var status = list.Value.After.Length == 1 ? "Pending" : request.Query["status"].FirstOrDefault();
+                return Results.Text(new JsonArray([.. (items ?? []).Where(kept => status is null
+                    || string.Equals(Field(kept, "status"), status, StringComparison.OrdinalIgnoreCase)).Select(kept => kept?.DeepClone())]).ToJsonString(), "application/json");
+            case "GET":
+                if (documents.TryGetValue(key, out var stored))
+                {
+                    return Results.Text(stored.ToJsonString(), "application/json");
+                }
+
+                return Default(key, documents) is { } answer ? Results.Json(answer) : Results.NotFound();
+            case "DELETE" when item is not null:
+                items!.Remove(item);
+                return Results.NoContent();
+            case "DELETE":
+                documents.TryRemove(key, out _);
+                return Results.NoContent();
+            case "POST" when list?.After is []:
+                if (newStatus is not null && sent is JsonObject created)
+                {
+                    created["status"] = newStatus;
+                    created["childUserId"] = Regex.Match(list.Value.ListKey, ListPaths[list.Value.Index].Pattern, RegexOptions.IgnoreCase).Groups["child"].Value;
+                    created["createdAt"] = DateTime.UtcNow;
+                }
+
+                var added = WithId(sent, idField);
+                documents[list.Value.ListKey] = new JsonArray([.. (items ?? []).Select(old => old?.DeepClone()), added.DeepClone()]);
+                return Results.Text(added.ToJsonString(), "application/json");
+            case "POST" when list?.After is [_, var action] && actions.FirstOrDefault(known => known.Action == action).Status is { } next:
+                if (item is null)
+                {
+                    return Results.NotFound();
+                }
+
+                item["status"] = next;
+                item[actions.First(known => known.Action == action).TimeField] = DateTime.UtcNow;
+                if (action == "approve" && item["requestedMinutes"] is { } requested)
+                {
+                    // A time extension is approved for the minutes the parent sent, else for those asked.
+                    item["approvedMinutes"] = (sent?["approvedMinutes"] ?? requested).DeepClone();
+                }
+
+                return Results.Text(item.ToJsonString(), "application/json");
+            case "PUT" when item is not null:
+                return Results.Text(Merge(item, sent).ToJsonString(), "application/json");
+            default:
+                var merged = documents.AddOrUpdate(key, _ => WithId(sent), (_, existing) => Merge(existing, sent));
+                return Results.Text(merged.ToJsonString(), "application/json");
+        }
+    }
+
     /// <summary>
-    /// A subscription status that no test has set answers as unpaid; the features of a paid family
-    /// that no test has set answer as an empty list.
+    /// What a path answers when no test has set it: a subscription is unpaid; the features of a
+    /// family are the flags the app reads, on only with an active subscription.
     /// </summary>
-    private static object? Unpaid(string key)
+    private static object? Default(string key, ConcurrentDictionary<string, JsonNode> documents)
     {
         var parts = key.Split('/');
         if (parts.Length < 3 || !string.Equals(parts[0], "v2", StringComparison.OrdinalIgnoreCase)
@@ -205,14 +254,31 @@ public static class BackendStandIn
             return new { familyId, hasSubscription = false, isActive = false, status = "none", isTrialing = false };
         }
 
+        var paid = IsPaid(familyId, documents);
         return parts.Length == 4 && string.Equals(parts[3], "features", StringComparison.OrdinalIgnoreCase)
-            ? new { familyId, features = Array.Empty<object>() }
+            ? new { familyId, features = FeatureFlags.Select(featureKey => new { featureKey, boolValue = paid }) }
             : null;
     }
 
+    /// <summary>The list path a key lies in, and the segments after it (an item's id, an action); null when it lies in none.</summary>
+    private static (string ListKey, int Index, string[] After)? ListOf(string key)
+    {
+        var parts = key.Split('/');
+        for (var rest = 0; rest <= 2 && rest < parts.Length; rest++)
+        {
+            var listKey = string.Join('/', parts[..^rest]);
+            var index = Array.FindIndex(ListPaths, list => Regex.IsMatch(listKey, list.Pattern, RegexOptions.IgnoreCase));
+            if (index >= 0)
+            {
+                return (listKey, index, parts[^rest..]);
+            }
+        }
+
+        return null;
+    }
+
     private static bool IsPaidPath(string key)
-        => PaidPaths.Any(paid => key.StartsWith(paid, StringComparison.OrdinalIgnoreCase))
-            || Regex.IsMatch(key, "^v2/subscriptions/[^/]+/features$", RegexOptions.IgnoreCase);
+        => PaidPaths.Any(paid => key.StartsWith(paid, StringComparison.OrdinalIgnoreCase));
 
     /// <summary>Whether a test stored an active subscription for the family.</summary>
     private static bool IsPaid(string? familyId, ConcurrentDictionary<string, JsonNode> documents)
@@ -220,32 +286,16 @@ public static class BackendStandIn
             && Field(subscription, "isActive") == "true";
 
     /// <summary>
-    /// The family a call is for: its familyId query or body field, the family in a subscription
-    /// path, the familyId of the stored list item the path names (an approval names its request),
-    /// or else the caller's family (what GET v2/family answers).
+    /// The family a call is for: its familyId query or body field, the familyId of the list item
+    /// the path names (an approval names its request), or else the caller's family (what GET
+    /// v2/family answers).
     /// </summary>
-    private static string? FamilyOf(string key, HttpRequest request, JsonNode? sent, ConcurrentDictionary<string, JsonNode> documents)
+    private static string? FamilyOf(HttpRequest request, JsonNode? sent, JsonNode? item, ConcurrentDictionary<string, JsonNode> documents)
     {
-        var parts = key.Split('/');
-        var familyId = request.Query["familyId"].FirstOrDefault() ?? Field(sent, "familyId")
-            ?? (string.Equals(parts[1], "subscriptions", StringComparison.OrdinalIgnoreCase) ? parts[2] : null);
-        for (var i = 1; familyId is null && i < parts.Length; i++)
-        {
-            var listKey = string.Join('/', parts[..i]);
-            if (documents.TryGetValue(listKey, out var list) && list is JsonArray items)
-            {
-                var idField = IdFieldOf(listKey) ?? "id";
-                familyId = Field(items.FirstOrDefault(item => Field(item, idField) == parts[i]), "familyId");
-            }
-        }
-
-        familyId ??= Field(documents.GetValueOrDefault("v2/family"), "id");
+        var familyId = request.Query["familyId"].FirstOrDefault() ?? Field(sent, "familyId") ?? Field(item, "familyId")
+            ?? Field(documents.GetValueOrDefault("v2/family"), "id");
         return string.IsNullOrEmpty(familyId) ? null : familyId;
     }
-
-    /// <summary>The field a list path's items carry their id in; null when the path is no list.</summary>
-    private static string? IdFieldOf(string key)
-        => ListPaths.FirstOrDefault(list => Regex.IsMatch(key, list.Pattern, RegexOptions.IgnoreCase)).IdField;
 
     /// <summary>A field of a JSON object by name, ignoring case; null when it is absent.</summary>
     private static string? Field(JsonNode? node, string name)

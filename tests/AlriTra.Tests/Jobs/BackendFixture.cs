@@ -67,7 +67,7 @@ public sealed class BackendFixture : IAsyncLifetime
 
     /// <summary>Stores an active subscription for the family: the one way a family gets the paid plan here.</summary>
     public Task StorePaidPlanAsync(ServiceProvider provider, string familyId)
-        => StoreAsync(provider, $"v2/subscriptions/{familyId}", """{"hasSubscription":true,"isActive":true,"status":"active"}""");
+        => StoreAsync(provider, $"v2/subscriptions/{familyId}", """{"hasSubscription":true,"isActive":true,"status":"Active"}""");
 
     private HttpClient Client(ServiceProvider provider)
     {

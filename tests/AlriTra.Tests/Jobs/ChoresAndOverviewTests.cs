@@ -8,25 +8,27 @@ namespace AlriTra.Tests.Jobs;
 [Collection("Backend")]
 public class ChoresAndOverviewTests(BackendFixture backend)
 {
+    /// <summary>A turned-in chore is rejected, an edit and a removal reach the child's list.</summary>
     [Fact]
-    public async Task CreateCompleteApproveAndRejectAChore()
+    public async Task CreateEditRejectAndRemoveChores()
     {
         using var provider = await backend.SignInAsync("chores@example.com");
         var chores = provider.GetRequiredService<IChoreRewardsService>();
         var familyId = Guid.NewGuid().ToString();
         await backend.StorePaidPlanAsync(provider, familyId);
 
-        var chore = await chores.CreateChoreAsync("kid-chores", new() { FamilyId = familyId, Title = "Dishes", RewardMinutes = 20, LimitType = "GameTime" });
-        await chores.MarkDoneAsync("kid-chores", chore.Id, familyId);
-        await chores.ApproveAsync("kid-chores", chore.Id, familyId, new() { Feedback = "Great" });
-        await chores.RejectAsync("kid-chores", chore.Id, familyId, new() { Reason = "Not dry" });
+        var dishes = await chores.CreateChoreAsync("kid-chores", new() { FamilyId = familyId, Title = "Dishes", RewardMinutes = 20, LimitType = "GameTime" });
+        var bins = await chores.CreateChoreAsync("kid-chores", new() { FamilyId = familyId, Title = "Bins", RewardMinutes = 10, LimitType = "GameTime" });
+        await chores.UpdateChoreAsync("kid-chores", bins.Id, new() { FamilyId = familyId, Title = "Bins out", RewardMinutes = 10, LimitType = "GameTime" });
+        await chores.MarkDoneAsync("kid-chores", bins.Id, familyId);
+        var rejected = await chores.RejectAsync("kid-chores", bins.Id, familyId, new() { Reason = "Not out" });
+        await chores.DeleteChoreAsync("kid-chores", dishes.Id, familyId);
 
-        Assert.Equal("Dishes", chore.Title);
-        var root = $"v2/ChoreRewards/kid-chores/{chore.Id}";
-        var family = $"?familyId={familyId}";
-        Assert.NotNull(await backend.StoredAsync(provider, root + "/complete" + family));
-        Assert.Contains("\"feedback\":\"Great\"", await backend.StoredAsync(provider, root + "/approve" + family));
-        Assert.Contains("\"reason\":\"Not dry\"", await backend.StoredAsync(provider, root + "/reject" + family));
+        Assert.Equal(("Available", "kid-chores"), (dishes.Status, dishes.ChildUserId));
+        Assert.Equal(("Rejected", "Bins out"), (rejected.Status, rejected.Title));
+        Assert.NotNull(rejected.RejectedAt);
+        Assert.Equal([bins.Id], (await chores.GetChoresAsync("kid-chores", familyId)).Select(chore => chore.Id));
+        Assert.Empty(await chores.GetChoresAsync("kid-chores", familyId, "PendingApproval"));
     }
 
     [Fact]

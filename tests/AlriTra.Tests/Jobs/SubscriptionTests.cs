@@ -17,17 +17,19 @@ public class SubscriptionTests(BackendFixture backend)
         var familyId = Guid.NewGuid().ToString();
 
         Assert.False((await subscription.GetSubscriptionStatusAsync(familyId))!.IsActive);
-        Assert.True((await Assert.ThrowsAsync<RequestException>(() => features.GetTimeBankEnabledAsync(familyId))).IsEntitlementError);
+        Assert.False(await features.GetTimeBankEnabledAsync(familyId));
         Assert.True((await Assert.ThrowsAsync<RequestException>(() => provider.GetRequiredService<ITimeBankService>().GetBalancesAsync("kid", familyId))).IsEntitlementError);
 
         await backend.StorePaidPlanAsync(provider, familyId);
-        await backend.StoreAsync(provider, $"v2/subscriptions/{familyId}/features",
-            """{"features":[{"featureKey":"time_bank_enabled","boolValue":true},{"featureKey":"allowed_hours_windows_per_day_max","numericValue":3}]}""");
 
         Assert.False((await subscription.GetSubscriptionStatusAsync(familyId))!.IsActive);
         subscription.InvalidateCache();
         Assert.True((await subscription.GetSubscriptionStatusAsync(familyId))!.IsActive);
         Assert.True(await features.GetTimeBankEnabledAsync(familyId));
+
+        await backend.StoreAsync(provider, $"v2/subscriptions/{familyId}/features",
+            """{"features":[{"featureKey":"time_bank_enabled","boolValue":false},{"featureKey":"allowed_hours_windows_per_day_max","numericValue":3}]}""");
+        Assert.False(await features.GetTimeBankEnabledAsync(familyId));
         Assert.Equal(3, await features.GetAllowedHoursWindowsPerDayMaxAsync(familyId));
     }
 }

@@ -53,19 +53,19 @@ public class UsageAndTimeTests(BackendFixture backend)
     {
         using var provider = await backend.SignInAsync("more@example.com");
         var requests = provider.GetRequiredService<IRequestMoreTimeService>();
-        const string root = "v2/usage/time-extension-requests/kid-more";
         await backend.StorePaidPlanAsync(provider, "f");
 
         await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "GameTime", RequestedMinutes = 15, Reason = "homework" });
         await requests.CreateAsync("kid-more", new() { FamilyId = "f", LimitType = "ScreenTime", RequestedMinutes = 30, Reason = "film" });
-        var asked = await requests.GetRequestsAsync("kid-more", "f");
-        await requests.ApproveAsync("kid-more", asked[0].RequestId, new() { ApprovedMinutes = 10 });
+        var asked = await requests.GetRequestsAsync("kid-more", "f", "Pending");
+        var approved = await requests.ApproveAsync("kid-more", asked[0].RequestId, new() { ApprovedMinutes = 10 });
         await requests.DenyAsync("kid-more", asked[1].RequestId, new() { Reason = "bedtime" });
 
         Assert.Equal([15, 30], asked.Select(request => request.RequestedMinutes));
         Assert.NotEqual(asked[0].RequestId, asked[1].RequestId);
-        Assert.Contains("\"approvedMinutes\":10", await backend.StoredAsync(provider, $"{root}/{asked[0].RequestId}/approve?familyId=f"));
-        Assert.Contains("\"reason\":\"bedtime\"", await backend.StoredAsync(provider, $"{root}/{asked[1].RequestId}/deny?familyId=f"));
+        Assert.Equal(("Approved", 10), (approved!.Status, approved.ApprovedMinutes));
+        Assert.Equal(["Approved", "Denied"], (await requests.GetRequestsAsync("kid-more", "f")).Select(request => request.Status));
+        Assert.Empty(await requests.GetRequestsAsync("kid-more", "f", "Pending"));
     }
 
     [Fact]
