@@ -170,6 +170,7 @@ public static class BackendStandIn
     public static string GetAddress(WebApplication app)
         => app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
 
+    /// <summary>The answer to one call of the document store; the caller holds the store's lock.</summary>
     private static IResult Answer(string key, HttpRequest request, JsonNode? sent, ConcurrentDictionary<string, JsonNode> documents)
     {
         var list = ListOf(key);
@@ -212,14 +213,14 @@ public static class BackendStandIn
                 var added = WithId(sent, idField);
                 documents[list.Value.ListKey] = new JsonArray([.. (items ?? []).Select(old => old?.DeepClone()), added.DeepClone()]);
                 return Results.Text(added.ToJsonString(), "application/json");
-            case "POST" when list?.After is [_, var action] && actions.FirstOrDefault(known => known.Action == action).Status is { } next:
+            case "POST" when list?.After is [_, var action] && actions.FirstOrDefault(known => known.Action == action) is { Status: { } next, TimeField: var timeField }:
                 if (item is null)
                 {
                     return Results.NotFound();
                 }
 
                 item["status"] = next;
-                item[actions.First(known => known.Action == action).TimeField] = DateTime.UtcNow;
+                item[timeField] = DateTime.UtcNow;
                 if (action == "approve" && item["requestedMinutes"] is { } requested)
                 {
                     // A time extension is approved for the minutes the parent sent, else for those asked.

@@ -31,7 +31,7 @@ public class ChildUsageViewModelTests(BackendFixture backend) : IDisposable
         Assert.Equal((1.5, 0.33), (vm.ScreenTimeUsage!.Last(), Math.Round(vm.GameTimeUsage!.Last(), 2)));
     }
 
-    /// <summary>A child's request for more time is confirmed on the page once it is sent, and the form is ready again.</summary>
+    /// <summary>A child's request for more time is confirmed on the page once it is sent, and the form is ready again for the other kind only.</summary>
     [Fact]
     public async Task ASentRequestForMoreTimeIsConfirmed()
     {
@@ -49,6 +49,8 @@ public class ChildUsageViewModelTests(BackendFixture backend) : IDisposable
         Assert.Equal(("Request submitted — your parents will review it.", null), (vm.RequestSuccessMessage, vm.RequestErrorMessage));
         Assert.Equal(("ScreenTime", 30), (vm.SelectedLimitType, vm.RequestedMinutes));
         Assert.Contains("\"requestedMinutes\":45", await backend.StoredAsync(_core, $"v2/usage/time-extension-requests/{_child}"));
+        vm.SelectedLimitType = "GameTime";
+        Assert.Equal((true, false), (vm.HasPendingRequestForSelectedType, vm.CanSubmitTimeRequest));
     }
 
     private async Task SignInAsync(bool paid = false)

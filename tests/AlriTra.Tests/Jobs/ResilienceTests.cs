@@ -100,4 +100,18 @@ public class ResilienceTests(BackendFixture backend)
         var uncached = await Assert.ThrowsAsync<RequestException>(() => settings.GetUsageLimitsAsync("other", familyId));
         Assert.Equal(HttpStatusCode.ServiceUnavailable, uncached.HttpStatusCode);
     }
+
+    /// <summary>Settings saved at once, as the schedule page saves each changed break field, all land and are kept whole.</summary>
+    [Fact]
+    public async Task SettingsSavedAtOnceAllLandWhole()
+    {
+        using var provider = await backend.SignInAsync("parallel@example.com");
+        var settings = provider.GetRequiredService<ISettingsServiceV2>();
+        var familyId = Guid.NewGuid().ToString();
+        var sent = Enumerable.Range(1, 400).Select(minutes => new UpdateBreakTimerSettingsDTO(IsEnabled: true, Title: "Stretch", IntervalMinutes: minutes)).ToList();
+
+        await Task.WhenAll(sent.Select(one => settings.UpdateBreakTimerSettingsAsync(one, familyId)));
+
+        Assert.Contains(await settings.GetBreakTimerSettingsAsync(familyId), sent);
+    }
 }
