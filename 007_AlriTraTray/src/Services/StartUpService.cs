@@ -94,7 +94,7 @@ namespace AlriTra.Tray.Services
                 if (key?.GetValue(RegisitryKeys.TrayIconAppKey) == null)
                 {
                     // The path is quoted so a location containing spaces is read as one command.
-                    key?.SetValue(RegisitryKeys.TrayIconAppKey, "\"" + System.Reflection.Assembly.GetExecutingAssembly().Location + "\"");
+                    key?.SetValue(RegisitryKeys.TrayIconAppKey, "\"" + Environment.ProcessPath + "\"");
                 }
             }
         }
