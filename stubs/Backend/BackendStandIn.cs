@@ -175,7 +175,7 @@ public static class BackendStandIn
     {
         var list = ListOf(key);
         var items = list is null ? null : documents.GetValueOrDefault(list.Value.ListKey) as JsonArray;
-        var (_, idField, newStatus, actions) = list is null ? default : ListPaths[list.Value.Index];
+        var (pattern, idField, newStatus, actions) = list is null ? default : ListPaths[list.Value.Index];
         var item = list?.After is [var id, ..] ? items?.FirstOrDefault(kept => Field(kept, idField) == id) as JsonObject : null;
         if (IsPaidPath(key) && !IsPaid(FamilyOf(request, sent, item, documents), documents))
         {
@@ -206,7 +206,7 @@ public static class BackendStandIn
                 if (newStatus is not null && sent is JsonObject created)
                 {
                     created["status"] = newStatus;
-                    created["childUserId"] = Regex.Match(list.Value.ListKey, ListPaths[list.Value.Index].Pattern, RegexOptions.IgnoreCase).Groups["child"].Value;
+                    created["childUserId"] = Regex.Match(list.Value.ListKey, pattern, RegexOptions.IgnoreCase).Groups["child"].Value;
                     created["createdAt"] = DateTime.UtcNow;
                 }
 

@@ -36,11 +36,8 @@ public class ScreenTimeWarningsTests(BackendFixture backend)
     {
         var child = "wren-" + Guid.NewGuid().ToString("N")[..8];
         var familyId = Guid.NewGuid().ToString();
-        using var core = await backend.SignInAsync(child + "@example.com");
-        core.GetRequiredService<IUserInfoStorageService>().SaveUserId(child);
-        await backend.FamilyAsync(core, familyId, child);
+        using var core = await backend.SignInAsMemberAsync(child, familyId, [child]);
         var user = core.GetRequiredService<ICurrentUserService>();
-        await user.SetCurrentUser();
         await backend.StoreAsync(core, $"v2/settings/{familyId}/members/{child}/usage-limits", $$"""
             {"isEnabled":true,"enforcement":"{{enforcement}}","usageLimitByDay":[{"day":"{{DateTime.Now.DayOfWeek}}","screenTime":{"timeLimitMinutes":60} } ]}
             """);

@@ -54,16 +54,5 @@ public class ChildUsageViewModelTests(BackendFixture backend) : IDisposable
     }
 
     private async Task SignInAsync(bool paid = false)
-    {
-        var familyId = Guid.NewGuid().ToString();
-        _core = await backend.SignInAsync(_child + "@example.com");
-        _core.GetRequiredService<IUserInfoStorageService>().SaveUserId(_child);
-        await backend.FamilyAsync(_core, familyId, _child);
-        if (paid)
-        {
-            await backend.StorePaidPlanAsync(_core, familyId);
-        }
-
-        await _core.GetRequiredService<ICurrentUserService>().SetCurrentUser();
-    }
+        => _core = await backend.SignInAsMemberAsync(_child, Guid.NewGuid().ToString(), [_child], paid);
 }

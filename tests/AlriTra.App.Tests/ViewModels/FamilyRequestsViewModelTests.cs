@@ -113,16 +113,8 @@ public class FamilyRequestsViewModelTests(BackendFixture backend) : IDisposable
     /// <summary>Signs in as a member of the test's family (a parent and the child), its plan paid when asked.</summary>
     private async Task<ServiceProvider> SignInAsAsync(string userId, bool paid = false)
     {
-        var user = await backend.SignInAsync(userId + "@example.com");
+        var user = await backend.SignInAsMemberAsync(userId, _familyId, [_child], paid);
         _signedIn.Add(user);
-        user.GetRequiredService<IUserInfoStorageService>().SaveUserId(userId);
-        await backend.FamilyAsync(user, _familyId, _child);
-        if (paid)
-        {
-            await backend.StorePaidPlanAsync(user, _familyId);
-        }
-
-        await user.GetRequiredService<ICurrentUserService>().SetCurrentUser();
         return user;
     }
 }

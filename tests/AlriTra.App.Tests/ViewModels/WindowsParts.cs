@@ -1,6 +1,8 @@
 using System.Reflection;
 using AlriTra.Contracts.Services;
+using AlriTra.Core.Contracts.Services;
 using AlriTra.Tests.Jobs;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
 using Newtonsoft.Json;
@@ -92,8 +94,26 @@ internal sealed class WindowsParts : INavigationService, ILocalSettingsService, 
 
 internal static class Seed
 {
+    /// <summary>
+    /// Signs in as a member of a family of a parent ("parent") and these children, its plan paid
+    /// when asked, with the app's current user set to that member.
+    /// </summary>
+    public static async Task<ServiceProvider> SignInAsMemberAsync(this BackendFixture backend, string userId, string familyId, string[] children, bool paid = false)
+    {
+        var user = await backend.SignInAsync(userId + "@example.com");
+        user.GetRequiredService<IUserInfoStorageService>().SaveUserId(userId);
+        await backend.FamilyAsync(user, familyId, children);
+        if (paid)
+        {
+            await backend.StorePaidPlanAsync(user, familyId);
+        }
+
+        await user.GetRequiredService<ICurrentUserService>().SetCurrentUser();
+        return user;
+    }
+
     /// <summary>Puts a family with a parent and these children (named after their ids, "ann-1" is Ann) at the stand-in's family path.</summary>
-    public static Task FamilyAsync(this BackendFixture backend, Microsoft.Extensions.DependencyInjection.ServiceProvider provider, string familyId, params string[] children)
+    public static Task FamilyAsync(this BackendFixture backend, ServiceProvider provider, string familyId, params string[] children)
     {
         var members = children.Prepend("parent").Select(id => new
         {
