@@ -22,8 +22,7 @@ public class DayToForegroundConverter : IValueConverter
                 (Windows.UI.Color)Application.Current.Resources[currentDayResource]);
         }
 
-        return new SolidColorBrush(
-            (Windows.UI.Color)Application.Current.Resources[defaultResource]);
+        return (Brush)Application.Current.Resources[defaultResource];
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, string language)
