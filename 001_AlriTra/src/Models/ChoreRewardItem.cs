@@ -73,11 +73,10 @@ public partial class ChoreRewardItem : ObservableObject
         }
     }
     /// <summary>
-    /// Only "GameTime" counts as game time here, while RewardBadgeText and RewardMetaText also
-    /// accept "GamingTime"; a "GamingTime" reward reads as Screen Time in this text but Gaming Time
-    /// in the badge.
+    /// Both "GameTime" and "GamingTime" count as game time here, matching RewardBadgeText and
+    /// RewardMetaText.
     /// </summary>
-    public string RewardDescription => RewardLimitType == "GameTime"
+    public string RewardDescription => RewardLimitType is "GameTime" or "GamingTime"
         ? $"+{RewardMinutes} min Game Time"
         : $"+{RewardMinutes} min Screen Time";
     public string RewardBadgeText => RewardLimitType is "GameTime" or "GamingTime"
