@@ -112,7 +112,9 @@ public partial class QuestStreakPip : ObservableObject
     public bool IsTodayOpen => IsToday && !TurnedIn;
 
     /// <summary>A past day with nothing on it.</summary>
-    public bool IsMissed => !TurnedIn && !IsToday;
+    public bool IsMissed => !TurnedIn && !IsToday
+        && DateOnly.TryParse(Date, System.Globalization.CultureInfo.InvariantCulture, out var d)
+        && d < DateOnly.FromDateTime(DateTime.Today);
 
     public string AccessibleName
     {
@@ -144,7 +146,8 @@ public partial class QuestStreakPip : ObservableObject
 
         OnPropertyChanged(nameof(Letter));
         OnPropertyChanged(nameof(Date));
-        // Raised again because AccessibleName also depends on Date, which is a plain property.
+        // Raised again because AccessibleName and IsMissed also depend on Date, which is a plain property.
         OnPropertyChanged(nameof(AccessibleName));
+        OnPropertyChanged(nameof(IsMissed));
     }
 }
