@@ -22,6 +22,7 @@ namespace AlriTra.Services.AppData
         private readonly string _baseDirectory = AppContext.BaseDirectory;
         private readonly string _userFileName = string.Empty;
         private const string _localFolder = "Data";
+        private readonly bool _loadFailed;
 
         public string FilePath { get; }
         public DynamicTXTFileService()
@@ -42,13 +43,8 @@ namespace AlriTra.Services.AppData
                 );
                 FilePath = Path.Combine(_baseDirectory, _localFolder, fileName);
 
-                // Creating an empty bundled file lets ReadAllLines succeed on first run.
-                if (!File.Exists(FilePath))
-                {
-                    File.Create(FilePath).Dispose();
-                }
-
-                var _dataInresource = File.ReadAllLines(FilePath);
+                // A missing bundled file reads as an empty list; the install folder is not written.
+                var _dataInresource = File.Exists(FilePath) ? File.ReadAllLines(FilePath) : [];
                 var _dataExternal = _fileService.ReadTXT(_localApplicationData, _userFileName);
 
                 int index = 0;
@@ -67,10 +63,12 @@ namespace AlriTra.Services.AppData
                 // Merging into a set drops duplicates that appear in both files, ignoring case.
                 _data = new HashSet<string>(combinedData, StringComparer.OrdinalIgnoreCase);
             }
-            catch
+            catch (Exception ex)
             {
                 // Any failure while loading leaves an empty set, and the services may also remain
-                // unset, so a later Save can fail and be swallowed.
+                // unset, so later saves are skipped to keep the stored user file intact.
+                _loggerService?.LogException(ex);
+                _loadFailed = true;
                 _data = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             }
         }
@@ -152,6 +150,11 @@ namespace AlriTra.Services.AppData
 
         private void Save()
         {
+            if (_loadFailed)
+            {
+                return;
+            }
+
             try
             {
                 // Writes the whole merged set, so bundled entries are copied into the user file on
