@@ -151,6 +151,7 @@ public class BreakTimerTrackingService : IBreakTimerTrackingService
     public void StopTimeUpdates()
     {
         _timeUpdateTimer?.Dispose();
+        _timeUpdateTimer = null;
     }
 
     public BreakTimerData Data
