@@ -302,7 +302,7 @@ public class FullscreenNotificationService : IFullscreenNotificationService, IDi
             _notificationWindow.Activate();
 
             // A critical card waits for the user only when acknowledgment is required. In that
-            // case this method returns right after Activate, with no delay and no close.
+            // case this method waits after Activate until the card is closed, with no delay.
             bool shouldAutoDismiss = !critical || !_settingsService.GetSettingsBool("RequireAcknowledgmentForCritical", true);
 
             if (shouldAutoDismiss)
@@ -323,6 +323,12 @@ public class FullscreenNotificationService : IFullscreenNotificationService, IDi
                 {
                     CleanupCurrentWindow();
                 }
+            }
+            else
+            {
+                var closedTcs = new TaskCompletionSource<bool>();
+                _notificationWindow.Closed += (s, e) => closedTcs.TrySetResult(true);
+                await closedTcs.Task;
             }
         }
         catch (Exception ex)
