@@ -26,6 +26,8 @@ public sealed class OwningDayRuntimeService : IDisposable
     private readonly IAppNotificationService _notificationService;
     private readonly ILoggerService _logger;
     private readonly SemaphoreSlim _refreshGate = new(1, 1);
+    // Ledger entries already handed to session sync; only touched while _refreshGate is held.
+    private readonly HashSet<(string UserId, string FamilyId, long Sequence)> _enqueuedLedgerSequences = new();
     private Timer? _timer;
     private bool _started;
 
@@ -167,6 +169,7 @@ public sealed class OwningDayRuntimeService : IDisposable
             candidate.Sequence <= watermark &&
             candidate.LimitType == Core.Models.Usage.OwningDay.OwningDayLimitType.ScreenTime))
         {
+            if (!_enqueuedLedgerSequences.Add((userId, familyId, entry.Sequence))) continue;
             // Add returns false for a duplicate start/end pair, which also de-duplicates identical
             // entries within the ledger itself.
             if (!queuedIntervals.Add((entry.StartUtc, entry.EndUtc))) continue;
