@@ -459,10 +459,12 @@ public partial class AppTrackingViewModel : ObservableObject, IDisposable
 
     private void RemoveTrackedApp(AppUsageDetailViewModel app)
     {
-        // Handlers are detached before the item is moved, and the moved item is not reattached
-        // here.
+        // Handlers are detached before the item is moved, and reattached once its tracked flag
+        // is cleared.
         app.DetachHandlers(OnAppTracked, OnAppUntracked);
         _ = TrackedApps.Remove(app);
+        app.IsTracked = false;
+        app.AttachHandlers(OnAppTracked, OnAppUntracked);
         UntrackedApps.Add(app);
 
         NotifyCollectionChanges();
@@ -498,6 +500,8 @@ public partial class AppTrackingViewModel : ObservableObject, IDisposable
 
         selectedApp.IsTracked = true;
 
+        selectedApp.AttachHandlers(OnAppTracked, OnAppUntracked);
+
         TrackedApps.Add(selectedApp);
 
         NotifyCollectionChanges();
@@ -520,6 +524,8 @@ public partial class AppTrackingViewModel : ObservableObject, IDisposable
         selectedApp.DetachHandlers(OnAppTracked, OnAppUntracked);
 
         selectedApp.IsTracked = false;
+
+        selectedApp.AttachHandlers(OnAppTracked, OnAppUntracked);
 
         UntrackedApps.Add(selectedApp);
 
