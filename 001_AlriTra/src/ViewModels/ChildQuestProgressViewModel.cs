@@ -235,7 +235,14 @@ public partial class ChildQuestProgressViewModel : ObservableObject, INavigation
                 }
             }
 
-            QuestFamilySnapshot? snapshot = await _loader.LoadAsync(MemberCard.UserId);
+            string loadingUserId = MemberCard.UserId;
+            QuestFamilySnapshot? snapshot = await _loader.LoadAsync(loadingUserId);
+            // The page moved on to another child while this load was in flight; its result is discarded.
+            if (MemberCard?.UserId != loadingUserId)
+            {
+                return;
+            }
+
             // A null snapshot returns without clearing anything. The cached family, policy day and
             // rows stay as they were.
             if (snapshot is null)
@@ -310,7 +317,13 @@ public partial class ChildQuestProgressViewModel : ObservableObject, INavigation
     {
         // _familyId and MemberCard are non-null here because CanLightReload checked both before
         // this call.
-        var child = await _loader.LoadChildAsync(_familyId!, MemberCard!.UserId, MemberCard.Name);
+        FamilyMemberCard card = MemberCard!;
+        var child = await _loader.LoadChildAsync(_familyId!, card.UserId, card.Name);
+        // The page moved on to another child while this load was in flight; its result is discarded.
+        if (MemberCard?.UserId != card.UserId)
+        {
+            return;
+        }
 
         _chores.Clear();
         _chores.AddRange(child.Chores);
