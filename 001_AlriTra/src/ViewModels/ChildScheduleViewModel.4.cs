@@ -204,6 +204,8 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         SubscribeDayChanges();
         UpdatePresetStatus();
         HasUnsavedChanges = true;
+        RefreshSummaries();
+        RecountUnsavedChanges();
         OnPropertyChanged(nameof(IsValid));
         OnPropertyChanged(nameof(CanSave));
         ShowScheduleToast("All days updated.", "The same limits were applied to every day.");
@@ -273,6 +275,8 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         SubscribeDayChanges();
         UpdatePresetStatus();
         HasUnsavedChanges = true;
+        RefreshSummaries();
+        RecountUnsavedChanges();
         OnPropertyChanged(nameof(IsValid));
         OnPropertyChanged(nameof(CanSave));
         ShowScheduleToast("Preset updated.", preset.Name);
@@ -298,6 +302,8 @@ public partial class ChildScheduleViewModel : ObservableObject, INavigationAware
         SubscribeDayChanges();
         UpdatePresetStatus();
         HasUnsavedChanges = true;
+        RefreshSummaries();
+        RecountUnsavedChanges();
         OnPropertyChanged(nameof(IsValid));
         OnPropertyChanged(nameof(CanSave));
         ShowScheduleToast($"{day.DayName} updated.", $"{preset.Name} preset applied.");
