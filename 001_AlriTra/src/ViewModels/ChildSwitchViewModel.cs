@@ -107,13 +107,13 @@ public partial class ChildSwitchViewModel : ObservableObject, INavigationAware
         _currentUserService = currentUserService;
         // The handler takes the view model from the recipient parameter rather than capturing
         // this, so the weak registration does not keep the view model alive. Every matching
-        // message re-reads that child's panel from the server, including the message this instance
-        // sends itself after approving, denying or switching.
+        // message re-reads that child's panel from the server, except while an action on that panel
+        // is running, since the action re-reads the panel itself.
         WeakReferenceMessenger.Default.Register<FamilySwitchActionedMessage>(this, (recipient, message) =>
         {
             var viewModel = (ChildSwitchViewModel)recipient;
             var panel = viewModel.ChildPanels.FirstOrDefault(p => string.Equals(p.UserId, message.ChildUserId, StringComparison.Ordinal));
-            if (panel is not null)
+            if (panel is not null && !panel.IsActionInProgress)
             {
                 // Fire-and-forget: a failure here is not observed, and the panel keeps whatever
                 // state the partial reload left.
@@ -349,7 +349,7 @@ public partial class ChildSwitchViewModel : ObservableObject, INavigationAware
             var request = panel.PendingRequest;
             await _requestService.ApproveAsync(panel.UserId, request.RequestId);
             // Other listeners are notified before the local reload. The same message also reaches
-            // this instance's own handler, which triggers another reload of this panel.
+            // this instance's own handler, which skips this panel while the action runs.
             WeakReferenceMessenger.Default.Send(new FamilySwitchActionedMessage(request.RequestId, panel.UserId, "Approved", request.ToFamilyId));
             ClearApprovalCard(panel);
             panel.HasPendingRequest = false;
