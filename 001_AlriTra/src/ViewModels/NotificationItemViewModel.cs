@@ -37,6 +37,7 @@ public partial class NotificationItemViewModel : ObservableObject
     [NotifyPropertyChangedFor(nameof(IsActionable))]
     [NotifyPropertyChangedFor(nameof(IsTimeRequestActionsVisible))]
     [NotifyPropertyChangedFor(nameof(IsChoreActionsVisible))]
+    [NotifyPropertyChangedFor(nameof(IsFamilySwitchActionsVisible))]
     [NotifyPropertyChangedFor(nameof(ActionStatusDisplay))]
     private NotificationActionStatus _actionStatus;
 
@@ -458,7 +459,7 @@ public partial class NotificationItemViewModel : ObservableObject
             using var doc = System.Text.Json.JsonDocument.Parse(notification.Metadata);
             // limitType wins over usageType when both are present. GetString throws
             // InvalidOperationException, not JsonException, for non-string values, and that
-            // exception escapes to the constructor.
+            // exception is caught below.
             if (doc.RootElement.TryGetProperty("limitType", out var limitTypeProp))
             {
                 return NormalizeLimitType(limitTypeProp.GetString());
@@ -471,6 +472,10 @@ public partial class NotificationItemViewModel : ObservableObject
         catch (JsonException)
         {
             // Metadata was not valid JSON — ignore limit-type matching.
+        }
+        catch (InvalidOperationException)
+        {
+            // Limit type value was not a string — ignore limit-type matching.
         }
 
         return null;
@@ -603,7 +608,8 @@ public partial class NotificationItemViewModel : ObservableObject
         try
         {
             using var doc = System.Text.Json.JsonDocument.Parse(metadata);
-            if (doc.RootElement.TryGetProperty("childUserId", out var prop))
+            if (doc.RootElement.TryGetProperty("childUserId", out var prop)
+                && prop.ValueKind == System.Text.Json.JsonValueKind.String)
                 return prop.GetString();
         }
         catch (JsonException) { }
@@ -655,7 +661,8 @@ public partial class NotificationItemViewModel : ObservableObject
         try
         {
             using var doc = System.Text.Json.JsonDocument.Parse(metadata);
-            if (doc.RootElement.TryGetProperty("choreId", out var prop))
+            if (doc.RootElement.TryGetProperty("choreId", out var prop)
+                && prop.ValueKind == System.Text.Json.JsonValueKind.String)
                 return prop.GetString();
         }
         catch (JsonException) { }
@@ -669,7 +676,8 @@ public partial class NotificationItemViewModel : ObservableObject
         try
         {
             using var doc = System.Text.Json.JsonDocument.Parse(metadata);
-            if (doc.RootElement.TryGetProperty("choreTitle", out var prop))
+            if (doc.RootElement.TryGetProperty("choreTitle", out var prop)
+                && prop.ValueKind == System.Text.Json.JsonValueKind.String)
                 return prop.GetString();
         }
         catch (JsonException) { }
@@ -690,8 +698,9 @@ public partial class NotificationItemViewModel : ObservableObject
 
                 // actionStatus takes precedence over isApproved. Enum.TryParse also accepts
                 // numeric strings, so "2" parses to whichever member has that value. An
-                // unparseable string falls through to isApproved.
-                if (doc.RootElement.TryGetProperty("actionStatus", out var actionProp))
+                // unparseable string or a value that is not a string falls through to isApproved.
+                if (doc.RootElement.TryGetProperty("actionStatus", out var actionProp)
+                    && actionProp.ValueKind == System.Text.Json.JsonValueKind.String)
                 {
                     var value = actionProp.GetString();
                     if (Enum.TryParse<NotificationActionStatus>(value, true, out var status))
