@@ -416,6 +416,7 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
             UpdatePendingRequestMetrics();
             await LoadScopeAvailabilityAsync(allCards);
             _hasLoadedPendingRequestsModule = true;
+            PendingRequestsError = null;
             SaveParentOverviewSnapshot();
         }
         catch (Exception ex)

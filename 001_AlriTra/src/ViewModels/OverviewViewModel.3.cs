@@ -347,6 +347,7 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
             _lastKnownWeeklyPointsByChild[child.UserId] = new7;
             // The cache and snapshot are updated only after a result has passed the version check.
             _hasLoadedWeeklyUsageModule = true;
+            WeeklyUsageError = null;
             SaveParentOverviewSnapshot();
 
             if (SelectedChild == null)
