@@ -854,7 +854,7 @@ public partial class ChildOverviewViewModel : ObservableObject, INavigationAware
             if (overviewTask is not null)
             {
                 var response = await overviewTask;
-                if (CanApplyOverviewResult(retentionToken, retentionPartition, loadCancellation))
+                if (response is not null && CanApplyOverviewResult(retentionToken, retentionPartition, loadCancellation))
                 {
                     ApplyChildOverviewResponse(response);
                 }

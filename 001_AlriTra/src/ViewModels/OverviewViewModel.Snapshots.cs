@@ -249,7 +249,7 @@ public partial class OverviewViewModel
 
         // Awaits above can outlast a newer navigation, a cancellation or an account switch. This
         // check makes sure a stale result never touches the page.
-        if (!CanApplyOverviewResult(
+        if (response is null || !CanApplyOverviewResult(
             loadVersion,
             partitionKey,
             cancellationToken,
