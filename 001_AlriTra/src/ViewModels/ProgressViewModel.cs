@@ -133,17 +133,24 @@ public partial class ProgressViewModel : ObservableObject, INavigationAware
     }
 
     /// <summary>
-    /// Declared async void to match INavigationAware, so an exception from GetLimits is not seen by
-    /// the caller.
+    /// Declared async void to match INavigationAware, so an exception from GetLimits is caught here
+    /// rather than left to the caller.
     /// </summary>
     public async void OnNavigatedTo(object parameter)
     {
         Loading = true;
         UpdateText("Collecting progress data...");
 
-        // Limits are loaded one after the other before the first read of Data.
-        await _screenTimeService.GetLimits();
-        await _gameTimeService.GetLimits();
+        // Limits are loaded one after the other before the first read of Data. If loading fails,
+        // the page still shows the data that is already available.
+        try
+        {
+            await _screenTimeService.GetLimits();
+            await _gameTimeService.GetLimits();
+        }
+        catch
+        {
+        }
 
         await InitializeData();
     }
