@@ -129,7 +129,10 @@ public sealed partial class ChildSchedulePage : Page
     // seeds the window as 21:00 to 00:00. For example, setting the start hour to 7 on such a row
     // gives 07:00.
     if (currentMinutes.window == TimeSpan.MinValue && currentMinutes.window_end == TimeSpan.MaxValue)
+    {
       currentMinutes = (TimeSpan.FromMinutes(21 * 60), TimeSpan.Zero);
+      row.ScheduleWindowEnd = currentMinutes.window_end;
+    }
     row.ScheduleWindow = new TimeSpan((int)hours, currentMinutes.window.Minutes, 0);
   }
 
@@ -139,7 +142,10 @@ public sealed partial class ChildSchedulePage : Page
     var minutes = double.IsNaN(args.NewValue) ? 0 : args.NewValue;
     var currentMinutes = (window: row.ScheduleWindow, window_end: row.ScheduleWindowEnd);
     if (currentMinutes.window == TimeSpan.MinValue && currentMinutes.window_end == TimeSpan.MaxValue)
+    {
       currentMinutes = (TimeSpan.FromMinutes(21 * 60), TimeSpan.Zero);
+      row.ScheduleWindowEnd = currentMinutes.window_end;
+    }
     row.ScheduleWindow = new TimeSpan(currentMinutes.window.Hours, (int)minutes, 0);
   }
 
@@ -151,7 +157,10 @@ public sealed partial class ChildSchedulePage : Page
     // 21:00 to window, matching the start handlers.
     var currentMinutes = (window_end: row.ScheduleWindowEnd, window: row.ScheduleWindow);
     if (currentMinutes.window == TimeSpan.MinValue && currentMinutes.window_end == TimeSpan.MaxValue)
+    {
       currentMinutes = (TimeSpan.Zero, TimeSpan.FromMinutes(21 * 60));
+      row.ScheduleWindow = currentMinutes.window;
+    }
     row.ScheduleWindowEnd = new TimeSpan((int)hours, currentMinutes.window_end.Minutes, 0);
   }
 
@@ -161,7 +170,10 @@ public sealed partial class ChildSchedulePage : Page
     var minutes = double.IsNaN(args.NewValue) ? 0 : args.NewValue;
     var currentMinutes = (window_end: row.ScheduleWindowEnd, window: row.ScheduleWindow);
     if (currentMinutes.window == TimeSpan.MinValue && currentMinutes.window_end == TimeSpan.MaxValue)
+    {
       currentMinutes = (TimeSpan.Zero, TimeSpan.FromMinutes(21 * 60));
+      row.ScheduleWindow = currentMinutes.window;
+    }
     row.ScheduleWindowEnd = new TimeSpan(currentMinutes.window_end.Hours, (int)minutes, 0);
   }
 
