@@ -1028,9 +1028,15 @@ public sealed partial class AllowedHoursTimeline : UserControl
                 // The start is clamped so that start plus length stays within UpperBound. If the
                 // window is longer than the gap, it stays pinned at LowerBound and can overrun
                 // UpperBound.
-                movedStart = Math.Clamp(movedStart, drag.LowerBound, Math.Max(drag.LowerBound, drag.UpperBound - length));
+                // A window that crosses midnight moves its end with it, on the next day or back in
+                // this one, so its start may travel up to UpperBound and its bar runs at most to the
+                // right edge.
+                var crossing = drag.Window is { CrossesMidnight: true };
+                movedStart = Math.Clamp(movedStart, drag.LowerBound, crossing ? drag.UpperBound : Math.Max(drag.LowerBound, drag.UpperBound - length));
                 drag.Start = movedStart;
-                drag.End = movedStart + length;
+                drag.End = crossing
+                    ? Math.Min(MinutesPerDay, movedStart + MinutesPerDay - drag.InitialStart + drag.Window!.EndMinutes)
+                    : movedStart + length;
                 break;
         }
     }
@@ -1117,8 +1123,13 @@ public sealed partial class AllowedHoursTimeline : UserControl
         var crossedMidnight = window.CrossesMidnight;
         window.StartMinutes = drag.Start;
         // The end of a window that crosses midnight lies on the next day and is not what the bar's
-        // right edge shows, so only its start is written back.
-        if (!crossedMidnight)
+        // right edge shows, so a resize writes back only its start and a move shifts its end by
+        // the same amount.
+        if (crossedMidnight && drag.Mode == DragMode.Move)
+        {
+            window.EndMinutes = ((window.EndMinutes + drag.Start - drag.InitialStart) % MinutesPerDay + MinutesPerDay) % MinutesPerDay;
+        }
+        else if (!crossedMidnight)
         {
             // A bar dragged to the right edge reaches 1440. The stored end is kept within the day
             // as 1439, the last minute.
