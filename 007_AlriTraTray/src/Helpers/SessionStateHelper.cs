@@ -13,7 +13,7 @@ namespace AlriTra.Tray.Helpers
         {
             WTSUserName,
             WTSClientName,
-            WTSSessionState
+            WTSSessionState = 8
         }
 
         /// <summary>
