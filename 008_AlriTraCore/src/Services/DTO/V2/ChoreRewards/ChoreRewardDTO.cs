@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace AlriTra.Core.Services.DTO.V2.ChoreRewards;
@@ -64,6 +66,7 @@ public sealed class ChoreRewardDTO
     /// API may return JSON enum as integer or string depending on backend serialization.
     /// </summary>
     [JsonPropertyName("status")]
+    [JsonConverter(typeof(StringOrNumberConverter))]
     public string Status { get; set; } = string.Empty;
 
     [JsonPropertyName("rejectionReason")]
@@ -75,4 +78,22 @@ public sealed class ChoreRewardDTO
 
     [JsonPropertyName("rewardGrantedAt")]
     public DateTime? RewardGrantedAt { get; set; }
+
+    private sealed class StringOrNumberConverter : JsonConverter<string>
+    {
+        public override string Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+        {
+            if (reader.TokenType == JsonTokenType.Number)
+            {
+                return reader.GetInt64().ToString(CultureInfo.InvariantCulture);
+            }
+
+            return reader.GetString() ?? string.Empty;
+        }
+
+        public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options)
+        {
+            writer.WriteStringValue(value);
+        }
+    }
 }

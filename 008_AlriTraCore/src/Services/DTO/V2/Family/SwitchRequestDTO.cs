@@ -1,5 +1,6 @@
 using System.Text.Json.Serialization;
 using AlriTra.Core.Exceptions;
+using AlriTra.Core.Services.DTO.V2.Settings;
 
 namespace AlriTra.Core.Services.DTO.V2.Family;
 
@@ -24,6 +25,7 @@ public sealed class SwitchRequestDTO
     /// API may return JSON enum as integer or string; client uses <see cref="SwitchRequestStatusParser"/> for <see cref="StatusEnum"/>.
     /// </summary>
     [JsonPropertyName("status")]
+    [JsonConverter(typeof(SwitchRequestStatusJsonConverter))]
     public string Status { get; set; } = string.Empty;
 
     [JsonPropertyName("createdAt")]
@@ -68,4 +70,11 @@ public static class SwitchRequestStatusParser
             $"Invalid switch request status in response: '{status}'. " +
             $"Expected one of: {string.Join(", ", Enum.GetNames<SwitchRequestStatus>())}.");
     }
+}
+
+/// <summary>
+/// Keeps a switch request status as its name when the API sends the numeric code.
+/// </summary>
+public sealed class SwitchRequestStatusJsonConverter : EnumNameJsonConverter<SwitchRequestStatus>
+{
 }
