@@ -221,6 +221,7 @@ public sealed class EnforcementStateMirrorStore
 
         var fileInfo = new FileInfo(MirrorFilePath);
         var security = new FileSecurity();
+        security.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null));
         // Protection drops inherited entries, so after this only the two explicit rules grant
         // access.
         security.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
@@ -242,6 +243,7 @@ public sealed class EnforcementStateMirrorStore
 
         var fileInfo = new FileInfo(ServiceDeactivationMarkerPath);
         var security = new FileSecurity();
+        security.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null));
         security.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
         AddFullControlRule(security, WellKnownSidType.LocalSystemSid);
         AddFullControlRule(security, WellKnownSidType.BuiltinAdministratorsSid);
@@ -254,6 +256,7 @@ public sealed class EnforcementStateMirrorStore
     {
         var directoryInfo = new DirectoryInfo(_mirrorDirectory);
         var security = new DirectorySecurity();
+        security.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null));
         security.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
 
         AddFullControlRule(security, WellKnownSidType.LocalSystemSid);

@@ -134,12 +134,14 @@ public sealed class SupervisionStateMirrorStore
         // Same DACL as the enforcement mirror: SYSTEM and Administrators only, on the directory
         // and on the file.
         var directorySecurity = new DirectorySecurity();
+        directorySecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null));
         directorySecurity.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
         EnforcementStateMirrorStore.AddFullControlRule(directorySecurity, WellKnownSidType.LocalSystemSid);
         EnforcementStateMirrorStore.AddFullControlRule(directorySecurity, WellKnownSidType.BuiltinAdministratorsSid);
         new DirectoryInfo(mirrorDirectory).SetAccessControl(directorySecurity);
 
         var fileSecurity = new FileSecurity();
+        fileSecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null));
         fileSecurity.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
         EnforcementStateMirrorStore.AddFullControlRule(fileSecurity, WellKnownSidType.LocalSystemSid);
         EnforcementStateMirrorStore.AddFullControlRule(fileSecurity, WellKnownSidType.BuiltinAdministratorsSid);

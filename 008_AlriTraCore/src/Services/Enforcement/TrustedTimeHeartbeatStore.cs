@@ -74,6 +74,7 @@ public sealed class TrustedTimeHeartbeatStore
 
         // SYSTEM and Administrators may rewrite the heartbeat; signed-in users may only read it.
         var security = new FileSecurity();
+        security.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null));
         security.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
         AddRule(security, WellKnownSidType.LocalSystemSid, FileSystemRights.FullControl);
         AddRule(security, WellKnownSidType.BuiltinAdministratorsSid, FileSystemRights.FullControl);
