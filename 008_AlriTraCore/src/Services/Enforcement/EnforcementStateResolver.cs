@@ -54,7 +54,7 @@ namespace AlriTra.Core.Services.Enforcement
                 // service-owned artifacts settle the current enforcement state.
                 mirrorStore.ClearMirror();
                 mirrorStore.ClearDeactivationMarker();
-                if (childState != null)
+                if (childState != null && !ShouldFailSafeDeactivate(childState, utcNow))
                 {
                     // Legitimate re-activation: applying an admin change writes the child file
                     // first, then clears the service marker. Resolver applies the child state.
