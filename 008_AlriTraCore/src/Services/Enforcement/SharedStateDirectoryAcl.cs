@@ -134,14 +134,21 @@ namespace AlriTra.Core.Services.Enforcement
         [SupportedOSPlatform("windows")]
         private static void ApplyRootDirectoryAcl(string directory)
         {
-            new DirectoryInfo(directory).SetAccessControl(CreateRootDirectorySecurity());
+            var rootSecurity = CreateRootDirectorySecurity();
+            // The user may have created the folder; SYSTEM takes ownership, as of service-state.
+            rootSecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, domainSid: null));
+            new DirectoryInfo(directory).SetAccessControl(rootSecurity);
         }
 
         [SupportedOSPlatform("windows")]
         private static void ApplyServiceStateDirectoryAcl(string serviceStateDirectory)
         {
             Directory.CreateDirectory(serviceStateDirectory);
-            new DirectoryInfo(serviceStateDirectory).SetAccessControl(CreateServiceStateDirectorySecurity());
+            var serviceStateSecurity = CreateServiceStateDirectorySecurity();
+            // The folder may already exist under another owner; SYSTEM takes ownership
+            // so the owner's implicit rights cannot re-open the DACL.
+            serviceStateSecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, domainSid: null));
+            new DirectoryInfo(serviceStateDirectory).SetAccessControl(serviceStateSecurity);
         }
 
         [SupportedOSPlatform("windows")]
