@@ -11,9 +11,8 @@ public class BattleNetService : IBattleNetService
 {
     private readonly ILoggerService _loggerService;
     /// <summary>
-    /// Keys are matched as substrings of a lowercased folder name in insertion order and the first
-    /// hit wins, so short keys like "Pro", "COD" or "MW" match any folder containing those letters,
-    /// and "MW" placed before a longer key would shadow it.
+    /// Keys are matched as substrings of a lowercased folder name, longest key first, and the first
+    /// hit wins, so short keys like "Pro", "COD" or "MW" match any folder containing those letters.
     /// </summary>
     private static readonly Dictionary<string, string> _knownBlizzardGames = new(StringComparer.OrdinalIgnoreCase)
     {
@@ -42,7 +41,6 @@ public class BattleNetService : IBattleNetService
         { "MW3", "Modern Warfare 3" },
         { "MW2", "Modern Warfare 2" },
         { "MW", "Modern Warfare" },
-        { "CoD", "Call of Duty" },
     };
 
     // Keywords to filter out non-game executables
@@ -364,7 +362,7 @@ public class BattleNetService : IBattleNetService
             string gameName = null;
 
             // First try to identify game by folder name
-            foreach (var knownGame in _knownBlizzardGames)
+            foreach (var knownGame in _knownBlizzardGames.OrderByDescending(g => g.Key.Length))
             {
                 // The candidate is not lowercased when folderName is supplied, so a mixed-case key
                 // like "Diablo III" is compared against a lowercased key and may not match.
