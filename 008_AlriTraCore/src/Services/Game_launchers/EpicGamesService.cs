@@ -27,10 +27,10 @@ public class EpicGamesService : IEpicGamesService
           "vcredist", "Epic Games Store"];
 
     /// <summary>
-    /// Applied to the full path, so any game installed under a path containing "Engine" or
-    /// "Binaries" has all its exes filtered out and is not added.
+    /// Applied to the path relative to the game's install location, so folders above the game
+    /// do not affect the match.
     /// </summary>
-    private static readonly List<string> _nonGameExePathKeyWords = ["Launcher", "Brokers", "Plugins", "Engine", "Binaries"];
+    private static readonly List<string> _nonGameExePathKeyWords = ["Launcher", "Brokers", "Plugins", "Engine"];
     
     public EpicGamesService(ILoggerService loggerService)
     {
@@ -149,7 +149,7 @@ public class EpicGamesService : IEpicGamesService
             {
                 // Find executable files while filtering out known non-game executables
                 var exeFiles = Directory.GetFiles(installLocation, "*.exe", SearchOption.AllDirectories)
-                    .Where(file => !IsKnownNonGameExecutable(file))
+                    .Where(file => !IsKnownNonGameExecutable(Path.GetRelativePath(installLocation, file)))
                     .ToList();
 
                 string mainExe = FindMainExecutable(exeFiles, displayName);
