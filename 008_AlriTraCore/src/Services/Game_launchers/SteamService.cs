@@ -106,10 +106,10 @@ public class SteamService : ISteamService
             .Where(file => !IsKnownNonGameExecutable(file))
             .FirstOrDefault();
 
-        // The game name is the name of the folder holding the chosen exe, for example "bin" when
+        // The game name is the name of the game's install folder, for example "Game" even when
         // the exe lies in "Game\\bin". If no exe is found, gameFile is null and gameName is null,
         // so nothing is added.
-        var gameName = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(gameFile));
+        var gameName = gameFile == null ? null : System.IO.Path.GetFileName(gameFolderPath);
         if (!string.IsNullOrEmpty(gameName))
         {
             GameNames.Add(new InstalledGame(gameName, gameFile));
