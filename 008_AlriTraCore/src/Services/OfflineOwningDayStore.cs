@@ -143,7 +143,10 @@ public sealed class OfflineOwningDayStore : IOfflineOwningDayStore
         lock (_gate)
         {
             // The lock is re-entrant, so calling Load and Save while holding it does not deadlock.
-            var state = Load(userId, familyId) ?? new OfflineOwningDayState
+            var state = Load(userId, familyId);
+            if (state == null && File.Exists(GetStateFilePath(userId, familyId)))
+                throw new IOException("The Owning Day state file exists but could not be loaded.");
+            state ??= new OfflineOwningDayState
             {
                 UserId = userId,
                 FamilyId = familyId,
