@@ -493,9 +493,9 @@ namespace AlriTra.Core.Services.Resilience
             var scope = !isAnonymousRequest.GetValueOrDefault() && IsFamilyDiscoveryPath(path)
                 ? CachePartition.BuildAccountHttpScope(_userInfoStorageService)
                 : GetCacheScope(isAnonymousRequest);
-            // Only surrounding whitespace is trimmed, so "v2/x" and "/v2/x" are cached under
-            // different keys.
-            return scope + "/" + path.Trim();
+            // Surrounding whitespace and leading slashes are trimmed, so "v2/x" and "/v2/x" share
+            // one key.
+            return scope + "/" + path.Trim().TrimStart('/');
         }
 
         private string BuildInvalidationPrefix(string path, bool? isAnonymousRequest)
