@@ -162,7 +162,7 @@ public sealed class OwningDayRuntimeService : IDisposable
         var queuedIntervals = _pendingSessionStore.LoadForUser(userId)
             .Where(entry => string.Equals(entry.FamilyId, familyId, StringComparison.Ordinal))
             .Where(entry => entry.Session.EndTime.HasValue)
-            .Select(entry => (entry.Session.StartTime.ToUniversalTime(), entry.Session.EndTime!.Value.ToUniversalTime()))
+            .Select(entry => (AsUtc(entry.Session.StartTime), AsUtc(entry.Session.EndTime!.Value)))
             .ToHashSet();
 
         foreach (var entry in ledger.Where(candidate =>
@@ -180,6 +180,9 @@ public sealed class OwningDayRuntimeService : IDisposable
                 entry.EndUtc));
         }
     }
+
+    // A time of unspecified kind is already UTC, as session sync and the offline store read it.
+    private static DateTime AsUtc(DateTime value) => value.Kind == DateTimeKind.Local ? value.ToUniversalTime() : value;
 
     private void SyncScheduledInterruptionRuntimeCache(string userId, string familyId)
     {

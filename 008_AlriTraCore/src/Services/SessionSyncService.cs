@@ -412,16 +412,12 @@ namespace AlriTra.Core.Services
 
         private UsageSessionDTO BuildDto(Session session)
         {
-            var startUtc = session.StartTime.Kind == DateTimeKind.Utc
-                ? session.StartTime
-                : session.StartTime.ToUniversalTime();
+            var startUtc = NormalizeUtc(session.StartTime);
 
             // A session with no end time is closed at upload time, so its end reflects when it was
             // sent, not when it ended.
             var endUtc = session.EndTime.HasValue
-                ? (session.EndTime.Value.Kind == DateTimeKind.Utc
-                    ? session.EndTime.Value
-                    : session.EndTime.Value.ToUniversalTime())
+                ? NormalizeUtc(session.EndTime.Value)
                 : DateTime.UtcNow;
 
             return new UsageSessionDTO
