@@ -72,6 +72,8 @@ public sealed class EnforcementStateTests : IDisposable
 
         Assert.Equal(failSafe ? EnforcementResolutionSource.FailSafe : EnforcementResolutionSource.ChildState, resolution.Source);
         Assert.Equal(failSafe, mirror.ReadServiceDeactivationMarker() is not null);
+        // Resolved again while the child's state file is still there, an expired block stays off.
+        Assert.Equal(failSafe, EnforcementStateResolver.Resolve(mirror, Noon.AddMinutes(minutesLater), false).State is null);
     }
 
     [Fact]

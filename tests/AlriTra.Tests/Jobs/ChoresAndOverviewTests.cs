@@ -29,6 +29,10 @@ public class ChoresAndOverviewTests(BackendFixture backend)
         Assert.NotNull(rejected.RejectedAt);
         Assert.Equal([bins.Id], (await chores.GetChoresAsync("kid-chores", familyId)).Select(chore => chore.Id));
         Assert.Empty(await chores.GetChoresAsync("kid-chores", familyId, "PendingApproval"));
+
+        // A status the server sends as its numeric code keeps the list loading.
+        await backend.StoreAsync(provider, $"v2/ChoreRewards/kid-codes?familyId={familyId}", """[{"id":"c1","title":"Bins","status":1}]""");
+        Assert.Equal("1", Assert.Single(await chores.GetChoresAsync("kid-codes", familyId)).Status);
     }
 
     [Fact]

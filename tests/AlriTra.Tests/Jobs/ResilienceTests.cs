@@ -99,6 +99,15 @@ public class ResilienceTests(BackendFixture backend)
         Assert.Equal(60, (await settings.GetUsageLimitsAsync("kid", familyId)).UsageLimitByDay[0].ScreenTime.TimeLimitMinutes);
         var uncached = await Assert.ThrowsAsync<RequestException>(() => settings.GetUsageLimitsAsync("other", familyId));
         Assert.Equal(HttpStatusCode.ServiceUnavailable, uncached.HttpStatusCode);
+
+        // A change to the same path written with a leading slash drops what was cached for it.
+        var http = provider.GetRequiredService<IHttpClientService>();
+        var path = $"/v2/settings/{familyId}/members/kid/usage-limits";
+        SetOnline(provider, true);
+        await http.GetAsync<UsageLimitsDTO>(path);
+        await http.PutAsync(path, Limits(30));
+        SetOnline(provider, false);
+        Assert.Equal(HttpStatusCode.ServiceUnavailable, (await http.GetAsync<UsageLimitsDTO>(path)).HttpResponseMessage.StatusCode);
     }
 
     /// <summary>Settings saved at once, as the schedule page saves each changed break field, all land and are kept whole.</summary>
