@@ -142,13 +142,13 @@ public sealed class WeeklySummaryView
 
     private static WeeklyMiniBar ToMiniBar(OverviewDailyUsageDTO day, double familyPeakMinutes)
     {
-        // Minutes go in as hours because Split works in hours; its parts come back in those units,
+        // Minutes go in as hours because Split works in hours; its parts come back in minutes,
         // so they are divided by the peak as it stands.
         var (_, gamingHeight, otherHeight) = WeeklyChartScale.Split(
             day.GetEffectiveScreenMinutes() / 60.0,
             day.GetEffectiveGameMinutes() / 60.0);
 
-        // Example: 1 h of other use against a peak of 2 gives 1 / 2 × 28 = 14 px.
+        // Example: 1 h (60 min) of other use against a peak of 120 min gives 60 / 120 × 28 = 14 px.
         return new WeeklyMiniBar(
             otherHeight / familyPeakMinutes * MiniChartHeight,
             gamingHeight / familyPeakMinutes * MiniChartHeight);
