@@ -247,15 +247,15 @@ public partial class ChildQuestBoardViewModel : ObservableObject, INavigationAwa
 
             // Only the first child in the snapshot is used; with none, the board is cleared but
             // the family stays known.
-            var me2 = snapshot.Children.FirstOrDefault();
-            if (me2 is null)
+            var firstChild = snapshot.Children.FirstOrDefault();
+            if (firstChild is null)
             {
                 _allChores.Clear();
                 Rebuild();
                 return;
             }
 
-            await ApplyChildDataAsync(me2);
+            await ApplyChildDataAsync(firstChild);
         }
         catch (Exception ex) when (ex is not OfflineRequestQueuedException)
         {

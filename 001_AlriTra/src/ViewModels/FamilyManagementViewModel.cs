@@ -1062,10 +1062,10 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
         AdultMembers.Clear();
         var adults = familyData.Members?.Where(m => m.Role != FamilyRole.Child).ToList()
                      ?? new List<FamilyMember>();
-        var loggedInUserId2 = _userInfoStorageService.GetUserId();
+        var currentUserId = _userInfoStorageService.GetUserId();
         foreach (var member in adults)
         {
-            if (member.UserId == loggedInUserId2)
+            if (member.UserId == currentUserId)
             {
                 member.IsMe = true;
                 // The Contains check keeps a second load from adding the suffix twice, because

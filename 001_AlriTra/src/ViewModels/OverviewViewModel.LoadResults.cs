@@ -17,7 +17,6 @@ using AlriTra.Core.Services.DTO.Usage.UsageV2;
 using AlriTra.Messages;
 using AlriTra.Models;
 using AlriTra.Views;
-using FAMILY_USE = AlriTra.Core.Services.DTO.Family;
 using Microsoft.UI.Dispatching;
 using System.Net.Http;
 using System.Text.Json;

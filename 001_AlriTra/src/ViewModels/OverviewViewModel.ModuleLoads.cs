@@ -331,7 +331,7 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
 
             // Labels are cut to three characters, for example "Monday" becomes "Mon"; shorter
             // labels are kept as they are.
-            var new7 = labels
+            var weeklyPoints = labels
                 .Zip(screenTimeHours, gameTimeHours)
                 .Select(tuple => new WeeklyBarPoint(
                     tuple.First.Length >= 3 ? tuple.First.Substring(0, 3) : tuple.First,
@@ -341,10 +341,10 @@ public partial class OverviewViewModel : ChartSeriesBaseModel, INavigationAware,
 
             // Patch individual items in-place so existing chart series objects are mutated
             // (not replaced), which lets LiveCharts animate height changes.
-            ReplaceWeeklyBarPoints(new7);
+            ReplaceWeeklyBarPoints(weeklyPoints);
 
             // Remember the last weekly result so a later empty weekly read can fall back to it.
-            _lastKnownWeeklyPointsByChild[child.UserId] = new7;
+            _lastKnownWeeklyPointsByChild[child.UserId] = weeklyPoints;
             // The cache and snapshot are updated only after a result has passed the version check.
             _hasLoadedWeeklyUsageModule = true;
             WeeklyUsageError = null;
