@@ -401,7 +401,7 @@ public class FullscreenNotificationService : IFullscreenNotificationService, IDi
 
         if (hasButtons)
         {
-            estimatedHeight += NotificationButtonHeight + 11;
+            estimatedHeight += NotificationButtonHeight + NotificationStackSpacing;
         }
 
         return (NotificationCardWidth, Math.Max(estimatedHeight, 124));
@@ -879,7 +879,7 @@ public class FullscreenNotificationService : IFullscreenNotificationService, IDi
             BorderBrush = new SolidColorBrush(
                 appTheme == ElementTheme.Dark ? ButtonBorderDark : ButtonBorderLight),
             Padding = new Thickness(10, 0, 10, 0),
-            Height = 32,
+            Height = NotificationButtonHeight,
             MinWidth = 72,
             CornerRadius = new CornerRadius(8),
             FontSize = 12,
@@ -901,7 +901,7 @@ public class FullscreenNotificationService : IFullscreenNotificationService, IDi
             BorderBrush = new SolidColorBrush(PurpleHover),
             BorderThickness = new Thickness(0),
             Padding = new Thickness(12, 0, 12, 0),
-            Height = 32,
+            Height = NotificationButtonHeight,
             MinWidth = 110,
             CornerRadius = new CornerRadius(8),
             FontSize = 12,

@@ -1359,7 +1359,7 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
             }
         }
 
-        _logger.LogException(new Exception($"Backend processing timeout after {10} attempts"));
+        _logger.LogException(new Exception($"Backend processing timeout after {maxAttempts} attempts"));
         return null;
     }
 

@@ -1291,7 +1291,7 @@ public sealed partial class AllowedHoursTimeline : UserControl
                 window.StartMinutes = start;
                 // An equal start and end would make a zero-length window, so the end is moved half
                 // an hour on instead.
-                window.EndMinutes = end == start ? AllowedHourWindow.Snap(start + 30) : end;
+                window.EndMinutes = end == start ? AllowedHourWindow.Snap(start + MinimumWindowMinutes) : end;
                 ReorderWindows(context);
             }
 
