@@ -9,7 +9,7 @@ public partial class TimeExtensionRequestItem : ObservableObject
     public string ChildUserId { get; set; } = string.Empty;
     public string LimitType { get; set; } = string.Empty; // ScreenTime | GameTime
     /// <summary>
-    /// F9-02: <see cref="TimeExtensionScope.Daily"/>, <see cref="TimeExtensionScope.Weekly"/>,
+    /// <see cref="TimeExtensionScope.Daily"/>, <see cref="TimeExtensionScope.Weekly"/>,
     /// or <see cref="TimeExtensionScope.Both"/> (deducts today and rolls into the weekly ledger).
     /// </summary>
     public string RequestedScope { get; set; } = TimeExtensionScope.Daily;
@@ -83,13 +83,13 @@ public partial class TimeExtensionRequestItem : ObservableObject
     public string MinutesDisplayText => $"+{RequestedMinutes} min {LimitTypeDisplayText}";
 
     /// <summary>
-    /// F9-02: child-centric "your request" copy.
+    /// Child-centric "your request" copy.
     /// e.g. "You asked for +15 min gaming".
     /// </summary>
     public string OutgoingTitleText => $"You asked for +{RequestedMinutes} min {(LimitType == "GameTime" ? "gaming" : "screen time")}";
 
     /// <summary>
-    /// F9-02: outgoing detail line. e.g. "Waiting for a parent · sent 2 min ago".
+    /// Outgoing detail line. e.g. "Waiting for a parent · sent 2 min ago".
     /// </summary>
     public string OutgoingDetailText
         => $"Waiting for a parent · sent {PendingRequestCard.FormatElapsedTime(CreatedAt).ToLowerInvariant()}";

@@ -1,6 +1,6 @@
 namespace AlriTra.Models;
 
-/// <summary>F9-02 time-extension scope values, mirroring server enum ids.</summary>
+/// <summary>Time-extension scope values, mirroring server enum ids.</summary>
 public static class TimeExtensionScope
 {
     public const string Daily = "Daily";
@@ -12,7 +12,7 @@ public static class TimeExtensionScope
     /// </summary>
     public const string Both = "Both";
 
-    /// <summary>Child-facing label (F9-02 layman copy).</summary>
+    /// <summary>Child-facing label (layman copy).</summary>
     public static string Label(string? scope)
     {
         return Normalize(scope) switch

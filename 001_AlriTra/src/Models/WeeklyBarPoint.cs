@@ -8,10 +8,10 @@ public record WeeklyBarPoint(
 	double GameTimeHours
 )
 {
-	/// <summary>F9-09: system/foreground ladder. Always shows hours and minutes.</summary>
+	/// <summary>System/foreground ladder. Always shows hours and minutes.</summary>
 	public string ScreenTimeLabel => ScreenTimeHours > 0 ? FormatTotalHoursMinutes(ScreenTimeHours) : string.Empty;
 
-	/// <summary>F9-09: game-time ladder. Always shows hours and minutes.</summary>
+	/// <summary>Game-time ladder. Always shows hours and minutes.</summary>
 	public string GameTimeLabel => GameTimeHours > 0 ? FormatTotalHoursMinutes(GameTimeHours) : string.Empty;
 
 	private static string FormatTotalHoursMinutes(double hours)
