@@ -42,9 +42,8 @@ public class UsageSettingsService : IUsageSettingsService
 
     public T GetSettings<T>(string key, T defaultValue) where T : class
     {
-        var temp = _localSettings.Values[key] as T;
         // A missing key or a value of another type both yield the default.
-        return temp ?? defaultValue;
+        return _localSettings.Values[key] as T ?? defaultValue;
     }
     public int GetSettingsInt(string key, int defaultValue) => _localSettings.Values[key] as int? ?? defaultValue;
 

@@ -111,8 +111,7 @@ public class UserInfoStorageService : IUserInfoStorageService
         // An empty decryption result is treated as no stored credentials.
         if (string.IsNullOrEmpty(json)) return null;
 
-        var data = JsonSerializer.Deserialize<LocalAuthDTO>(json);
-        return data;
+        return JsonSerializer.Deserialize<LocalAuthDTO>(json);
     }
 
     private void Save(string key, string value)

@@ -37,8 +37,7 @@ public static class MapUsage
         DayOfWeek today = DateTime.Now.DayOfWeek;
         DayOfWeek tomorrow = today == DayOfWeek.Saturday ? DayOfWeek.Sunday : today + 1;
         // Days before tomorrow get 7 added so they sort after Saturday.
-        var sortedDays = ((DayOfWeek[])Enum.GetValues(typeof(DayOfWeek))).OrderBy(d => d < tomorrow ? d + 7 : d).ToList();
-        return sortedDays;
+        return ((DayOfWeek[])Enum.GetValues(typeof(DayOfWeek))).OrderBy(d => d < tomorrow ? d + 7 : d).ToList();
     }
 
     public static UsageLimitByDay[] SortLimitsByDay(this UsageLimitByDay[] limits)

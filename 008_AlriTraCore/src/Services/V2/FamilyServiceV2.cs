@@ -179,8 +179,7 @@ namespace AlriTra.Core.Services.V2
         /// <inheritdoc />
         public async Task<GetMembersResponseDTO> GetMembersAsync(string familyId)
         {
-            var result = await Process(() => _httpClientService.GetAsync<GetMembersResponseDTO>($"{_endpoint}/{familyId}/members"));
-            return result;
+            return await Process(() => _httpClientService.GetAsync<GetMembersResponseDTO>($"{_endpoint}/{familyId}/members"));
         }
 
         /// <inheritdoc />
@@ -289,15 +288,13 @@ namespace AlriTra.Core.Services.V2
         /// <inheritdoc />
         public async Task<object> InviteFamilyAsync(InviteFamilyDTO invite)
         {
-            var result = await Process(() => _httpClientService.PostAsync<InviteFamilyDTO, object>("v2/family/invite", invite));
-            return result;
+            return await Process(() => _httpClientService.PostAsync<InviteFamilyDTO, object>("v2/family/invite", invite));
         }
 
         /// <inheritdoc />
         public async Task<GetPendingInvitationsResponseDTO> GetPendingInvitationsAsync(string familyId)
         {
-            var result = await Process(() => _httpClientService.GetAsync<GetPendingInvitationsResponseDTO>($"v2/family/{familyId}/invitations"));
-            return result;
+            return await Process(() => _httpClientService.GetAsync<GetPendingInvitationsResponseDTO>($"v2/family/{familyId}/invitations"));
         }
 
         /// <inheritdoc />

@@ -32,8 +32,7 @@ namespace AlriTra.Core.Services.V2
         /// <inheritdoc />
         public async Task<GetUserInvitationsResponseDTO> GetMyInvitationsAsync()
         {
-            var result = await Process(() => _httpClientService.GetAsync<GetUserInvitationsResponseDTO>("v2/invitations/me"));
-            return result;
+            return await Process(() => _httpClientService.GetAsync<GetUserInvitationsResponseDTO>("v2/invitations/me"));
         }
 
         /// <inheritdoc />
@@ -58,8 +57,7 @@ namespace AlriTra.Core.Services.V2
             // The email is sent in the POST body rather than the URL, and must be non-blank.
             System.ArgumentException.ThrowIfNullOrWhiteSpace(email);
             var request = new CheckInvitationsDTO { Email = email };
-            var result = await Process(() => _httpClientService.PostAsync<CheckInvitationsDTO, CheckInvitationsResponseDTO>($"v2/invitations/check", request));
-            return result;
+            return await Process(() => _httpClientService.PostAsync<CheckInvitationsDTO, CheckInvitationsResponseDTO>($"v2/invitations/check", request));
         }
 
         /// <summary>

@@ -62,22 +62,19 @@ public class UsageServiceV2 : Contracts.Services.V2.IUsageServiceV2
         var path = $"v2/usage/total-duration/{userId}";
         // The response type is a TimeSpan struct, so a missing value surfaces as its default
         // rather than null.
-        var result = await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
     }
 
     public async Task<TimeSpan> GetTotalScreenTimeDurationAsync(string userId)
     {
         var path = $"v2/usage/total-duration/st/{userId}";
-        var result = await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
     }
 
     public async Task<TimeSpan> GetTotalGameTimeDurationAsync(string userId)
     {
         var path = $"v2/usage/total-duration/gt/{userId}";
-        var result = await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
     }
 
     public async Task<TimeSpan> GetTodayUsageAsync(string userId, string limitType, string? familyId = null)
@@ -90,22 +87,19 @@ public class UsageServiceV2 : Contracts.Services.V2.IUsageServiceV2
             url += $"&familyId={Uri.EscapeDataString(familyId)}";
         }
 
-        var result = await Process(() => _httpClientService.GetAsync<TimeSpan>(url));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TimeSpan>(url));
     }
 
     public async Task<TimeSpan> GetTotalDurationByPlatformAsync(string userId)
     {
         var path = $"v2/usage/platform-duration/{userId}";
-        var result = await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
     }
 
     public async Task<TimeSpan> GetTotalDurationByDeviceAsync(string userId)
     {
         var path = $"v2/usage/device-duration/{userId}";
-        var result = await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TimeSpan>(path));
     }
 
     public async Task<List<DailySummaryDTO>?> GetLast7DaysStatisticsAsync(string userId, string? familyId = null)
@@ -116,8 +110,7 @@ public class UsageServiceV2 : Contracts.Services.V2.IUsageServiceV2
             // Appended as the first query parameter because this URL has no other query string.
             url += $"?familyId={familyId}";
         }
-        var result = await Process(() => _httpClientService.GetAsync<List<DailySummaryDTO>>(url));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<List<DailySummaryDTO>>(url));
     }
 
     public async Task<DailySummaryDTO?> GetDailyStatisticsAsync(string userId, string date, string? familyId = null)
@@ -128,8 +121,7 @@ public class UsageServiceV2 : Contracts.Services.V2.IUsageServiceV2
         {
             url += $"&familyId={Uri.EscapeDataString(familyId)}";
         }
-        var result = await Process(() => _httpClientService.GetAsync<DailySummaryDTO>(url));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<DailySummaryDTO>(url));
     }
 
     public async Task<TopAppsTodayDTO?> GetTopAppsTodayAsync(string userId, string? familyId = null)
@@ -139,8 +131,7 @@ public class UsageServiceV2 : Contracts.Services.V2.IUsageServiceV2
         {
             url += $"?familyId={Uri.EscapeDataString(familyId)}";
         }
-        var result = await Process(() => _httpClientService.GetAsync<TopAppsTodayDTO>(url));
-        return result;
+        return await Process(() => _httpClientService.GetAsync<TopAppsTodayDTO>(url));
     }
 
     private async Task<T?> Process<T>(Func<Task<Client.Contracts.ResponseWrapper<T>>> request)
