@@ -79,10 +79,14 @@ namespace AlriTra.Core.Services.Enforcement
             RepairChildWritableFiles(directory);
         }
 
-        /// <summary>Builds the shared root directory DACL (protected).</summary>
+        /// <summary>
+        /// Builds the shared root directory DACL (protected), owned by SYSTEM: the folder may have
+        /// been created by a user, whose implicit owner rights could otherwise re-open the DACL.
+        /// </summary>
         internal static DirectorySecurity CreateRootDirectorySecurity()
         {
             var directorySecurity = new DirectorySecurity();
+            directorySecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, domainSid: null));
             directorySecurity.SetAccessRuleProtection(isProtected: true, preserveInheritance: false);
             AddFullControlInherited(directorySecurity, WellKnownSidType.LocalSystemSid);
             AddFullControlInherited(directorySecurity, WellKnownSidType.BuiltinAdministratorsSid);
@@ -104,10 +108,11 @@ namespace AlriTra.Core.Services.Enforcement
             return directorySecurity;
         }
 
-        /// <summary>Builds the SYSTEM-only service-state subdirectory DACL (protected).</summary>
+        /// <summary>Builds the SYSTEM-only service-state subdirectory DACL (protected), owned by SYSTEM as the root is.</summary>
         internal static DirectorySecurity CreateServiceStateDirectorySecurity()
         {
             var directorySecurity = new DirectorySecurity();
+            directorySecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, domainSid: null));
             // v1.6.1 spec §5.1: strict — NO Authenticated Users rule at all.
             // The subdirectory owns the service-owned deactivation markers;
             // kid-SID CreateFiles would let a boy forge a marker inside this folder.
@@ -134,21 +139,14 @@ namespace AlriTra.Core.Services.Enforcement
         [SupportedOSPlatform("windows")]
         private static void ApplyRootDirectoryAcl(string directory)
         {
-            var rootSecurity = CreateRootDirectorySecurity();
-            // The user may have created the folder; SYSTEM takes ownership, as of service-state.
-            rootSecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, domainSid: null));
-            new DirectoryInfo(directory).SetAccessControl(rootSecurity);
+            new DirectoryInfo(directory).SetAccessControl(CreateRootDirectorySecurity());
         }
 
         [SupportedOSPlatform("windows")]
         private static void ApplyServiceStateDirectoryAcl(string serviceStateDirectory)
         {
             Directory.CreateDirectory(serviceStateDirectory);
-            var serviceStateSecurity = CreateServiceStateDirectorySecurity();
-            // The folder may already exist under another owner; SYSTEM takes ownership
-            // so the owner's implicit rights cannot re-open the DACL.
-            serviceStateSecurity.SetOwner(new SecurityIdentifier(WellKnownSidType.LocalSystemSid, domainSid: null));
-            new DirectoryInfo(serviceStateDirectory).SetAccessControl(serviceStateSecurity);
+            new DirectoryInfo(serviceStateDirectory).SetAccessControl(CreateServiceStateDirectorySecurity());
         }
 
         [SupportedOSPlatform("windows")]
