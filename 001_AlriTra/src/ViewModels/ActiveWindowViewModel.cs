@@ -326,7 +326,19 @@ public partial class ActiveWindowViewModel : ObservableObject, INavigationAware,
         IsLoading = true;
 
         var verifyRequest = _userServiceV2.VerifyParentPasswordAsync(new VerifyParentPasswordDTO(Selected.UserId, Password));
-        var response = await LoadingRequest(verifyRequest);
+        VerifyParent response;
+        try
+        {
+            response = await LoadingRequest(verifyRequest);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogException(new Exception("Error verifying parent password", ex));
+            IsLoading = false;
+            Password = string.Empty;
+            UpdateText("Unable to verify the password. Please try again.");
+            return;
+        }
 
         // On a failed check the page stays locked and only the message below changes.
         if (response.IsPasswordVerified)

@@ -352,13 +352,20 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
                 return;
 
             _currentFamilyId = _currentUserService.GetFamilyId();
-            var familyDto = await _familyServiceV2.GetFamilyAsync();
-            if (familyDto is not null)
+            try
             {
-                var token = _retention.BeginLoad();
-                await LoadFamilyDataAsync(familyDto, token);
-                _retention.MarkRendered(CachePartition.BuildRetentionKey(_userInfoStorageService));
-                _retention.MarkLiveCompleted(DateTimeOffset.UtcNow);
+                var familyDto = await _familyServiceV2.GetFamilyAsync();
+                if (familyDto is not null)
+                {
+                    var token = _retention.BeginLoad();
+                    await LoadFamilyDataAsync(familyDto, token);
+                    _retention.MarkRendered(CachePartition.BuildRetentionKey(_userInfoStorageService));
+                    _retention.MarkLiveCompleted(DateTimeOffset.UtcNow);
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.LogException(new Exception("Error reloading the family after an active family change", ex));
             }
         });
     }
@@ -1054,6 +1061,11 @@ public partial class FamilyManagementViewModel : ObservableRecipient, INavigatio
         {
             _currentFamilyId = familyData.Id.ToString();
             await LoadChildMemberCardsAsync(children, token);
+        }
+        else
+        {
+            ChildMemberCards.Clear();
+            HasChildMembers = false;
         }
 
         if (token is not null && !_retention.IsCurrent(token.Value))

@@ -189,7 +189,17 @@ public partial class LogoutViewModel : ObservableObject, INavigationAware
         var request = _userServiceV2.VerifyParentPasswordAsync(
             new VerifyParentPasswordDTO(Selected.UserId, Password));
         
-        VerifyParent result = await LoadingRequest(request);
+        VerifyParent result;
+        try
+        {
+            result = await LoadingRequest(request);
+        }
+        catch (Exception)
+        {
+            IsLoading = false;
+            UpdateText("Unable to verify the password. Please try again.");
+            return;
+        }
 
         if (result.IsPasswordVerified)
         {

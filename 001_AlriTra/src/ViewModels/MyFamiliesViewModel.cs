@@ -432,7 +432,9 @@ public partial class MyFamiliesViewModel : ObservableObject, INavigationAware
             }
             else
             {
-                // No pending request — check for denied state
+                // No pending request: a banner from an earlier load goes, then the denied state
+                // is checked.
+                ClearPendingState();
                 var allRequests = await _requestService.GetRequestsAsync(childUserId, take: 1);
                 var latest = allRequests.FirstOrDefault();
                 if (latest?.StatusEnum == SwitchRequestStatus.Denied)

@@ -521,10 +521,22 @@ public class B2CService : IB2CService
             return await _client.PostAsync<B2CToken>(tokenEndpoint, requestContent);
         }
         catch (Exception e)
+        when
+           (e is AzureAdTokenException
+            || e is EmailNullException
+            || e is EmailException
+            || e is PasswordNullException
+            || e is PasswordException
+            || e is B2CRequestException
+            || e is HttpRequestException)
         {
-            // Every failure, including validation errors from the configuration service, is
-            // wrapped in a plain Exception here. This means the typed filters in the public
-            // callers only see Exception.
+            // Typed failures, including validation errors from the configuration service, pass
+            // through unchanged for the public callers' typed filters to log and rethrow.
+            throw;
+        }
+        catch (Exception e)
+        {
+            // Any other failure is wrapped in a plain Exception here.
             throw _logger.LogAndReturnException(new Exception("While login in user " + email, e));
         }
     }

@@ -719,9 +719,10 @@ public class AppClassificationService : IAppClassificationService
     /// </summary>
     public void RemoveApp(string windowTitle)
     {
-        // Only titles that currently classify as a game are removed. An excluded or untracked
-        // title leaves its list entries in place.
-        if (IsGame(windowTitle))
+        // Only custom entries and titles that currently classify as a game are removed; a custom
+        // entry with a weak name never classifies as one. An excluded or untracked title leaves
+        // its list entries in place.
+        if (_customGameService.Contains(windowTitle) || IsGame(windowTitle))
         {
             var normalized = AppNameParser.GetDisplayName(windowTitle, null);
             _runtimeRecognizedTitles.TryRemove(normalized, out _);

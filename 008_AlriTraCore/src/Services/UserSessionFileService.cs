@@ -8,8 +8,8 @@ namespace AlriTra.Core.Services
     public class UserSessionFileService : IUserSessionFileService
     {
         /// <summary>
-        /// The salt is fixed, so the same password always derives the same key and IV for every
-        /// file.
+        /// The salt is fixed, so the same password always derives the same key for every file; the
+        /// IV is drawn afresh for each write.
         /// </summary>
         private static readonly byte[] Salt = System.Text.Encoding.ASCII.GetBytes("SESSION_SALT_PLACEHOLDER");
         
@@ -75,6 +75,10 @@ namespace AlriTra.Core.Services
             using var aes = CreateAes(password);
             byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(input);
             using var ms = new MemoryStream();
+            // A random IV per write, stored ahead of the ciphertext, keeps two files from sharing
+            // a key stream.
+            aes.GenerateIV();
+            ms.Write(aes.IV, 0, aes.IV.Length);
 
             using (var cs = new CryptoStream(ms, aes.CreateEncryptor(), CryptoStreamMode.Write))
             {
@@ -91,7 +95,8 @@ namespace AlriTra.Core.Services
         private static string DecryptData(byte[] input, string password)
         {
             using var aes = CreateAes(password);
-            using var ms = new MemoryStream(input);
+            aes.IV = input[..aes.IV.Length];
+            using var ms = new MemoryStream(input, aes.IV.Length, input.Length - aes.IV.Length);
             using var cs = new CryptoStream(ms, aes.CreateDecryptor(), CryptoStreamMode.Read);
             using var sr = new StreamReader(cs, System.Text.Encoding.UTF8); // read the stream
             return sr.ReadToEnd();
@@ -124,7 +129,7 @@ namespace AlriTra.Core.Services
         private static Aes CreateAes(string password)
         {
             // Key and IV come from one PBKDF2 stream with 50000 iterations: the first 32 bytes
-            // form the key and the next 16 the IV.
+            // form the key and the next 16 the IV, which each write replaces with a random one.
             var rfc = new Rfc2898DeriveBytes(password, Salt, 50000);
             Aes aes = Aes.Create();
             aes.KeySize = 256;

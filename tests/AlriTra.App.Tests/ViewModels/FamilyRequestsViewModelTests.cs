@@ -94,9 +94,9 @@ public class FamilyRequestsViewModelTests(BackendFixture backend) : IDisposable
         var waiting = await OpenAsync();
         Assert.Equal((true, other), (waiting.HasPendingRequest, waiting.PendingRequest?.ToFamilyId));
 
-        await waiting.CancelRequestCommand.ExecuteAsync(null);
-        var cancelled = await OpenAsync();
-        Assert.Equal((false, false, false), (waiting.HasError, cancelled.HasPendingRequest, cancelled.ShowDeniedNotice));
+        await (await OpenAsync()).CancelRequestCommand.ExecuteAsync(null);
+        await waiting.RetryCommand.ExecuteAsync(null); // cancelled on another screen, then reloaded
+        Assert.Equal((false, false, false), (waiting.HasError, waiting.HasPendingRequest, waiting.ShowDeniedNotice));
     }
 
     [Fact]

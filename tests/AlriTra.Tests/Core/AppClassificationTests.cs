@@ -96,6 +96,9 @@ public class AppClassificationTests
 
         service.RemoveApp("Stardew Valley");
         Assert.False(service.IsGame("Stardew Valley"));
+        service.AddApp("Rust"); // a weak name, never classified as a game
+        service.RemoveApp("Rust");
+        Assert.Equal(new[] { "My Homebrew" }, _custom.Get());
     }
 
     [Fact]

@@ -1,8 +1,12 @@
 using System.Net;
+using ApplicationInsights;
+using B2C;
 using B2C.Contracts.DTOs;
+using B2C.Contracts.Services;
 using B2C.Exceptions;
 using B2C.Helpers;
 using B2C.Services;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace AlriTra.Tests.Libraries;
@@ -38,6 +42,23 @@ public class B2CTests
         var response = new HttpResponseMessage(HttpStatusCode.BadRequest) { Content = new StringContent(body) };
 
         Assert.Equal(expected, await B2CErrorHandler.HandleRequestMessageError(response));
+    }
+
+    private sealed class Unreachable : HttpMessageHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            => throw new HttpRequestException("No route to the sign-in service.");
+    }
+
+    [Fact]
+    public async Task AFailedSignInReachesTheCallerAsItsOwnType()
+    {
+        using var provider = new ServiceCollection().AddApplicationInsights().AddB2C()
+            .ConfigureHttpClientDefaults(client => client.ConfigurePrimaryHttpMessageHandler(() => new Unreachable()))
+            .BuildServiceProvider();
+        var b2c = provider.CreateScope().ServiceProvider.GetRequiredService<IB2CService>();
+
+        await Assert.ThrowsAsync<B2CRequestException>(() => b2c.Authenticate("kid@example.com", "Passw0rd!"));
     }
 
     [Fact]

@@ -30,6 +30,9 @@ public class TrayJobTests
             service.WriteFile(false.ToString(), settings.FileName); // session lock
             Assert.Equal("False", new UserSessionFileService().ReadFile(settings.FileName));
             Assert.DoesNotContain("False", File.ReadAllText(path));
+            var written = File.ReadAllBytes(path);
+            service.WriteFile(false.ToString(), settings.FileName);
+            Assert.NotEqual(written, File.ReadAllBytes(path)); // no two writes share a key stream
 
             File.WriteAllText(path, "not encrypted");
             Assert.Equal(string.Empty, service.ReadFile(settings.FileName));

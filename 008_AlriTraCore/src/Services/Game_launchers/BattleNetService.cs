@@ -11,8 +11,8 @@ public class BattleNetService : IBattleNetService
 {
     private readonly ILoggerService _loggerService;
     /// <summary>
-    /// Keys are matched as substrings of a lowercased folder name, longest key first, and the first
-    /// hit wins, so short keys like "Pro", "COD" or "MW" match any folder containing those letters.
+    /// Keys are matched as whole words of a lowercased folder name (not inside longer runs of
+    /// letters or digits), longest key first, and the first hit wins.
     /// </summary>
     private static readonly Dictionary<string, string> _knownBlizzardGames = new(StringComparer.OrdinalIgnoreCase)
     {
@@ -26,6 +26,7 @@ public class BattleNetService : IBattleNetService
         { "World of Warcraft", "World of Warcraft" },
         { "Wow_Classic", "World of Warcraft Classic" },
         { "WowClassic", "World of Warcraft Classic" },
+        { "World of Warcraft Classic", "World of Warcraft Classic" },
         { "Clnt", "Hearthstone" },
         { "Hearthstone", "Hearthstone" },
         { "Pro", "Overwatch 2" },
@@ -366,7 +367,7 @@ public class BattleNetService : IBattleNetService
             {
                 // The candidate is not lowercased when folderName is supplied, so a mixed-case key
                 // like "Diablo III" is compared against a lowercased key and may not match.
-                if (detectedFolderName.Contains(knownGame.Key.ToLower()))
+                if (Regex.IsMatch(detectedFolderName, $"(?<![a-z0-9]){Regex.Escape(knownGame.Key.ToLower())}(?![a-z0-9])"))
                 {
                     gameName = knownGame.Value;
                     break;
