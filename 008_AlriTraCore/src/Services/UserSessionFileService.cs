@@ -128,14 +128,13 @@ namespace AlriTra.Core.Services
 
         private static Aes CreateAes(string password)
         {
-            // Key and IV come from one PBKDF2 stream with 50000 iterations: the first 32 bytes
-            // form the key and the next 16 the IV, which each write replaces with a random one.
+            // The key is the first 32 bytes of a PBKDF2 stream with 50000 iterations; the IV is set
+            // per file by EncryptData and DecryptData.
             var rfc = new Rfc2898DeriveBytes(password, Salt, 50000);
             Aes aes = Aes.Create();
             aes.KeySize = 256;
             aes.BlockSize = 128;
             aes.Key = rfc.GetBytes(aes.KeySize / 8);
-            aes.IV = rfc.GetBytes(aes.BlockSize / 8);
             aes.Padding = PaddingMode.PKCS7;
             aes.Mode = CipherMode.CFB;
             return aes;
